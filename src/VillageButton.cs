@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+public class VillageButton : MonoBehaviour, IPointerEnterHandler {
+
+  /// <summary>
+  /// Fires when the pointer enters; the building's GameObject name is sent with the event.
+  /// </summary>
+  public void OnPointerEnter(PointerEventData eventData) {
+    GameEventManagerIc.EnqueueEvent("VillageBuildingMouseLeave", 0, gameObject.name);
+  }
+}
