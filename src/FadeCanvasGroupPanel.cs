@@ -40,7 +40,7 @@ public class FadeCanvasGroupPanel :
 		mDieOnFadeout = pDieOnFadeOut;
 	}
 
-	public void Fade(bool pFadeIn, float pTimer, float pDelay)
+	public void Fade(bool pFadeIn, float pTimer = 0.2f, float pDelay = 0.0f)
 	{
 		if( pFadeIn ){
 			// Ignores fade-in calls while the panel is already fully shown.

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-public delegate void GameEventHandler(GameEventIc pEvent);
-
 /// <summary>
 /// Singleton event queue. Events enqueued in a frame are dispatched in the next Update, in enqueue
 /// order, and their objects are recycled through a pool.
@@ -163,8 +161,13 @@ public class GameEventManagerIc : MonoBehaviour
     /// string cpyBuf = (string)dataObj[0];
     /// </code>
     /// </example>
-    public static void EnqueueEvent(string pEventType, object pEventData)
+    public static void EnqueueEvent(string pEventType, object pEventData = null)
     {
         _mInstance._EnqueueEvent(pEventType, pEventData);
+    }
+
+    public static void EnqueueEvent(string pEventType, object pEventData0, object pEventData1)
+    {
+        _mInstance._EnqueueEvent(pEventType, new object[] { pEventData0, pEventData1 });
     }
 }

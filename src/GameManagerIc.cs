@@ -136,8 +136,8 @@ public class GameManagerIc : MonoBehaviour
 	{
 		if (pEvent.mEventType == "EnqueueSceneSwitch")
 		{
-			object[] dataObj = (object[])pEvent.mEventData;
-			string lSceneToLoad = (string)dataObj[0];
+			// Sent as a bare name or as object[]{ name }.
+			string lSceneToLoad = pEvent.mEventData as string ?? (string)((object[])pEvent.mEventData)[0];
 
 			// Any scene whose name contains "HiddenObject" counts as gameplay. A name that matches
 			// no branch still loads but leaves mState unchanged.

@@ -82,7 +82,7 @@ public class HOGSceneOBJI : MonoBehaviour
     /// <summary>
     /// Starts a new alpha tween without cancelling tweens already running on this object.
     /// </summary>
-    public virtual void Fade(bool pFadeIn, float pFadeTimer, float pDelay)
+    public virtual void Fade(bool pFadeIn, float pFadeTimer, float pDelay = 0.0f)
     {
         if (pFadeIn)
         {

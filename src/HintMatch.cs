@@ -127,7 +127,7 @@ public class HintMatch : MonoBehaviour
         _mInstance._ShowMatch(pSrc, pDest, pTimer);
     }
 
-    public static void HideMatch(float pTimer)
+    public static void HideMatch(float pTimer = 0.1f)
     {
         _mInstance._HideMatch(pTimer);
     }

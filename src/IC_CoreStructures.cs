@@ -10,7 +10,10 @@ public enum GameLoseCondition
 	/// </summary>
 	MOVES,
 	TIMED,
-	NONE
+	NONE,
+	MAX_ACTIONS = MOVES,
+	MOVE_COUNT = MOVES,
+	NO_LEVELS_COMPLETED = MOVES
 }
 
 //=======================================================
@@ -48,7 +51,8 @@ public enum GameTypes
 	JIGSAW,
 	SLIDER,
 
-	MEMORY
+	MEMORY,
+	RUNE8 = MATCH3
 }
 
 //=======================================================
@@ -63,4 +67,17 @@ public enum GameWinningCondition
 	MATCH_RUNES					= 1 << 1,
 	REACH_SCORE					= 1 << 2,
 	MAKE_RUNE_FALL				= 1 << 3
+}
+
+//=======================================================
+public enum GamePlayRes
+{
+	/// <summary>
+	/// Indexes of PlayerSaveDataIc.mResources, which is saved as a list, so add new ones last.
+	/// </summary>
+	GOLD,
+	WOOD,
+	STONE,
+	IRON,
+	ESSENCE
 }

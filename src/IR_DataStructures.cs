@@ -38,7 +38,9 @@ public enum SquareType
 	ACHILLES_HEEL_BOT,
 	ACHILLES_HEEL_LEFT,
 	EXPLODER,
-	DISABLED
+	DISABLED,
+	NONE,
+	NORMAL = CLEARED
 }
 
 //=======================================================
@@ -51,4 +53,34 @@ public enum SquareState
 	SQUARE_OCCUPIED,
 	SQUARE_INCOMING,
 	SQUARE_OUTGOING,
+}
+
+//=======================================================
+public enum RuneType
+{
+	/// <summary>
+	/// No rune: UIHud's goal key for clearing the tiles. Rune ids are 0 and up.
+	/// </summary>
+	NA = -1
+}
+
+//=======================================================
+public enum GameRuneType
+{
+	/// <summary>
+	/// No rune: LevelInfoPanel's goal key for clearing the tiles.
+	/// </summary>
+	NONE = -1
+}
+
+//=======================================================
+public static class GameConstants
+{
+	public enum MaterialType
+	{
+		/// <summary>
+		/// UIHud's goal key for star essence, set apart from rune ids and RuneType.NA.
+		/// </summary>
+		StarEssence = -2
+	}
 }

@@ -107,7 +107,7 @@ public class MainButton : MonoBehaviour {
         mDoShine = true;
     }
 
-    public void ToggleParticleSystems(bool pShow, float pDelay)
+    public void ToggleParticleSystems(bool pShow, float pDelay = 0.0f)
     {
         if (ObjParticleSystems == null || ObjParticleSystems.Length == 0)
         {

@@ -19,7 +19,8 @@ public class MiniGameManager: MonoBehaviour {
     StartRemoveBoard,
     RemovingBoard,
     FadeOut,
-    End
+    End,
+    EndGameEmerge = Waiting
   }
 
   private static MiniGameManager mInstance;

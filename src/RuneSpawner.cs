@@ -54,7 +54,7 @@ public class RuneSpawner : MonoBehaviour {
         return _mInstance.mState;
     }
 
-    public static void PlaceRuneAt(int pY, int pX, Rune pRune, bool pInComing, float pTimer) {
+    public static void PlaceRuneAt(int pY, int pX, Rune pRune, bool pInComing = false, float pTimer = 0.0f) {
         pRune.mRuneData.mX = pX;
         pRune.mRuneData.mY = pY;
         pRune.gameObject.name = string.Format("Rune_{0}_{1}", pRune.mRuneData.mY, pRune.mRuneData.mX);
@@ -1256,9 +1256,7 @@ public class RuneSpawner : MonoBehaviour {
                         lRune.mRuneData.mTimer = lAnimTimeFull + 0.001f;
 
                         go.transform.localPosition = lRune.mRuneData.mPosStarting;
-                        // When lRandomHeight is 0 this divides zero by zero, which gives NaN in
-                        // float arithmetic.
-                        lRune.Fade(1.0f, lAnimTimeForClick, lDelayTime * (float) (lRandomHeight - i) / lRandomHeight);
+                        lRune.Fade(1.0f, lAnimTimeForClick, lDelayTime * (float) (lRandomHeight - i) / Mathf.Max(lRandomHeight, 1));
                         lRune.Move(lRune.mRuneData.mPosTarget, lAnimTimeFull, 0f);
                         PlaceRuneAt(lInfoSqSpawn.mY + i, lInfoSqSpawn.mX, lRune, true, lAnimTimeFull);
                     }

@@ -31,7 +31,7 @@ public class TextObjToFind : MonoBehaviour
     int mState = 0;
     float mStateTimer = 0.0f;
 
-    public void Fade(bool pFadeIn, float pTimer, float pDelay)
+    public void Fade(bool pFadeIn, float pTimer, float pDelay = 0.0f)
     {
         if (pFadeIn)
         {

@@ -19,7 +19,7 @@ public class TutorialInGamePanel : MonoBehaviour
     this.gameObject.SetActive(false);
   }
 
-  public void Fade(bool pFadeIn, float pTimer, float pDelay)
+  public void Fade(bool pFadeIn, float pTimer, float pDelay = 0.0f)
   {
     if (pFadeIn)
     {

@@ -114,8 +114,8 @@ public class UIHud : MonoBehaviour
 
         if (isAboveGameplay)
         {            
-            // Goal counters and the star bar refresh only once the game is past gameplay. During
-            // play only the lose value and the score change on screen.
+            // PlayHandler orders EndGameEmerge before GamePlay, so goal counters and the star bar
+            // refresh during play and after it.
             UpdateMaterials();
             // Uses the star fraction from the stats (mStars), not the UpdateStarProgressBar method
             // with its own threshold counting.

@@ -1,0 +1,73 @@
+// Stand-in for TextMeshPro: TMP_Text, TextMeshProUGUI, TextMeshPro and TMP_InputField (text, colour, a plain glyph-box bounds, input events).
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+	public abstract class TMP_Text : Graphic
+	{
+		[SerializeField] string mText = "";
+		public float fontSize = 36f;
+		public string text { get => mText; set => mText = value ?? ""; }
+
+		// Glyphs are taken as fontSize/2 wide and fontSize high, set from the top left of the rect
+		// (TMP's default alignment), in the text's local space.
+		public Bounds bounds
+		{
+			get
+			{
+				if (mText.Length == 0) return new Bounds(Vector3.zero, Vector3.zero);
+				string[] lLines = mText.Split('\n');
+				int lMax = 0;
+				foreach (string lL in lLines) lMax = Mathf.Max(lMax, lL.Length);
+				Vector2 lSize = new Vector2(lMax * fontSize * 0.5f, lLines.Length * fontSize);
+				Rect lR = rectTransform != null ? rectTransform.rect : new Rect(0f, 0f, 0f, 0f);
+				return new Bounds(new Vector3(lR.x + lSize.x / 2f, lR.y + lR.height - lSize.y / 2f, 0f), new Vector3(lSize.x, lSize.y, 0f));
+			}
+		}
+
+		// Bounds are worked out when read, so there is no mesh to rebuild.
+		public void ForceMeshUpdate(bool pIgnoreActiveState = false, bool pForceTextReparsing = false) { }
+
+		internal override string ScreenInfo() => "text " + Quote(mText);
+	}
+
+	public class TextMeshProUGUI : TMP_Text { }
+
+	public class TextMeshPro : TMP_Text { }
+
+	public class TMP_InputField : Selectable
+	{
+		[SerializeField] string mText = "";
+		public int characterLimit;
+		public UnityEvent<string> onValueChanged = new UnityEvent<string>(), onEndEdit = new UnityEvent<string>();
+
+		public string text
+		{
+			get => mText;
+			set
+			{
+				string lV = Limit(value);
+				if (lV == mText) return;
+				mText = lV;
+				onValueChanged.Invoke(mText);
+			}
+		}
+
+		string Limit(string pText)
+		{
+			pText = pText ?? "";
+			return characterLimit > 0 && pText.Length > characterLimit ? pText.Substring(0, characterLimit) : pText;
+		}
+
+		internal void HeadlessType(string pText)
+		{
+			mText = Limit(pText);
+			onValueChanged.Invoke(mText);
+			onEndEdit.Invoke(mText);
+		}
+
+		internal override string ScreenInfo() => "[input " + Graphic.Quote(mText) + "]";
+	}
+}
