@@ -4,6 +4,7 @@ namespace UnityEngine
 {
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+	public abstract class PropertyAttribute : Attribute { }
 	public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string pHeader) { } }
 	public sealed class SpaceAttribute : Attribute { public SpaceAttribute(float pHeight) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]

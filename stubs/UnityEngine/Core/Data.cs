@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine: Time, Debug, Application, PlayerPrefs, Resources, WWW, Screen, Cursor, QualitySettings, SystemInfo, ScreenCapture.
+// Stand-in for UnityEngine: Time, Debug, Application, PlayerPrefs, Resources, WWW, Screen, Cursor, QualitySettings, ScreenCapture, StackTraceUtility.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -48,10 +48,10 @@ namespace UnityEngine
 		public static string streamingAssetsPath => Path.Combine(AppContext.BaseDirectory, "StreamingAssets");
 		public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
 		public static bool isMobilePlatform => false;
+		// set by Quit; the headless host has no window to close
 		internal static bool mQuit;
-		internal static string mLastUrl;
 		public static void Quit() { mQuit = true; }
-		public static void OpenURL(string pUrl) { mLastUrl = pUrl; }
+		public static void OpenURL(string pUrl) { }
 	}
 
 	public static class PlayerPrefs
@@ -90,8 +90,8 @@ namespace UnityEngine
 			string f = Base(pPath);
 			return f == null ? null : new TextAsset(File.ReadAllBytes(f)) { name = Last(pPath) };
 		}
-		public static Object Load(string pPath, Type pType) => Load(pPath, pType, true);
-		static Object Load(string pPath, Type pType, bool pPlaceholder)
+		// art and sound with no file are blank placeholders named after the path's last part
+		static Object Load(string pPath, Type pType)
 		{
 			if (pType == typeof(TextAsset) || pType == typeof(Object)) return Load(pPath);
 			if (pType == typeof(Sprite)) return Sprite.Blank(Last(pPath));
@@ -149,14 +149,13 @@ namespace UnityEngine
 	public enum CursorMode { Auto, ForceSoftware }
 	public static class Cursor
 	{
-		internal static Texture2D mTexture;
-		public static void SetCursor(Texture2D pTexture, Vector2 pHotspot, CursorMode pMode) { mTexture = pTexture; }
+		public static void SetCursor(Texture2D pTexture, Vector2 pHotspot, CursorMode pMode) { }
 	}
 
 	public static class QualitySettings
 	{
-		static int sLevel;
-		public static void SetQualityLevel(int pLevel, bool pApplyExpensive = true) { sLevel = pLevel; }
+		// nothing is drawn headless
+		public static void SetQualityLevel(int pLevel) { }
 	}
 
 	public static class ScreenCapture

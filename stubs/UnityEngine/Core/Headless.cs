@@ -81,7 +81,6 @@ namespace UnityEngine
 		{
 			Time.frameCount++;
 			Time.deltaTime = FrameStep * Time.timeScale;
-			Time.unscaledDeltaTime = FrameStep;
 			if (sPending >= 0) DoLoad();
 			sBefore?.Invoke();
 			for (int lRound = 0; lRound < 10 && StartPass(); lRound++) { }
@@ -102,7 +101,6 @@ namespace UnityEngine
 			mObjects.RemoveAll(g => g.mDestroyed);
 			Time.mTime += Time.deltaTime;
 			Time.mUnscaled += FrameStep;
-			Time.timeSinceLevelLoad += Time.deltaTime;
 		}
 
 		static bool StartPass()
@@ -133,7 +131,6 @@ namespace UnityEngine
 			Scene lOld = SceneManager.mActive;
 			SceneManager.mActive = new Scene(lIndex);
 			Out.WriteLine("[scene] " + mScenes[lIndex].mName);
-			Time.timeSinceLevelLoad = 0;
 			mBuilding = true;
 			try { mScenes[lIndex].mBuild(); }
 			catch (Exception e) { LogException(e); }

@@ -53,7 +53,7 @@ namespace UnityEngine
 			{
 				List<FieldInfo> lLevel = new List<FieldInfo>();
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly && Supported(f.FieldType)) lLevel.Add(f);
+					if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly && Supported(f.FieldType)) lLevel.Add(f);
 				l.InsertRange(0, lLevel);
 			}
 			return sFields[pType] = l;
@@ -64,7 +64,7 @@ namespace UnityEngine
 			Type e = Element(t);
 			if (e != null) return Element(e) == null && Supported(e);
 			if (t.IsValueType && t.Namespace == "UnityEngine") return true;
-			return t.IsSerializable && !t.IsAbstract && t.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(t);
+			return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract && t.Assembly != typeof(object).Assembly && !typeof(Delegate).IsAssignableFrom(t);
 		}
 		static Type Element(Type t) => t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
 

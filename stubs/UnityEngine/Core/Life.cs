@@ -175,7 +175,7 @@ namespace UnityEngine
 			for (Type t = pFrom.GetType(); t != null && t != pStop && t != typeof(object); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(cAll))
 				{
-					if (f.IsNotSerialized) continue;
+					if (f.IsDefined(typeof(NonSerializedAttribute))) continue;
 					object v = CopyValue(f.GetValue(pFrom), pMap);
 					if (v != sKeep) f.SetValue(pTo, v);
 				}
@@ -191,7 +191,11 @@ namespace UnityEngine
 			{
 				Delegate r = null;
 				foreach (Delegate one in d.GetInvocationList())
-					r = Delegate.Combine(r, one.Target is Object ot && pMap.TryGetValue(ot, out object nt) ? Delegate.CreateDelegate(one.GetType(), nt, one.Method) : one);
+				{
+					// a listener on an object of the tree, or a closure over one, calls the clone
+					object nt = one.Target == null ? sKeep : CopyValue(one.Target, pMap);
+					r = Delegate.Combine(r, nt == sKeep || nt == one.Target ? one : Delegate.CreateDelegate(one.GetType(), nt, one.Method));
+				}
 				return r;
 			}
 			if (v is Array a)
@@ -208,7 +212,7 @@ namespace UnityEngine
 				foreach (object e in (IList)v) { object n = CopyValue(e, pMap); r.Add(n == sKeep ? e : n); }
 				return r;
 			}
-			if (t.IsSerializable && t.Assembly != typeof(object).Assembly)
+			if ((t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly) || t.IsDefined(typeof(CompilerGeneratedAttribute), false))
 			{
 				object r = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
 				pMap[v] = r;

@@ -52,7 +52,8 @@ namespace UnityEngine
 		public static T Instantiate<T>(T pOriginal, Vector3 pPos, Quaternion pRot) where T : Object => (T)Life.Clone(pOriginal, null, true, pPos, pRot);
 		public static T Instantiate<T>(T pOriginal, Vector3 pPos, Quaternion pRot, Transform pParent) where T : Object => (T)Life.Clone(pOriginal, pParent, true, pPos, pRot);
 
-		public static T FindObjectOfType<T>(bool pIncludeInactive = false) where T : Object { foreach (Object o in Life.FindAll(typeof(T), pIncludeInactive)) return (T)o; return null; }
+		public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+		public static Object FindObjectOfType(Type pType) { foreach (Object o in Life.FindAll(pType, false)) return o; return null; }
 		public static T[] FindObjectsOfType<T>(bool pIncludeInactive = false) where T : Object { List<T> l = new List<T>(); foreach (Object o in Life.FindAll(typeof(T), pIncludeInactive)) l.Add((T)o); return l.ToArray(); }
 	}
 
