@@ -32,7 +32,7 @@ public class DialogUnlockFullVersion : MonoBehaviour
     private int mLevel = -1;
     #endregion
 
-    private void Start ()
+    private void OnEnable ()
     {
 		aSlideWaiter = new WaitForSeconds (SlideTimer);
 		// The coroutine handle is kept so OnDestroy can stop the slideshow.

@@ -73,9 +73,8 @@ public class GameSceneLoader : MonoBehaviour
 					int lIndex = (int)lLvlData.mLoseVals[0];
 					lSceneToLoad = HOGSceneNames[lIndex];
 				}
-				else if (lLvlData.mGamePlayMode == GameTypes.FIND_DIFFERENCES || lLvlData.mGamePlayMode == GameTypes.JIGSAW || lLvlData.mGamePlayMode == GameTypes.MEMORY)
+				else if (lLvlData.mGamePlayMode == GameTypes.FIND_DIFFERENCES || lLvlData.mGamePlayMode == GameTypes.JIGSAW || lLvlData.mGamePlayMode == GameTypes.SLIDER || lLvlData.mGamePlayMode == GameTypes.MEMORY)
 				{
-					// SLIDER levels are not listed here, so they load the "Game" scene.
 					lSceneToLoad = "MiniGames";
 				}
 			}

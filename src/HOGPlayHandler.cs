@@ -51,8 +51,8 @@ public class HOGPlayHandler : MonoBehaviour
 			int          lLvlIx     = GameManagerIc.GetCurrentLevel ();
 			int          lDiff      = GameManagerIc.GetCurDifficulty ();
 			string       lLvlFile   = GameManagerIc.GetLevelFilePath ();
-			// mLoseVals[1] of the level data holds the HOG scene index; an out-of-range value logs
-			// an error and falls back to scene 0.
+			// mLoseVals[1] of the level data picks the object set in mHOGData (mLoseVals[0] picked
+			// this scene); an out-of-range value logs an error and falls back to set 0.
 			int          lHOGSceneIx = (int)LevelDataMananger.GetLevelData(lLvlFile,lDiff,lLvlIx).mLoseVals[1];
 
 			if ( lHOGSceneIx >= 0 && lHOGSceneIx < mHOGHandler.GetNumHogData () )
@@ -71,6 +71,7 @@ public class HOGPlayHandler : MonoBehaviour
 
 		List<HOGSceneOBJI>          lHOGSceneOBJIs = mHOGHandler.GetObjScriptsInUse ();
 		mHOGListHandler.LoadHogListText (lHOGSceneOBJIs);
+		HOGPlayStatsManager.InitWinStats();
 
 		// Input stays off until the first Update, where the None state turns it on and signals
 		// that play has begun.

@@ -108,7 +108,6 @@ public class HOGPlayStatsManager : MonoBehaviour
 
     public void _InitWinStats()
     {
-        PlayHandler.GetLevelData();
         PlayStatsIc aStats = GameManagerIc.GetPlayStats();
 
         // The target is the number still left at this call, so the list must already hold the

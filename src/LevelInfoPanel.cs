@@ -105,6 +105,7 @@ public class LevelInfoPanel : MonoBehaviour {
   }
 
   public void _InitWinStats() {
+    mRunesCountToWin.Clear();
     LevelData lInfo = LevelDataMananger.GetLevelData(GameManagerIc.GetLevelFilePath(), GameManagerIc.GetCurDifficulty(), GameManagerIc.GetCurrentLevel());
     var winCondition = lInfo.mWinningCond;
     var headingText = UIObjs[15].GetComponent<Text>();

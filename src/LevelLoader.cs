@@ -124,6 +124,7 @@ public class LevelLoader : MonoBehaviour
     private void UpdateCurFileName(string pStr)
     {
         mCurFileName = pStr;
+        GameEditorLevelDataHandler.mCurFileName = pStr;
         // Persisted so the next session's Start can refill the file name field.
         PlayerPrefs.SetString("LevelEditorLastFileName", mCurFileName);
     }

@@ -86,8 +86,7 @@ public class MinigameUIHud : MonoBehaviour
             if (mLoseCond == GameLoseCondition.TIMED) {
                 UpdateTimer();
             }
-            else if( mLoseCond == GameLoseCondition.NONE ||
-                     mLoseCond == GameLoseCondition.MOVES )
+            else if( mLoseCond == GameLoseCondition.MOVES )
             {
                 UpdateMoves();
             }   
@@ -195,8 +194,7 @@ public class MinigameUIHud : MonoBehaviour
         mLoseCond = pLooseCond;
         mWinCond = lLevel.mWinningCond;
 
-        if ( mLoseCond == GameLoseCondition.NONE ||
-             mLoseCond == GameLoseCondition.MOVES )
+        if ( mLoseCond == GameLoseCondition.MOVES )
         {
             mLoseCondition.GetComponent<Text>().text = LocalizationManager.GetTranslation("UI_MOVES_LEFT");
             // mLoseVals holds the move limit in slot 0 and the time limit in seconds in slot 1.

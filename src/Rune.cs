@@ -233,9 +233,14 @@ public class Rune : MonoBehaviour
 		mRuneData.mProps |= pProps;
 	}
 
+	/// <summary>
+	/// A rune matched on a swap leaves play at once, so no fall moves it before the match is
+	/// applied 0.05 s later; the match then sets its own delay.
+	/// </summary>
 	public void SetMatched()
 	{
 		SetProps((uint)PropBits.Confused);
+		Disappear(0.35f);
 	}
 
 	public void SetModifiers(uint pModifiers)

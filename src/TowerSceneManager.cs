@@ -129,6 +129,7 @@ public class TowerSceneManager : MonoBehaviour
             pSaveData.mCurLevel = 0;
             SaveGameManager.SetSaveData(pSaveData);
             SaveGameManager.Save();
+            stats.mPlrSaveData = pSaveData.Clone();
             
             TowerGenerator.ToggleDisplayTowerParts(true);
             float scrollTime = TowerGenerator.UpdateAndScrollTower(false);

@@ -235,6 +235,10 @@ public class UIWinDialog : MonoBehaviour, Fadeable
 		{
 			mStateChangeTimer -= Time.deltaTime;
  
+			// UpdateScore runs before the timer is reset, so on the frame the timer expires it
+			// writes the exact final value.
+			UpdateScore( Time.deltaTime );
+ 
 			// The score phase hands straight to gold. The wood, iron and stone states are never
 			// entered from here.
 			if ( mStateChangeTimer <= 0 )
@@ -244,10 +248,6 @@ public class UIWinDialog : MonoBehaviour, Fadeable
 				BeginUpdateGold();
 				mNextState = State.GoldAnim;
 			}
- 
-			// UpdateScore runs after the timer check, so on the frame the timer expires it writes
-			// the exact final value.
-			UpdateScore( Time.deltaTime );
 		}
 		else if ( mState == State.WoodAnim )
 		{

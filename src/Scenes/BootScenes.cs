@@ -5,7 +5,7 @@ using UnityEngine.UI;
 
 public static partial class Scenes
 {
-	static readonly string[] MusicClips = { "GodRoom", "Loading", "VictoryMusic", "conversation", "credits", "cutscene", "hog", "jigsaw", "map", "menu", "village" };
+	static readonly string[] MusicClips = { "GodRoom", "Loading", "VictoryMusic", "conversation", "credits", "cutscene", "hog", "jigsaw", "map", "menu", "village", "vo_intro_1", "vo_intro_2", "vo_outcome_1", "vo_outcome_2" };
 	static readonly string[] SfxClips = { "sfx_LevelComplete", "sfx_ObjectPickup", "sfx_achievement_appears", "sfx_activate_trident", "sfx_board_slidein", "sfx_board_slideout", "sfx_cannot_do", "sfx_combine_anystone", "sfx_dialog_appears_whoosh", "sfx_dialog_disappears_whoosh", "sfx_door_opens", "sfx_fill_bar", "sfx_footsteps_ground", "sfx_game_over", "sfx_help_balloon_popup", "sfx_jigsaw_click", "sfx_jigsaw_drop", "sfx_jigsaw_grab", "sfx_jigsaw_placesuccess", "sfx_level_start", "sfx_level_stats_fadein", "sfx_level_stats_fadeout", "sfx_magic_01", "sfx_magic_dust", "sfx_magical_hit", "sfx_menu_bar_slides_in", "sfx_score_scroll", "sfx_slider_move_failed", "sfx_star_appears", "sfx_village_earthquake", "sfx_whoosh_small", "ui_button_click_big", "ui_button_click_small", "ui_check_box_click", "ui_dialog_advance", "ui_sfx_vol_test", "voice_game_over", "voice_level_complete" };
 
 	/// <summary>The splash scene: fades its image in and out, then loads the next scene, Logo.</summary>
@@ -52,6 +52,12 @@ public static partial class Scenes
 		lLog.DisplayLevel = GenLog.LogType.Info;
 		lLog.SaveLogToPersistentData = true;
 		AddTowerObjects();
+		TutorialScript lTutorial = Add<TutorialScript>("TutorialScript");
+		lTutorial.CircleIndicator = Art("tut_circle");
+		lTutorial.LeftArrow = Art("tut_arrow_left");
+		lTutorial.UpArrow = Art("tut_arrow_up");
+		lTutorial.RightArrow = Art("tut_arrow_right");
+		lTutorial.DownArrow = Art("tut_arrow_down");
 
 		GameObject lCanvas = Add<Canvas>("Canvas").gameObject;
 		LogoManager lLogos = Add<LogoManager>("LogoManager");

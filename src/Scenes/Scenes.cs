@@ -14,16 +14,27 @@ public static partial class Scenes
 		Headless.AddScene("Splash", BuildSplash);
 		Headless.AddScene("Logo", BuildLogo);
 		Headless.AddScene("MainMenu", BuildMainMenu);
+		Headless.AddScene("Tower", BuildTower);
+		Headless.AddScene("HiddenObject1", () => BuildHiddenObject(0));
+		Headless.AddScene("HiddenObject2", () => BuildHiddenObject(1));
+		Headless.AddScene("Cutscene", BuildCutscene);
+		Headless.AddScene("GameEditor", BuildGameEditor);
+		Headless.AddScene("Map", BuildMap);
+		Headless.AddScene("EndScene", BuildEndScene);
+		Headless.AddScene("Credits", BuildCredits);
+		Headless.AddScene("Village", BuildVillage);
+		Headless.AddScene("MiniGames", BuildMiniGames);
 	}
 
 	/// <summary>
-	/// Runs the boot until its persistent objects have loaded the game data, then switches to
-	/// pScene the way the game switches scenes.
+	/// Runs the boot until its persistent objects have loaded the game data, then loads the current
+	/// player's save and switches to pScene, the way the game does it for an editor test play.
 	/// </summary>
 	public static void OpenAfterBoot(string pScene)
 	{
 		while (!GameManagerIc.IsInstantiated() || GameManagerIc.GetGameState() < GameManagerIc.GameState.Logo)
 			Headless.Step();
+		GameEventManagerIc.EnqueueEvent("LoadGame", "");
 		GameEventManagerIc.EnqueueEvent("EnqueueSceneSwitch", pScene);
 	}
 

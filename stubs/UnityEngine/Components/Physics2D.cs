@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine 2D physics: colliders with shapes placed by their transform, point queries; no simulation.
+// Stand-in for UnityEngine 2D physics: colliders with shapes placed by their transform, point queries, contact messages; no simulation.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -57,6 +57,12 @@ namespace UnityEngine
 		}
 	}
 
+	// A body makes its object's colliders report contacts (OnCollisionEnter2D); nothing is pushed or simulated.
+	public class Rigidbody2D : Component
+	{
+		public Rigidbody2D() { Headless.AddFrameHook(Physics2D.Contacts, Physics2D.ClearContacts); }
+	}
+
 	public class Collision2D
 	{
 		public Collider2D collider, otherCollider;
@@ -83,7 +89,28 @@ namespace UnityEngine
 		public static RaycastHit2D[] RaycastAll(Vector2 pOrigin, Vector2 pDirection) =>
 			CollidersAt(pOrigin).Select(c => new RaycastHit2D { collider = c, point = pOrigin }).ToArray();
 
-		// Nothing collides in the stand-in, so there is nothing to ignore.
+		static HashSet<(Collider2D, Collider2D)> sContacts = new HashSet<(Collider2D, Collider2D)>();
+		internal static void ClearContacts() => sContacts.Clear();
+
+		// Each frame after Update: a collider on a body that begins to overlap another solid collider sends
+		// OnCollisionEnter2D to both objects, each told the other's collider.
+		internal static void Contacts()
+		{
+			List<Collider2D> lAll = Object.FindObjectsOfType<Collider2D>().Where(c => c.enabled && !c.isTrigger).ToList();
+			HashSet<(Collider2D, Collider2D)> lNow = new HashSet<(Collider2D, Collider2D)>();
+			foreach (Collider2D a in lAll.Where(c => c.GetComponent<Rigidbody2D>() != null))
+				foreach (Collider2D b in lAll)
+					if (b.gameObject != a.gameObject && !lNow.Contains((b, a)) && a.bounds.Intersects(b.bounds)) lNow.Add((a, b));
+			foreach ((Collider2D a, Collider2D b) in lNow)
+				if (!sContacts.Contains((a, b)) && !sContacts.Contains((b, a)))
+				{
+					a.SendMessage("OnCollisionEnter2D", new Collision2D { collider = b, otherCollider = a }, SendMessageOptions.DontRequireReceiver);
+					b.SendMessage("OnCollisionEnter2D", new Collision2D { collider = a, otherCollider = b }, SendMessageOptions.DontRequireReceiver);
+				}
+			sContacts = lNow;
+		}
+
+		// Only colliders on a body report contacts and the callers' colliders have none, so nothing is kept.
 		public static void IgnoreCollision(Collider2D pA, Collider2D pB)
 		{
 		}

@@ -45,7 +45,8 @@ namespace UnityEngine
 			}
 		}
 
-		internal override string ScreenInfo() => sprite != null ? "sprite " + sprite.name : null;
+		// A fully transparent sprite is not seen.
+		internal override string ScreenInfo() => sprite != null && color.a > 0f ? "sprite " + sprite.name : null;
 	}
 
 	public class TrailRenderer : Renderer

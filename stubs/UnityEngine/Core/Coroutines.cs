@@ -9,15 +9,13 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour mOwner;
-		internal IEnumerator mRoot;
-		internal string mMethod;
 		internal List<IEnumerator> mStack = new List<IEnumerator>();
 		internal object mWait;
 		internal double mUntil;
 		internal bool mDone;
 		internal int mFrame;
 
-		internal static Coroutine Start(MonoBehaviour pOwner, IEnumerator pRoutine, string pMethod)
+		internal static Coroutine Start(MonoBehaviour pOwner, IEnumerator pRoutine)
 		{
 			if (pRoutine == null) throw new NullReferenceException("routine is null");
 			if (!pOwner.mGameObject.activeInHierarchy || pOwner.mGameObject.mAsset)
@@ -25,7 +23,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + pOwner.name + "' is inactive!");
 				return null;
 			}
-			Coroutine c = new Coroutine { mOwner = pOwner, mRoot = pRoutine, mMethod = pMethod };
+			Coroutine c = new Coroutine { mOwner = pOwner };
 			c.mStack.Add(pRoutine);
 			Headless.mCoroutines.Add(c);
 			c.Resume();

@@ -75,13 +75,16 @@ namespace UnityEngine
 
 	public static class Resources
 	{
+		// first Assets/Resources of the project folder (the current folder), where the level editor
+		// saves, as Unity's editor reads it; then the resources shipped with the build
 		static string Base(string pPath)
 		{
-			foreach (string e in new[] { ".json", ".txt", ".bytes" })
-			{
-				string f = Path.Combine(AppContext.BaseDirectory, "Resources", pPath + e);
-				if (File.Exists(f)) return f;
-			}
+			foreach (string d in new[] { Path.Combine("Assets", "Resources"), Path.Combine(AppContext.BaseDirectory, "Resources") })
+				foreach (string e in new[] { ".json", ".txt", ".bytes" })
+				{
+					string f = Path.Combine(d, pPath + e);
+					if (File.Exists(f)) return f;
+				}
 			return null;
 		}
 		static string Last(string pPath) => pPath.TrimEnd('/').Substring(pPath.TrimEnd('/').LastIndexOf('/') + 1);

@@ -192,9 +192,8 @@ namespace UnityEngine
 				Delegate r = null;
 				foreach (Delegate one in d.GetInvocationList())
 				{
-					// a listener on an object of the tree, or a closure over one, calls the clone
-					object nt = one.Target == null ? sKeep : CopyValue(one.Target, pMap);
-					r = Delegate.Combine(r, nt == sKeep || nt == one.Target ? one : Delegate.CreateDelegate(one.GetType(), nt, one.Method));
+					object nt = Closure(one.Target, pMap);
+					r = Delegate.Combine(r, ReferenceEquals(nt, one.Target) ? one : Delegate.CreateDelegate(one.GetType(), nt, one.Method));
 				}
 				return r;
 			}
@@ -212,7 +211,7 @@ namespace UnityEngine
 				foreach (object e in (IList)v) { object n = CopyValue(e, pMap); r.Add(n == sKeep ? e : n); }
 				return r;
 			}
-			if ((t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly) || t.IsDefined(typeof(CompilerGeneratedAttribute), false))
+			if (t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly)
 			{
 				object r = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
 				pMap[v] = r;
@@ -220,6 +219,29 @@ namespace UnityEngine
 				return r;
 			}
 			return sKeep;
+		}
+
+		// A listener's target (a component, or a lambda's captured variables) that points into the copied tree points
+		// at the clone, as Unity's persistent listeners do; otherwise the target is kept.
+		static object Closure(object c, Dictionary<object, object> pMap)
+		{
+			if (c is Object o) return pMap.TryGetValue(o, out object m) ? m : o;
+			if (c == null || !c.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false)) return c;
+			if (pMap.TryGetValue(c, out object lDone)) return lDone;
+			object r = null;
+			foreach (FieldInfo f in c.GetType().GetFields(cAll))
+			{
+				object v = f.GetValue(c), n = Closure(v, pMap);
+				if (ReferenceEquals(v, n)) continue;
+				if (r == null)
+				{
+					r = RuntimeHelpers.GetUninitializedObject(c.GetType());
+					foreach (FieldInfo g in c.GetType().GetFields(cAll)) g.SetValue(r, g.GetValue(c));
+					pMap[c] = r;
+				}
+				f.SetValue(r, n);
+			}
+			return r ?? c;
 		}
 
 		// ---- finding ----

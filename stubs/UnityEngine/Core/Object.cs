@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine: Object, Component, Behaviour, MonoBehaviour, ScriptableObject.
+// Stand-in for UnityEngine: Object (destroy, instantiate, find), Component, Behaviour, MonoBehaviour (coroutines).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -99,16 +99,14 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		public Coroutine StartCoroutine(IEnumerator pRoutine) => Coroutine.Start(this, pRoutine, null);
+		public Coroutine StartCoroutine(IEnumerator pRoutine) => Coroutine.Start(this, pRoutine);
 		public Coroutine StartCoroutine(string pMethod, object pArg = null)
 		{
 			MethodInfo m = Life.FindMethod(GetType(), pMethod);
 			object r = m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { pArg });
-			return Coroutine.Start(this, (IEnumerator)r, pMethod);
+			return Coroutine.Start(this, (IEnumerator)r);
 		}
 		public void StopCoroutine(Coroutine pRoutine) { if (pRoutine != null) pRoutine.mDone = true; }
-		public void StopCoroutine(IEnumerator pRoutine) { foreach (Coroutine c in Headless.mCoroutines) if (c.mOwner == (object)this && c.mRoot == pRoutine) c.mDone = true; }
-		public void StopCoroutine(string pMethod) { foreach (Coroutine c in Headless.mCoroutines) if (c.mOwner == (object)this && c.mMethod == pMethod) c.mDone = true; }
 		public void StopAllCoroutines() => Coroutine.StopAll(this);
 	}
 }

@@ -20,7 +20,7 @@ namespace UnityEngine
 		public static void Run(TextReader pIn)
 		{
 			string lLine;
-			while ((lLine = pIn.ReadLine()) != null && Execute(lLine))
+			while (!Application.mQuit && (lLine = pIn.ReadLine()) != null && Execute(lLine))
 			{
 			}
 		}

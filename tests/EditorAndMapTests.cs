@@ -1,0 +1,157 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class EditorAndMapTests : IDisposable
+{
+	// The editor saves into Assets/Resources of the current folder: each test works in a fresh one.
+	readonly string mOldDir = Directory.GetCurrentDirectory();
+	readonly string mProject = Path.Combine(Path.GetTempPath(), "game-project-" + Guid.NewGuid().ToString("N"));
+
+	public EditorAndMapTests()
+	{
+		Directory.CreateDirectory(mProject);
+		Directory.SetCurrentDirectory(mProject);
+	}
+
+	public void Dispose() => Directory.SetCurrentDirectory(mOldDir);
+
+	static void Open(string pScene)
+	{
+		Headless.LoadScene(0);
+		Scenes.OpenAfterBoot(pScene);
+		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == pScene, 5f));
+		Headless.Step(2);
+	}
+
+	static void Do(params string[] pCommands)
+	{
+		foreach (string lCommand in pCommands)
+			HeadlessConsole.Execute(lCommand);
+	}
+
+	static string TextOf(string pName) => Headless.Find(pName).GetComponent<Text>().text;
+
+	static void OpenEditorWith(string pFile)
+	{
+		Open("GameEditor");
+		Do("type FileNameInput " + pFile, "click LoadButton");
+	}
+
+	[Fact]
+	public void EditorSavesALevelThatLoadsBackWithTheChange()
+	{
+		string lData = World.New();
+		OpenEditorWith("ToG1");
+		Assert.Equal("Level 0", TextOf("CurrentLevelText"));
+		Do("click SquarePaletteButton", "click Square1", "down Sqr_0", "move Sqr_0", "up Sqr_0", "type UnlockCountInput 3",
+			"type FileNameInput Mine", "click SaveButton");
+		Assert.True(File.Exists("Assets/Resources/Mine.json"));
+		Assert.False(File.Exists("Assets/Resources/ToG1.json"));
+
+		World.New(lData);
+		OpenEditorWith("Mine");
+		Assert.Equal("Mine", TextOf("CurrentFileText"));
+		Assert.Equal("square_1", Headless.Find("Sqr_0/Image").GetComponent<Image>().overrideSprite.name);
+		Assert.Equal("square_0", Headless.Find("Sqr_1/Image").GetComponent<Image>().overrideSprite.name);
+		Do("click Sqr_0");
+		Assert.Equal("3", Headless.Find("UnlockCountInput").GetComponent<InputField>().text);
+	}
+
+	[Fact]
+	public void TestPlaySetsTheEditorKeysAndBootsIntoTheLevel()
+	{
+		World.New();
+		OpenEditorWith("ToG1");
+		Assert.False(GameManagerIc.IsInstantiated());
+		Do("click NextLevelButton", "click PlayButton");
+		Assert.Equal("ToG1", PlayerPrefs.GetString("EditorPlayFile"));
+		Assert.Equal(1, PlayerPrefs.GetInt("EditorPlayLevel"));
+		Assert.Equal((int)GameWinningCondition.MATCH_RUNES, PlayerPrefs.GetInt("EditorWinningCond"));
+		Assert.True(World.RunUntil(() => GameManagerIc.IsInstantiated() && GameManagerIc.GetGameState() == GameManagerIc.GameState.GamePlay, 20f));
+		Assert.Contains("[scene] Logo", World.Output.ToString());
+		Assert.Equal("EditorPlayTest", PlrProfileManager.GetCurrentProfile());
+		Assert.Equal("ToG1", GameManagerIc.GetLevelFilePath());
+		Assert.Equal(1, GameManagerIc.GetCurrentLevel());
+	}
+
+	[Fact]
+	public void EditorRefusesAMissingFileAndAnEmptyName()
+	{
+		World.New();
+		OpenEditorWith("NoSuchFile");
+		Assert.Contains("Failed to open [NoSuchFile]", TextOf("Instruction"));
+		Assert.Equal("No Data", TextOf("CurrentLevelText"));
+		Do("click OkButton", "wait 1", "type FileNameInput", "click SaveButton");
+		Assert.Equal("Filename is empty!", TextOf("Instruction"));
+		Assert.Empty(Directory.GetFiles("Assets/Resources"));
+	}
+
+	// Ann has completed 12 levels and seen the intro.
+	static void OpenMapForAnn()
+	{
+		World.New();
+		Headless.LoadScene("Logo");
+		Headless.Step(2);
+		PlrProfileManager.AddPlrProfile("Ann");
+		PlrProfileManager.SetCurrentProfile("Ann");
+		World.RunUntil(() => GameManagerIc.GetGameState() >= GameManagerIc.GameState.Logo, 5f);
+		GameManagerIc.LoadSaveGame();
+		PlayerSaveDataIc lSave = SaveGameManager.GetSaveData();
+		lSave.mShowStartCutScene = false;
+		lSave.mPlayerStats.mCountLevelsCompleted = 12;
+		SaveGameManager.SetSaveData(lSave);
+		SaveGameManager.Save();
+		GameManagerIc.LoadSaveGame();
+		Scenes.OpenAfterBoot("Map");
+		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == "Map", 5f));
+		Headless.Advance(2f);
+	}
+
+	// the level's button in the grid, named so the console can click it
+	static Button LevelButton(int pLevel)
+	{
+		Transform lButton = Headless.Find("Levels").transform.GetChild(pLevel / 10).GetChild(0).GetChild(0).GetChild(pLevel % 10);
+		lButton.name = "Level" + pLevel;
+		return lButton.GetComponent<Button>();
+	}
+
+	[Fact]
+	public void MapShowsTheLevelsAndStartsOne()
+	{
+		OpenMapForAnn();
+		Assert.Equal(1f, Headless.Find("World2/ImageFlag").GetComponent<CanvasGroup>().alpha);
+		Assert.Equal(0f, Headless.Find("World1/ImageFlag").GetComponent<CanvasGroup>().alpha);
+		Do("click World2", "wait 1");
+		Assert.StartsWith("Мир 2", TextOf("WorldText"));
+		Assert.True(LevelButton(13).interactable);
+		Assert.False(LevelButton(14).interactable);
+		Do("click Level13", "wait 1");
+		Assert.Equal("Уровень 14", TextOf("LevelHeading"));
+		Assert.Equal("Соберите святую воду", TextOf("GoalHeading"));
+		Assert.Equal("rune_6", Headless.Find("Goal1/Icon").GetComponent<Image>().sprite.name);
+		Assert.Equal(13, SaveGameManager.GetSaveData().mCurLevel);
+		Do("click StartButton");
+		Assert.True(World.RunUntil(() => GameManagerIc.GetGameState() == GameManagerIc.GameState.GamePlay, 5f));
+		Assert.Equal(13, GameManagerIc.GetCurrentLevel());
+		Assert.Equal(GameLoseCondition.NONE, GameManagerIc.GetLoseCondition());
+	}
+
+	[Fact]
+	public void InfoPanelShowsOnlyTheGoalsOfTheChosenLevel()
+	{
+		OpenMapForAnn();
+		Do("click World1", "wait 1");
+		LevelButton(1);
+		Do("click Level1", "wait 1");
+		Assert.True(Headless.Find("Goal2") != null);
+		Do("click CloseInfoButton", "wait 1", "click World2", "wait 1");
+		LevelButton(13);
+		Do("click Level13", "wait 1");
+		Assert.NotNull(Headless.Find("Goal1"));
+		Assert.Null(Headless.Find("Goal2"));
+	}
+}

@@ -1,0 +1,161 @@
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class TowerTests
+{
+	// A booted game with player Ann whose save is at pLevel (difficulty and ending chosen).
+	static void NewPlayer(int pLevel, int pCompleted = 0, bool pWholeScroll = false)
+	{
+		World.New();
+		Headless.LoadScene("Logo");
+		Headless.Step(2);
+		PlrProfileManager.AddPlrProfile("Ann");
+		PlrProfileManager.SetCurrentProfile("Ann");
+		World.RunUntil(() => GameManagerIc.GetGameState() >= GameManagerIc.GameState.Logo, 5f);
+		GameManagerIc.LoadSaveGame();
+		PlayerSaveDataIc lSave = SaveGameManager.GetSaveData();
+		lSave.mCurLevel = pLevel;
+		lSave.mShowStartCutScene = false;
+		lSave.mPlayerHasChosenLossCond = true;
+		lSave.mPlayerStats.mCountLevelsCompleted = pCompleted;
+		lSave.mPlayerStats.mWholeTowerScroll = pWholeScroll;
+		SaveGameManager.SetSaveData(lSave);
+		SaveGameManager.Save();
+	}
+
+	static bool Ready(string pButton) => Headless.Find(pButton)?.GetComponent<Button>().interactable == true;
+
+	static void OpenTower(int pLevel, int pCompleted = 0, bool pWholeScroll = false)
+	{
+		NewPlayer(pLevel, pCompleted, pWholeScroll);
+		Scenes.OpenAfterBoot("Tower");
+		Assert.True(World.RunUntil(() => Ready("TowerMenu/PlayButton"), 20f));
+	}
+
+	static bool Shown(string pPanel) => Headless.Find(pPanel)?.GetComponent<CanvasGroup>().alpha > 0.99f;
+
+	static void ChooseLevel(int pLevel)
+	{
+		HeadlessConsole.Execute("click LevelsButton");
+		Headless.Find("Levels").transform.GetChild(pLevel).name = "Level" + pLevel;
+		HeadlessConsole.Execute("click Level" + pLevel);
+	}
+
+	static bool Starts(int pLevel) =>
+		World.RunUntil(() => GameManagerIc.GetGameState() == GameManagerIc.GameState.GamePlay, 8f) && GameManagerIc.GetCurrentLevel() == pLevel;
+
+	[Fact]
+	public void PlayInTheMenuOpensTheTowerAtTheSavedLevel()
+	{
+		NewPlayer(5);
+		Assert.True(World.RunUntil(() => Ready("MainMenu/PlayButton"), 20f));
+		HeadlessConsole.Execute("click PlayButton");
+		Assert.True(World.RunUntil(() => Ready("TowerMenu/PlayButton"), 10f));
+		HeadlessConsole.Execute("show");
+		Assert.Contains("scene: Tower", World.Output.ToString());
+		Assert.Contains("LevelTitle: text \"УРОВЕНЬ 5\"", World.Output.ToString());
+		Assert.Contains("Text: text \"Уровни\"", World.Output.ToString());
+	}
+
+	[Fact]
+	public void PlayInTheTowerBeginsTheSavedLevel()
+	{
+		OpenTower(5);
+		HeadlessConsole.Execute("click PlayButton");
+		Assert.True(Starts(5));
+	}
+
+	[Fact]
+	public void ChoosingALevelInTheTowerBeginsThatLevel()
+	{
+		OpenTower(5, 5);
+		ChooseLevel(2);
+		Assert.True(Starts(2));
+	}
+
+	[Fact]
+	public void ScrollingStaysBetweenTheGroundAndThePlayersFloor()
+	{
+		OpenTower(10);
+		int lFloor = TowerGenerator.GetActiveTowerIndex();
+		HeadlessConsole.Execute("click DownButton");
+		Headless.Advance(2f);
+		Assert.Equal(lFloor - 1, TowerGenerator.GetActiveTowerIndex());
+		HeadlessConsole.Execute("click UpButton");
+		Headless.Advance(2f);
+		Assert.Equal(lFloor, TowerGenerator.GetActiveTowerIndex());
+		Assert.False(Ready("UpButton"));
+	}
+
+	[Fact]
+	public void OptionsAndAchievementsOpenOverTheTowerAndBackGoesToTheMenu()
+	{
+		OpenTower(0);
+		HeadlessConsole.Execute("click OptionsButton");
+		Headless.Advance(1f);
+		Assert.True(Shown("OptionsPanel"));
+		HeadlessConsole.Execute("click OptionsPanel/Dialog/DoneButton");
+		HeadlessConsole.Execute("click AchievementsButton");
+		Headless.Advance(1f);
+		Assert.True(Shown("AchievementsPanel"));
+		Assert.False(Shown("OptionsPanel"));
+		HeadlessConsole.Execute("click AchievementsPanel/Dialog/BackButton");
+		HeadlessConsole.Execute("click MenuButton");
+		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 5f));
+	}
+
+	[Fact]
+	public void TheDemoCapShowsTheUnlockDialogAndAPurchaseAttemptLeavesItLocked()
+	{
+		OpenTower(25);
+		HeadlessConsole.Execute("click PlayButton");
+		Headless.Advance(1f);
+		Assert.True(Shown("UnlockFullVersion"));
+		HeadlessConsole.Execute("click BuyButton");
+		Headless.Advance(4f);
+		Assert.False(IAPHelper.IsBoughtIAP("BuyFullVersion"));
+		Assert.True(Shown("UnlockFullVersion"));
+		Assert.Equal(GameManagerIc.GameState.Tower, GameManagerIc.GetGameState());
+	}
+
+	[Fact]
+	public void TheCapStartsAtLevel24AndTheDialogKeepsSlidingWhenReopened()
+	{
+		OpenTower(25, 26);
+		ChooseLevel(24);
+		Headless.Advance(1f);
+		Assert.True(Shown("UnlockFullVersion"));
+		HeadlessConsole.Execute("click UnlockFullVersion/Dialog/CloseButton");
+		Headless.Advance(1f);
+		Assert.Null(Headless.Find("UnlockFullVersion"));
+		HeadlessConsole.Execute("click PlayButton");
+		ScrollRect lSlides = Headless.Find("Slides").GetComponent<ScrollRect>();
+		float lSlide = lSlides.horizontalNormalizedPosition;
+		Headless.Advance(3.5f);
+		Assert.NotEqual(lSlide, lSlides.horizontalNormalizedPosition);
+		HeadlessConsole.Execute("click UnlockFullVersion/Dialog/CloseButton");
+		Headless.Advance(1f);
+		ChooseLevel(23);
+		Assert.True(Starts(23));
+	}
+
+	[Fact]
+	public void ACompletedPurchaseClosesTheDialogAndStartsTheLevel()
+	{
+		OpenTower(25);
+		HeadlessConsole.Execute("click PlayButton");
+		UnityPurchasing.TestCompletePurchase("BuyFullVersion");
+		Assert.True(Starts(25));
+	}
+
+	[Fact]
+	public void TheWholeTowerScrollPlaysOnce()
+	{
+		OpenTower(0, 0, true);
+		Assert.False(GameManagerIc.GetPlayStats().mPlrSaveData.mPlayerStats.mWholeTowerScroll);
+		Assert.False(SaveGameManager.GetSaveData().mPlayerStats.mWholeTowerScroll);
+	}
+}
