@@ -147,7 +147,7 @@ public class TowerTests
 	{
 		OpenTower(25);
 		HeadlessConsole.Execute("click PlayButton");
-		UnityPurchasing.TestCompletePurchase("BuyFullVersion");
+		UnityPurchasing.TestCompletePurchase(IAPHelper._mInstance, "BuyFullVersion");
 		Assert.True(Starts(25));
 	}
 

@@ -66,13 +66,13 @@ public static partial class Scenes
 		for (int i = 0; i < lUI.RuneButtons.Length; i++)
 		{
 			int lId = i;
-			lUI.RuneButtons[i] = Selectable("Rune" + i, lRunes, () => lUI.OnRuneButtonClick(lId));
+			lUI.RuneButtons[i] = PaletteButton("Rune" + i, lRunes, () => lUI.OnRuneButtonClick(lId));
 		}
 		lUI.RuneModifierButtons = new ButtonSelectable[5];
 		for (int i = 0; i < lUI.RuneModifierButtons.Length; i++)
 		{
 			int lId = i;
-			lUI.RuneModifierButtons[i] = Selectable("RuneModifier" + i, lRunes, () => lUI.OnRuneModifierButtonClick(lId));
+			lUI.RuneModifierButtons[i] = PaletteButton("RuneModifier" + i, lRunes, () => lUI.OnRuneModifierButtonClick(lId));
 		}
 		// end of edit only: setting the text from code must not store it under the rune selected before
 		lUI.RuneSpawnPercent = Add<InputField>("RunePercentInput", lRunes);
@@ -84,7 +84,7 @@ public static partial class Scenes
 		for (int i = 0; i < lUI.SquareButtons.Length; i++)
 		{
 			int lId = i;
-			lUI.SquareButtons[i] = Selectable("Square" + i, lSquares, () => lUI.OnSquareButtonClick(lId));
+			lUI.SquareButtons[i] = PaletteButton("Square" + i, lSquares, () => lUI.OnSquareButtonClick(lId));
 			lUI.SquareButtons[i].GetComponent<Image>().sprite = Art("square_" + i);
 		}
 		string[] lModifiers = { "B", "D", "H" };
@@ -92,7 +92,7 @@ public static partial class Scenes
 		for (int i = 0; i < 3; i++)
 		{
 			int lId = i;
-			lUI.SquareModifiers[i] = Selectable("SquareModifier" + lModifiers[i], lSquares, () => lUI.OnSquareModifierButtonClick(lId));
+			lUI.SquareModifiers[i] = PaletteButton("SquareModifier" + lModifiers[i], lSquares, () => lUI.OnSquareModifierButtonClick(lId));
 			lUI.SquareModifiers[i].IntValue = 1 << i;
 		}
 
@@ -123,7 +123,7 @@ public static partial class Scenes
 	}
 
 	// a palette button: its highlight shows while it is selected
-	static ButtonSelectable Selectable(string pName, GameObject pParent, UnityAction pOnClick)
+	static ButtonSelectable PaletteButton(string pName, GameObject pParent, UnityAction pOnClick)
 	{
 		ButtonSelectable lButton = Btn(pName, pParent, null, pOnClick).gameObject.AddComponent<ButtonSelectable>();
 		lButton.mHighlighter = Panel("Highlight", lButton.gameObject).GetComponent<CanvasGroup>();

@@ -44,7 +44,8 @@ public static partial class Scenes
 		Btn("ResumeButton", lPauseDialog, "MG_Resume", () => lHudCtrl.OnButtonPress(7));
 		Btn("OptionsButton", lPauseDialog, "MENU_Options", () => lHudCtrl.OnButtonPress(6));
 		Btn("QuitButton", lPauseDialog, "MG_Quit", () => lHudCtrl.OnButtonPress(5));
-		Btn("SkipButton", lPauseDialog, "MG_Skip", () => lHudCtrl.OnButtonPress(10));
+		// skipping wins only in play, so the button resumes first
+		Btn("SkipButton", lPauseDialog, "MG_Skip", () => lHudCtrl.OnButtonPress(7)).onClick.AddListener(() => lHudCtrl.OnButtonPress(10));
 		lHudCtrl.UIObjs[8] = lPause;
 		lHudCtrl.UIObjs[9] = OptionsPanelObj(lCanvas);
 

@@ -106,8 +106,8 @@ namespace UnityEngine.Purchasing
 			listener.OnInitialized(sStore, sStore);
 		}
 
-		/// <summary>For tests only (the game never calls it): completes the purchase of pProductId as the store would.</summary>
-		public static PurchaseProcessingResult TestCompletePurchase(string pProductId) =>
-			sListener.ProcessPurchase(new PurchaseEventArgs(sStore.products.WithID(pProductId)));
+		/// <summary>For tests only (the game never calls it): completes the purchase of pProductId for pListener as the store would.</summary>
+		public static PurchaseProcessingResult TestCompletePurchase(IStoreListener pListener, string pProductId) =>
+			pListener.ProcessPurchase(new PurchaseEventArgs(sStore.products.WithID(pProductId)));
 	}
 }

@@ -70,9 +70,13 @@ namespace UnityEngine
 
 		static bool IsOn(Component pComp) => pComp is Behaviour lB ? lB.enabled : !(pComp is Renderer lR) || lR.enabled;
 
+		// NAME, a path Parent/Child, or NAME#N: the Nth active object of that name (from 1, in creation order)
 		static GameObject Find(string pName)
 		{
-			GameObject lObj = Headless.Find(pName);
+			int lHash = pName.LastIndexOf('#');
+			GameObject lObj = lHash > 0 && int.TryParse(pName.Substring(lHash + 1), out int lNth)
+				? Headless.SceneObjects().Where(o => o.name == pName.Substring(0, lHash) && o.activeInHierarchy).ElementAtOrDefault(lNth - 1)
+				: Headless.Find(pName);
 			if (lObj == null) Headless.Out.WriteLine("? no object " + pName);
 			return lObj;
 		}
@@ -163,9 +167,10 @@ namespace UnityEngine
 			string lText = lParts.Length > 1 ? lParts[1] : "";
 			if (lObj.GetComponent<UI.InputField>() is UI.InputField lField) lField.HeadlessType(lText);
 			else if (lObj.GetComponent<TMPro.TMP_InputField>() is TMPro.TMP_InputField lTmp) lTmp.HeadlessType(lText);
+			else if (lObj.GetComponent<UI.Dropdown>() is UI.Dropdown lDrop && lDrop.options.FindIndex(o => o.text == lText) is int lIx && lIx >= 0) lDrop.value = lIx; // picks the option with that text
 			else
 			{
-				Headless.Out.WriteLine("? no input field " + lParts[0]);
+				Headless.Out.WriteLine("? no input field or option " + lParts[0]);
 				return;
 			}
 			Headless.Step();
