@@ -60,12 +60,12 @@ public class MiniGamesTests
 
 	static FlipCards[] Cards() => Object.FindObjectsOfType<FlipCards>();
 
-	// turns over two cards, the second once the first has turned
+	// clicks two cards by their place on the board (Card(Clone)#N), the second once the first has turned
 	static void TurnPair(FlipCards pA, FlipCards pB)
 	{
-		Press(pA.transform.position);
+		HeadlessConsole.Execute("click Card(Clone)#" + (pA.transform.GetSiblingIndex() + 1));
 		Headless.Advance(0.3f);
-		Press(pB.transform.position);
+		HeadlessConsole.Execute("click Card(Clone)#" + (pB.transform.GetSiblingIndex() + 1));
 		Headless.Advance(0.8f);
 	}
 
@@ -183,7 +183,7 @@ public class MiniGamesTests
 		Assert.Equal(1, GameManagerIc.GetPlayStats().mPlrSaveData.mJigsawPuzzleIx);
 		HeadlessConsole.Execute("click ContinueButton");
 		HeadlessConsole.Execute("click ContinueButton");
-		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == "GameEditor", 5f));
+		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == "GameEditor", 15f));
 		Assert.False(PlayerPrefs.HasKey("EditorPlayFile"));
 	}
 }

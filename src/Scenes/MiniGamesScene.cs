@@ -78,7 +78,7 @@ public static partial class Scenes
 		return lPop;
 	}
 
-	// the memory board: 6 columns of FlipCards, a face per pair (15 for the 6x5 grid)
+	// the memory board: 6 columns of FlipCards (the back is what a face-down card shows), a face per pair (15 for 6x5)
 	static GameObject MemoryBoardPrefab()
 	{
 		GameObject lCard = Headless.Prefab("Card");
