@@ -230,7 +230,7 @@ public class RuneSwapAndMatch : MonoBehaviour
 		if (_mInstance.mState != State.Normal)
 			return false;
 
-		if (!HelpersGame.CanSwap(pStartSqInfo.mSquare))
+		if (!HelpersGame.CanSwap(pStartSqInfo.mSquare) || !pStartSqInfo.mSquare.mRune.CanSwap())
 			return false;
 
         if (!HelpersGame.CanSwap(pEndSqInfo.mSquare))

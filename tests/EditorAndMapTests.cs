@@ -93,19 +93,7 @@ public class EditorAndMapTests : IDisposable
 	// Ann has completed 12 levels and seen the intro.
 	static void OpenMapForAnn()
 	{
-		World.New();
-		Headless.LoadScene("Logo");
-		Headless.Step(2);
-		PlrProfileManager.AddPlrProfile("Ann");
-		PlrProfileManager.SetCurrentProfile("Ann");
-		World.RunUntil(() => GameManagerIc.GetGameState() >= GameManagerIc.GameState.Logo, 5f);
-		GameManagerIc.LoadSaveGame();
-		PlayerSaveDataIc lSave = SaveGameManager.GetSaveData();
-		lSave.mShowStartCutScene = false;
-		lSave.mPlayerStats.mCountLevelsCompleted = 12;
-		SaveGameManager.SetSaveData(lSave);
-		SaveGameManager.Save();
-		GameManagerIc.LoadSaveGame();
+		World.NewPlayer((ref PlayerSaveDataIc s) => s.mPlayerStats.mCountLevelsCompleted = 12);
 		Scenes.OpenAfterBoot("Map");
 		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == "Map", 5f));
 		Headless.Advance(2f);

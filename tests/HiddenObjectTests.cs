@@ -11,22 +11,8 @@ public class HiddenObjectTests
 	// Player Ann, whose save is at pLevel (a HOG level), presses Play on the tower.
 	static void PlayLevel(int pLevel)
 	{
-		World.New();
-		Headless.LoadScene("Logo");
-		Headless.Step(2);
-		PlrProfileManager.AddPlrProfile("Ann");
-		PlrProfileManager.SetCurrentProfile("Ann");
-		World.RunUntil(() => GameManagerIc.GetGameState() >= GameManagerIc.GameState.Logo, 5f);
-		GameManagerIc.LoadSaveGame();
-		PlayerSaveDataIc lSave = SaveGameManager.GetSaveData();
-		lSave.mCurLevel = pLevel;
-		lSave.mShowStartCutScene = false;
-		lSave.mPlayerHasChosenLossCond = true;
-		SaveGameManager.SetSaveData(lSave);
-		SaveGameManager.Save();
-		Scenes.OpenAfterBoot("Tower");
-		Assert.True(World.RunUntil(() => Headless.Find("TowerMenu/PlayButton")?.GetComponent<Button>().interactable == true, 20f));
-		HeadlessConsole.Execute("click TowerMenu/PlayButton");
+		World.NewPlayer((ref PlayerSaveDataIc s) => s.mCurLevel = pLevel);
+		World.PlayFromTower();
 		Assert.True(World.RunUntil(() => HOGPlayHandler.GetPlayState() == HOGPlayHandler.State.Playing, 10f));
 	}
 

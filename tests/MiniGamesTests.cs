@@ -9,23 +9,10 @@ public class MiniGamesTests
 	// Player Ann at pLevel with the ending mode pLoss presses Play on the Tower; true once the board takes input.
 	static bool Play(int pLevel, GameLoseCondition pLoss = GameLoseCondition.NONE, int pDifficulty = 0, float[] pLimits = null)
 	{
-		World.New();
-		Boot();
-		World.RunUntil(() => GameManagerIc.GetGameState() >= GameManagerIc.GameState.Logo, 5f);
-		GameManagerIc.LoadSaveGame();
-		PlayerSaveDataIc lSave = SaveGameManager.GetSaveData();
-		lSave.mCurLevel = pLevel;
-		lSave.mCurDifficulty = pDifficulty;
-		lSave.mCurLossCondition = (int)pLoss;
-		lSave.mShowStartCutScene = false;
-		lSave.mPlayerHasChosenLossCond = true;
-		SaveGameManager.SetSaveData(lSave);
-		SaveGameManager.Save();
+		World.NewPlayer((ref PlayerSaveDataIc s) => { s.mCurLevel = pLevel; s.mCurDifficulty = pDifficulty; s.mCurLossCondition = (int)pLoss; });
 		if (pLimits != null)
 			LevelDataMananger.GetLevelData("ToG1", pDifficulty, pLevel).mLoseVals = pLimits;
-		Scenes.OpenAfterBoot("Tower");
-		World.RunUntil(() => Headless.Find("TowerMenu/PlayButton")?.GetComponent<Button>().interactable == true, 20f);
-		HeadlessConsole.Execute("click TowerMenu/PlayButton");
+		World.PlayFromTower();
 		return World.RunUntil(() => SceneManager.GetActiveScene().name == "MiniGames", 5f) && World.RunUntil(BoardReady, 6f);
 	}
 

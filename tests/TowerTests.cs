@@ -9,21 +9,7 @@ public class TowerTests
 	// A booted game with player Ann whose save is at pLevel (difficulty and ending chosen).
 	static void NewPlayer(int pLevel, int pCompleted = 0, bool pWholeScroll = false)
 	{
-		World.New();
-		Headless.LoadScene("Logo");
-		Headless.Step(2);
-		PlrProfileManager.AddPlrProfile("Ann");
-		PlrProfileManager.SetCurrentProfile("Ann");
-		World.RunUntil(() => GameManagerIc.GetGameState() >= GameManagerIc.GameState.Logo, 5f);
-		GameManagerIc.LoadSaveGame();
-		PlayerSaveDataIc lSave = SaveGameManager.GetSaveData();
-		lSave.mCurLevel = pLevel;
-		lSave.mShowStartCutScene = false;
-		lSave.mPlayerHasChosenLossCond = true;
-		lSave.mPlayerStats.mCountLevelsCompleted = pCompleted;
-		lSave.mPlayerStats.mWholeTowerScroll = pWholeScroll;
-		SaveGameManager.SetSaveData(lSave);
-		SaveGameManager.Save();
+		World.NewPlayer((ref PlayerSaveDataIc s) => { s.mCurLevel = pLevel; s.mPlayerStats.mCountLevelsCompleted = pCompleted; s.mPlayerStats.mWholeTowerScroll = pWholeScroll; });
 	}
 
 	static bool Ready(string pButton) => Headless.Find(pButton)?.GetComponent<Button>().interactable == true;

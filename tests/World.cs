@@ -22,6 +22,34 @@ static class World
 		return pDataDir;
 	}
 
+	public delegate void SaveEdit(ref PlayerSaveDataIc pSave);
+
+	/// <summary>A booted game with player Ann, whose save (intro seen, ending mode chosen) pEdit changes.</summary>
+	public static void NewPlayer(SaveEdit pEdit = null)
+	{
+		New();
+		Headless.LoadScene("Logo");
+		Headless.Step(2);
+		PlrProfileManager.AddPlrProfile("Ann");
+		PlrProfileManager.SetCurrentProfile("Ann");
+		RunUntil(() => GameManagerIc.GetGameState() >= GameManagerIc.GameState.Logo, 5f);
+		GameManagerIc.LoadSaveGame();
+		PlayerSaveDataIc lSave = SaveGameManager.GetSaveData();
+		lSave.mShowStartCutScene = false;
+		lSave.mPlayerHasChosenLossCond = true;
+		pEdit?.Invoke(ref lSave);
+		SaveGameManager.SetSaveData(lSave);
+		SaveGameManager.Save();
+	}
+
+	/// <summary>Opens the tower and presses its Play button once it takes clicks.</summary>
+	public static void PlayFromTower()
+	{
+		Scenes.OpenAfterBoot("Tower");
+		RunUntil(() => Headless.Find("TowerMenu/PlayButton")?.GetComponent<UnityEngine.UI.Button>().interactable == true, 20f);
+		HeadlessConsole.Execute("click TowerMenu/PlayButton");
+	}
+
 	/// <summary>Runs frames until the condition holds, at most pSeconds of game time.</summary>
 	public static bool RunUntil(Func<bool> pDone, float pSeconds)
 	{
