@@ -87,6 +87,7 @@ public class BoardManager : MonoBehaviour
 				lSquare.transform.localPosition = new Vector3((x - 9) * SquareSize.x, (6.5f - y) * SquareSize.y, 0f);
 				lSquare.InitRenderers();
 				lSquare.Setup(y, x, lProps.mSquareType, lProps.mProperties, SquareShineSprites);
+				lSquare.ShineDisplay.SetAlpha(0f);
 				// Locks count runes of this id; holy-water locks take rune 6. Special squares
 				// fire every mLockRuneCount hits.
 				lSquare.mSquareData.mLockRuneType = lProps.mSquareType == SquareType.LOCK_HOLY_WATER ? 6 : lProps.mUnlockRuneID;

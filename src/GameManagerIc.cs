@@ -364,7 +364,7 @@ public class GameManagerIc : MonoBehaviour
 					HOGInputHandler.ToggleInputHandling(false);
 
 				}
-				else if (lLvlData.mGamePlayMode == GameTypes.MATCH3 || lLvlData.mGamePlayMode == GameTypes.MATCH3_PUZZLE || lLvlData.mGamePlayMode == GameTypes.MATCH3_SWIPE_ANY)
+				else if (lLvlData.mGamePlayMode == GameTypes.MATCH3 || lLvlData.mGamePlayMode == GameTypes.MATCH3_SWIPE2 || lLvlData.mGamePlayMode == GameTypes.MATCH3_PUZZLE || lLvlData.mGamePlayMode == GameTypes.MATCH3_SWIPE_ANY)
 				{
 					InputHandlerIc.ToggleInputHandling(false);
 
@@ -389,7 +389,7 @@ public class GameManagerIc : MonoBehaviour
 					HOGInputHandler.ToggleInputHandling(true);
 
 				}
-				else if (lLvlData.mGamePlayMode == GameTypes.MATCH3 || lLvlData.mGamePlayMode == GameTypes.MATCH3_PUZZLE || lLvlData.mGamePlayMode == GameTypes.MATCH3_SWIPE_ANY)
+				else if (lLvlData.mGamePlayMode == GameTypes.MATCH3 || lLvlData.mGamePlayMode == GameTypes.MATCH3_SWIPE2 || lLvlData.mGamePlayMode == GameTypes.MATCH3_PUZZLE || lLvlData.mGamePlayMode == GameTypes.MATCH3_SWIPE_ANY)
 				{
 					InputHandlerIc.ToggleInputHandling(true);
 

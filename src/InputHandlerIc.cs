@@ -177,7 +177,7 @@ public class InputHandlerIc : MonoBehaviour
                 {
                     // Drag-to-swap is handled only in these play modes; in other modes holding the
                     // button does nothing here.
-                    if (PlayHandler.GetPlayMode() == GameTypes.RUNE8 || PlayHandler.GetPlayMode() == GameTypes.MATCH3_SWIPE2 || PlayHandler.GetPlayMode() == GameTypes.MATCH3_PUZZLE)
+                    if (PlayHandler.GetPlayMode() == GameTypes.RUNE8 || PlayHandler.GetPlayMode() == GameTypes.MATCH3_SWIPE2 || PlayHandler.GetPlayMode() == GameTypes.MATCH3_SWIPE_ANY || PlayHandler.GetPlayMode() == GameTypes.MATCH3_PUZZLE)
                     {
                         if (mButtonPressed)
                         {
@@ -256,7 +256,7 @@ public class InputHandlerIc : MonoBehaviour
                 }
                 else
                 {
-                    if (PlayHandler.GetPlayMode() == GameTypes.RUNE8 || PlayHandler.GetPlayMode() == GameTypes.MATCH3_SWIPE2 || PlayHandler.GetPlayMode() == GameTypes.MATCH3_PUZZLE)
+                    if (PlayHandler.GetPlayMode() == GameTypes.RUNE8 || PlayHandler.GetPlayMode() == GameTypes.MATCH3_SWIPE2 || PlayHandler.GetPlayMode() == GameTypes.MATCH3_SWIPE_ANY || PlayHandler.GetPlayMode() == GameTypes.MATCH3_PUZZLE)
                     {
                         // Released without a swap: the highlight is removed only if a selection
                         // was made, then the state is cleared.

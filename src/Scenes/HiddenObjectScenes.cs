@@ -69,7 +69,7 @@ public static partial class Scenes
 		lInfo.GetComponent<CanvasGroup>().alpha = 0;
 		lInfo.mText = Label("Text", lInfo.gameObject);
 		lUI.mWinDialog = HOGWinDialog(lCanvas);
-		HOGTutorialElements(lCanvas);
+		TutorialElements(lCanvas, "TutorialPanel");
 		lUI.mFader = Panel("Fader", lCanvas);
 		lUI.mFader.AddComponent<PanelFadeToBlack>().StartWithBlack = true;
 	}
@@ -145,21 +145,25 @@ public static partial class Scenes
 	}
 
 	/// <summary>
-	/// What TutorialScript finds in a HOG scene under the canvas: TutorialUIElements with the
-	/// balloon panel as child 0 and the pointing Indicator (a sprite with a glow as child 0).
+	/// What TutorialScript finds under the canvas: TutorialUIElements with the named balloon panels
+	/// (a HOG scene takes child 0) and the pointing Indicator (a sprite with a glow as child 0).
 	/// </summary>
-	static void HOGTutorialElements(GameObject pCanvas)
+	static GameObject TutorialElements(GameObject pCanvas, params string[] pPanels)
 	{
 		GameObject lElements = Obj("TutorialUIElements", pCanvas);
 		lElements.AddComponent<RectTransform>();
-		GameObject lPanelObj = Panel("TutorialPanel", lElements, false);
-		TutorialInGamePanel lPanel = lPanelObj.AddComponent<TutorialInGamePanel>();
-		lPanel.TextTitle = Label("Title", lPanelObj);
-		lPanel.TextDescription = Label("Description", lPanelObj);
-		lPanel.SkipHelpToggle = Tgl("SkipHelpToggle", lPanelObj, "TUT_SkipHelp", pOn => lPanel.SkipAllHelpToggle());
-		Btn("CloseButton", lPanelObj, "UI_Close", lPanel.Close);
+		foreach (string lName in pPanels)
+		{
+			GameObject lPanelObj = Panel(lName, lElements, false);
+			TutorialInGamePanel lPanel = lPanelObj.AddComponent<TutorialInGamePanel>();
+			lPanel.TextTitle = Label("Title", lPanelObj);
+			lPanel.TextDescription = Label("Description", lPanelObj);
+			lPanel.SkipHelpToggle = Tgl("SkipHelpToggle", lPanelObj, "TUT_SkipHelp", pOn => lPanel.SkipAllHelpToggle());
+			Btn("CloseButton", lPanelObj, "UI_Close", lPanel.Close);
+		}
 		GameObject lIndicator = Obj("Indicator", lElements);
 		lIndicator.AddComponent<SpriteRenderer>();
 		Add<SpriteRenderer>("Glow", lIndicator);
+		return lElements;
 	}
 }

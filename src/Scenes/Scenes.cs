@@ -24,6 +24,7 @@ public static partial class Scenes
 		Headless.AddScene("Credits", BuildCredits);
 		Headless.AddScene("Village", BuildVillage);
 		Headless.AddScene("MiniGames", BuildMiniGames);
+		Headless.AddScene("Game", BuildGame);
 	}
 
 	/// <summary>

@@ -1,0 +1,166 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class Match3Tests
+{
+	const int A = 11, B = 14, C = 17;
+	// The runes of the small board (rows 5-7, columns 7-11), with no line: dragging (6,8) up onto (5,8)
+	// lines up A A A on row 5; swapping (7,10) and (7,11) lines up nothing.
+	static readonly int[,] Pattern = { { A, B, A, B, C }, { B, A, C, A, B }, { C, C, B, C, A } };
+
+	static Square[,] Grid => BoardManager.GetBoardGrid();
+	static PlayStatsIc Stats => GameManagerIc.GetPlayStats();
+
+	// Level 0 (clear all tiles) cut down to the small board, spawners on its top row, no modifiers,
+	// the squares pCovered covered and pMoves moves.
+	static void SmallLevel(int pMoves, params (int, int)[] pCovered)
+	{
+		LevelData lLevel = LevelDataMananger.GetLevelData("ToG1", 0, 0);
+		for (int i = 0; i < 266; i++)
+		{
+			bool lIn = i / 19 >= 5 && i / 19 <= 7 && i % 19 >= 7 && i % 19 <= 11;
+			lLevel.mSquareData[i] = new SquareProps { mSquareType = lIn ? SquareType.CLEARED : SquareType.BLOCKED, mProperties = lIn && i / 19 == 5 ? 2u : 0u };
+		}
+		foreach ((int lY, int lX) in pCovered)
+			lLevel.mSquareData[lY * 19 + lX].mSquareType = SquareType.COVERED;
+		lLevel.mAllowedRuneModifiers = new uint[0];
+		lLevel.mLoseVals[0] = pMoves;
+	}
+
+	static bool BoardPlays() => SceneManager.GetActiveScene().name == "Game" && BoardManager.GetBoardState() == BoardManager.State.Playing;
+
+	// Once the runes have dropped in, they are given the pattern's ids and sprites.
+	static void Lay()
+	{
+		Assert.True(World.RunUntil(BoardPlays, 10f));
+		for (int r = 0; r < 3; r++)
+			for (int c = 0; c < 5; c++)
+			{
+				Rune lRune = Grid[5 + r, 7 + c].mRune;
+				lRune.mRuneData.mRuneID = Pattern[r, c];
+				lRune.SetSprites(RuneSpawner.GetRuneSpriteArray(Pattern[r, c]), null, null);
+			}
+	}
+
+	// Player Ann (ending mode moves) opens level 0 as the small level.
+	static void Play(int pMoves, params (int, int)[] pCovered)
+	{
+		World.New();
+		Headless.LoadScene("Logo");
+		Headless.Step(2);
+		PlrProfileManager.AddPlrProfile("Ann");
+		PlrProfileManager.SetCurrentProfile("Ann");
+		World.RunUntil(() => GameManagerIc.GetGameState() >= GameManagerIc.GameState.Logo, 5f);
+		SmallLevel(pMoves, pCovered);
+		GameManagerIc.SetLoseCondition(GameLoseCondition.MOVES);
+		Scenes.OpenAfterBoot("Game");
+		Lay();
+	}
+
+	// The player drags the rune of one square onto another.
+	static void Drag(int pY, int pX, int pToY, int pToX)
+	{
+		Vector3 lFrom = Grid[pY, pX].transform.position, lTo = Grid[pToY, pToX].transform.position;
+		HeadlessConsole.Execute(FormattableString.Invariant($"down {lFrom.x} {lFrom.y}"));
+		HeadlessConsole.Execute(FormattableString.Invariant($"move {lTo.x} {lTo.y}"));
+		HeadlessConsole.Execute(FormattableString.Invariant($"up {lTo.x} {lTo.y}"));
+		Headless.Advance(1f);
+	}
+
+	static string Shown()
+	{
+		World.Output.GetStringBuilder().Clear();
+		HeadlessConsole.Execute("show");
+		return World.Output.ToString();
+	}
+
+	static bool Ready(string pButton) => Headless.Find(pButton)?.GetComponent<Button>().interactable == true;
+
+	[Fact]
+	public void ASwapThatLinesUpThreeRemovesThemAndScores()
+	{
+		Play(25, (7, 7));
+		Drag(6, 8, 5, 8);
+		Assert.Equal(1, Stats.mMoves);
+		Assert.True(Stats.mRunesMatchedCount[A] >= 3);
+		Assert.True(Stats.mScore >= 300);
+		Assert.Contains("LoseValue: text \"24\"", Shown());
+	}
+
+	[Fact]
+	public void ASwapThatLinesUpNothingIsUndoneAndCostsNoRune()
+	{
+		Play(25, (7, 7));
+		Rune lLeft = Grid[7, 10].mRune, lRight = Grid[7, 11].mRune;
+		Drag(7, 10, 7, 11);
+		Assert.Same(lLeft, Grid[7, 10].mRune);
+		Assert.Same(lRight, Grid[7, 11].mRune);
+		Assert.True(lLeft.transform.position == Grid[7, 10].transform.position);
+		Assert.Equal(0, Stats.mMoves);
+		Assert.Empty(Stats.mRunesMatchedCount);
+		Assert.Contains("LoseValue: text \"25\"", Shown());
+	}
+
+	[Fact]
+	public void AMatchOnCoveredSquaresFlipsThemTowardClearingAllTiles()
+	{
+		Play(25, (5, 7), (5, 8), (5, 9), (7, 11));
+		Assert.Contains("Count: text \"4\"", Shown());
+		Drag(6, 8, 5, 8);
+		Assert.Equal(SquareType.CLEARED, Grid[5, 7].mType);
+		Assert.Equal(SquareType.CLEARED, Grid[5, 9].mType);
+		Assert.Equal(SquareType.COVERED, Grid[7, 11].mType);
+		Assert.Equal(3, Stats.mOneStarActionsDone);
+		Assert.Contains("Count: text \"1\"", Shown());
+	}
+
+	[Fact]
+	public void RunningOutOfMovesLosesTheLevelAndGoesBackToTheTower()
+	{
+		Play(1, (7, 7));
+		Drag(6, 8, 5, 8);
+		Assert.True(World.RunUntil(() => Headless.Find("LoseDialog") != null, 8f));
+		Assert.Contains("Text: text \"Ходы закончились!\"", Shown());
+		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == "Tower", 10f));
+		Assert.Equal(1, SaveGameManager.GetSaveData().mPlayerStats.mLevelStats[0].mLosses);
+		Assert.Equal(0, SaveGameManager.GetSaveData().mCurLevel);
+	}
+
+	[Fact]
+	public void FromTheStartTheFirstLevelIsWonAndTheTowerComesBackOneLevelUp()
+	{
+		string lData = World.New();
+		Headless.LoadScene("Logo");
+		Headless.Step(2);
+		PlrProfileManager.AddPlrProfile("Ann");
+		PlrProfileManager.SetCurrentProfile("Ann");
+		PlrProfileManager.SavePlrProfiles();
+		World.RunUntil(() => GameManagerIc.GetGameState() >= GameManagerIc.GameState.Logo, 5f);
+		GameManagerIc.LoadSaveGame();
+		PlayerSaveDataIc lSave = SaveGameManager.GetSaveData();
+		lSave.mCurLevel = 0;
+		lSave.mShowStartCutScene = false;
+		lSave.mPlayerHasChosenLossCond = true;
+		SaveGameManager.SetSaveData(lSave);
+		SaveGameManager.Save();
+
+		World.New(lData);
+		Headless.LoadScene(0);
+		Assert.True(World.RunUntil(() => Ready("MainMenu/PlayButton"), 20f));
+		SmallLevel(25, (5, 7), (5, 8), (5, 9));
+		HeadlessConsole.Execute("click PlayButton");
+		Assert.True(World.RunUntil(() => Ready("TowerMenu/PlayButton"), 10f));
+		HeadlessConsole.Execute("click TowerMenu/PlayButton");
+		Lay();
+		Drag(6, 8, 5, 8);
+		Assert.True(World.RunUntil(() => Ready("WinDialog/Window/ContinueButton"), 15f));
+		Headless.Advance(1f);
+		Assert.Contains("Title: text \"Уровень пройден!\"", Shown());
+		HeadlessConsole.Execute("click ContinueButton");
+		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == "Tower", 10f));
+		Assert.Equal(1, SaveGameManager.GetSaveData().mCurLevel);
+	}
+}
