@@ -88,8 +88,9 @@ public class PlayHandler : MonoBehaviour
 
 	void Update()
 	{
-		// A paused game freezes the level, the settling countdown included.
-		if (GameManagerIc.IsGamePaused())
+		// A paused game freezes the level, the settling countdown included; once the game has left
+		// play (a quit to the tower reloads the save) nothing more is decided.
+		if (GameManagerIc.GetGameState() != GameManagerIc.GameState.GamePlay)
 		{
 			return;
 		}

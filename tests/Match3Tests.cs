@@ -48,12 +48,7 @@ public class Match3Tests
 	// Player Ann (ending mode moves) opens level 0 as the small level.
 	static void Play(int pMoves, params (int, int)[] pCovered)
 	{
-		World.New();
-		Headless.LoadScene("Logo");
-		Headless.Step(2);
-		PlrProfileManager.AddPlrProfile("Ann");
-		PlrProfileManager.SetCurrentProfile("Ann");
-		World.RunUntil(() => GameManagerIc.GetGameState() >= GameManagerIc.GameState.Logo, 5f);
+		World.NewPlayer();
 		SmallLevel(pMoves, pCovered);
 		GameManagerIc.SetLoseCondition(GameLoseCondition.MOVES);
 		Scenes.OpenAfterBoot("Game");
@@ -132,20 +127,9 @@ public class Match3Tests
 	[Fact]
 	public void FromTheStartTheFirstLevelIsWonAndTheTowerComesBackOneLevelUp()
 	{
-		string lData = World.New();
-		Headless.LoadScene("Logo");
-		Headless.Step(2);
-		PlrProfileManager.AddPlrProfile("Ann");
-		PlrProfileManager.SetCurrentProfile("Ann");
+		World.NewPlayer((ref PlayerSaveDataIc s) => s.mCurLevel = 0);
 		PlrProfileManager.SavePlrProfiles();
-		World.RunUntil(() => GameManagerIc.GetGameState() >= GameManagerIc.GameState.Logo, 5f);
-		GameManagerIc.LoadSaveGame();
-		PlayerSaveDataIc lSave = SaveGameManager.GetSaveData();
-		lSave.mCurLevel = 0;
-		lSave.mShowStartCutScene = false;
-		lSave.mPlayerHasChosenLossCond = true;
-		SaveGameManager.SetSaveData(lSave);
-		SaveGameManager.Save();
+		string lData = System.Environment.GetEnvironmentVariable("GAME_DATA_DIR");
 
 		World.New(lData);
 		Headless.LoadScene(0);
@@ -162,5 +146,21 @@ public class Match3Tests
 		HeadlessConsole.Execute("click ContinueButton");
 		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == "Tower", 10f));
 		Assert.Equal(1, SaveGameManager.GetSaveData().mCurLevel);
+	}
+
+	[Fact]
+	public void QuittingALevelFromThePauseMenuKeepsTheLevel()
+	{
+		World.NewPlayer((ref PlayerSaveDataIc s) => s.mCurLevel = 0);
+		SmallLevel(25, (7, 7));
+		World.PlayFromTower();
+		Lay();
+		HeadlessConsole.Execute("click PauseButton");
+		Assert.True(World.RunUntil(() => Ready("QuitButton"), 3f));
+		HeadlessConsole.Execute("click QuitButton");
+		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == "Tower", 10f));
+		Headless.Advance(1f);
+		Assert.Equal(0, GameManagerIc.GetPlayStats().mPlrSaveData.mCurLevel);
+		Assert.Equal(0, SaveGameManager.GetSaveData().mCurLevel);
 	}
 }
