@@ -152,7 +152,7 @@ public class Match3Tests
 	public void QuittingALevelFromThePauseMenuKeepsTheLevel()
 	{
 		World.NewPlayer((ref PlayerSaveDataIc s) => s.mCurLevel = 0);
-		SmallLevel(25, (7, 7));
+		SmallLevel(25, (5, 7), (5, 11), (6, 7), (6, 11), (7, 7), (7, 11));
 		World.PlayFromTower();
 		Lay();
 		HeadlessConsole.Execute("click PauseButton");
