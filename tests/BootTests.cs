@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class BootTests
@@ -9,7 +8,7 @@ public class BootTests
 	{
 		World.New();
 		Headless.LoadScene(0);
-		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 20f));
+		Assert.True(World.RunUntil(() => World.InScene("MainMenu"), 20f));
 		Headless.Step(5);
 		Assert.Equal(GameManagerIc.GameState.MainMenu, GameManagerIc.GetGameState());
 		Assert.True(AudioManager.IsPlaying("menu"));
@@ -20,10 +19,7 @@ public class BootTests
 	public void ProfileIsSavedAndReadBackByAFreshManager()
 	{
 		string lData = World.New();
-		Headless.LoadScene("Logo");
-		Headless.Step(2);
-		PlrProfileManager.AddPlrProfile("Ann");
-		PlrProfileManager.SetCurrentProfile("Ann");
+		World.BootAnn();
 		PlrProfileManager.SavePlrProfiles();
 
 		World.New(lData);

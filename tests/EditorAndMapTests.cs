@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -23,7 +22,7 @@ public class EditorAndMapTests : IDisposable
 	{
 		Headless.LoadScene(0);
 		Scenes.OpenAfterBoot(pScene);
-		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == pScene, 5f));
+		Assert.True(World.RunUntil(() => World.InScene(pScene), 5f));
 		Headless.Step(2);
 	}
 
@@ -32,8 +31,6 @@ public class EditorAndMapTests : IDisposable
 		foreach (string lCommand in pCommands)
 			HeadlessConsole.Execute(lCommand);
 	}
-
-	static string TextOf(string pName) => Headless.Find(pName).GetComponent<Text>().text;
 
 	static void OpenEditorWith(string pFile)
 	{
@@ -46,7 +43,7 @@ public class EditorAndMapTests : IDisposable
 	{
 		string lData = World.New();
 		OpenEditorWith("ToG1");
-		Assert.Equal("Level 0", TextOf("CurrentLevelText"));
+		Assert.Equal("Level 0", World.TextOf("CurrentLevelText"));
 		Do("click SquarePaletteButton", "click Square1", "down Sqr_0", "move Sqr_0", "up Sqr_0", "type UnlockCountInput 3",
 			"type FileNameInput Mine", "click SaveButton");
 		Assert.True(File.Exists("Assets/Resources/Mine.json"));
@@ -54,7 +51,7 @@ public class EditorAndMapTests : IDisposable
 
 		World.New(lData);
 		OpenEditorWith("Mine");
-		Assert.Equal("Mine", TextOf("CurrentFileText"));
+		Assert.Equal("Mine", World.TextOf("CurrentFileText"));
 		Assert.Equal("square_1", Headless.Find("Sqr_0/Image").GetComponent<Image>().overrideSprite.name);
 		Assert.Equal("square_0", Headless.Find("Sqr_1/Image").GetComponent<Image>().overrideSprite.name);
 		Do("click Sqr_0");
@@ -83,10 +80,10 @@ public class EditorAndMapTests : IDisposable
 	{
 		World.New();
 		OpenEditorWith("NoSuchFile");
-		Assert.Contains("Failed to open [NoSuchFile]", TextOf("Instruction"));
-		Assert.Equal("No Data", TextOf("CurrentLevelText"));
+		Assert.Contains("Failed to open [NoSuchFile]", World.TextOf("Instruction"));
+		Assert.Equal("No Data", World.TextOf("CurrentLevelText"));
 		Do("click OkButton", "wait 1", "type FileNameInput", "click SaveButton");
-		Assert.Equal("Filename is empty!", TextOf("Instruction"));
+		Assert.Equal("Filename is empty!", World.TextOf("Instruction"));
 		Assert.Empty(Directory.GetFiles("Assets/Resources"));
 	}
 
@@ -95,7 +92,7 @@ public class EditorAndMapTests : IDisposable
 	{
 		World.NewPlayer((ref PlayerSaveDataIc s) => s.mPlayerStats.mCountLevelsCompleted = 12);
 		Scenes.OpenAfterBoot("Map");
-		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == "Map", 5f));
+		Assert.True(World.RunUntil(() => World.InScene("Map"), 5f));
 		Headless.Advance(2f);
 	}
 
@@ -114,12 +111,12 @@ public class EditorAndMapTests : IDisposable
 		Assert.Equal(1f, Headless.Find("World2/ImageFlag").GetComponent<CanvasGroup>().alpha);
 		Assert.Equal(0f, Headless.Find("World1/ImageFlag").GetComponent<CanvasGroup>().alpha);
 		Do("click World2", "wait 1");
-		Assert.StartsWith("Мир 2", TextOf("WorldText"));
+		Assert.StartsWith("Мир 2", World.TextOf("WorldText"));
 		Assert.True(LevelButton(13).interactable);
 		Assert.False(LevelButton(14).interactable);
 		Do("click Level13", "wait 1");
-		Assert.Equal("Уровень 14", TextOf("LevelHeading"));
-		Assert.Equal("Соберите святую воду", TextOf("GoalHeading"));
+		Assert.Equal("Уровень 14", World.TextOf("LevelHeading"));
+		Assert.Equal("Соберите святую воду", World.TextOf("GoalHeading"));
 		Assert.Equal("rune_6", Headless.Find("Goal1/Icon").GetComponent<Image>().sprite.name);
 		Assert.Equal(13, SaveGameManager.GetSaveData().mCurLevel);
 		Do("click StartButton");

@@ -19,14 +19,12 @@ public class HiddenObjectTests
 	// The objects still to find.
 	static List<string> ToFind() => Object.FindObjectOfType<HOGHandler>().GetObjsInUse().Select(o => o.name).ToList();
 
-	static string Text(string pPath) => Headless.Find(pPath)?.GetComponent<Text>().text;
-
 	// Continue on the win dialog leads back to the tower; returns the save read back from its file.
 	static PlayerSaveDataIc WinAndLeave()
 	{
 		Assert.True(World.RunUntil(() => Headless.Find("WinDialog") != null, 10f));
 		HeadlessConsole.Execute("click ContinueButton");
-		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == "Tower", 20f));
+		Assert.True(World.RunUntil(() => World.InScene("Tower"), 20f));
 		Assert.DoesNotContain("[exception]", World.Output.ToString());
 		return SaveGameManager.GetSaveData();
 	}
@@ -42,7 +40,7 @@ public class HiddenObjectTests
 			Assert.Contains("HOGText(Clone): text \"" + LocalizationManager.GetTranslation("HOG_" + lName) + "\"", World.Output.ToString());
 		foreach (string lName in lToFind)
 			HeadlessConsole.Execute("click " + lName);
-		Assert.True(World.RunUntil(() => Text("WinDialog/Window/Score") == "40000", 15f));
+		Assert.True(World.RunUntil(() => World.TextOf("WinDialog/Window/Score") == "40000", 15f));
 		Assert.Equal(1f, Headless.Find("WinDialog/Window/Star3").GetComponent<CanvasGroup>().alpha);
 		Assert.Contains("[sound] sfx_LevelComplete (Sfx)", World.Output.ToString());
 
@@ -71,14 +69,13 @@ public class HiddenObjectTests
 		PlayLevel(3);
 		List<string> lToFind = ToFind();
 		HeadlessConsole.Execute("click " + new[] { "Skull", "Scroll", "Goblet" }.First(n => !lToFind.Contains(n)));
-		HeadlessConsole.Execute("down 8 -4");
-		HeadlessConsole.Execute("up 8 -4");
+		World.Press(new Vector3(8f, -4f, 0f));
 		Headless.Advance(3f);
 		Assert.Equal(4, HOGListHandler.GetNumObjectsLeftToFind());
 		Assert.Equal(2, GameManagerIc.GetPlayStats().mMoves);
 
 		HeadlessConsole.Execute("click HintButton");
-		Assert.True(World.RunUntil(() => Text("InfoTop/Text") == LocalizationManager.GetTranslation("UI_PleaseWaitHint"), 1f));
+		Assert.True(World.RunUntil(() => World.TextOf("InfoTop/Text") == LocalizationManager.GetTranslation("UI_PleaseWaitHint"), 1f));
 		Assert.True(World.RunUntil(() => Headless.Find("HintButton").GetComponent<Image>().sprite.name == "hog_hint_ready", 125f));
 		HeadlessConsole.Execute("click HintButton");
 		GameObject lHint = Headless.Find("HintParticles");
@@ -107,9 +104,9 @@ public class HiddenObjectTests
 	public void TheFirstHiddenObjectLevelExplainsTheListThenTheScene()
 	{
 		PlayLevel(3);
-		Assert.True(World.RunUntil(() => Text("TutorialPanel/Title") == LocalizationManager.GetTranslation("TUT_HOGList"), 3f));
+		Assert.True(World.RunUntil(() => World.TextOf("TutorialPanel/Title") == LocalizationManager.GetTranslation("TUT_HOGList"), 3f));
 		HeadlessConsole.Execute("click TutorialPanel/CloseButton");
-		Assert.True(World.RunUntil(() => Text("TutorialPanel/Title") == LocalizationManager.GetTranslation("TUT_HOGObject"), 5f));
+		Assert.True(World.RunUntil(() => World.TextOf("TutorialPanel/Title") == LocalizationManager.GetTranslation("TUT_HOGObject"), 5f));
 		Assert.True(SaveGameManager.GetSaveData().mHOGHelpCheck[0]);
 	}
 }

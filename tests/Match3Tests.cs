@@ -1,7 +1,4 @@
-using System;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 public class Match3Tests
@@ -30,7 +27,7 @@ public class Match3Tests
 		lLevel.mLoseVals[0] = pMoves;
 	}
 
-	static bool BoardPlays() => SceneManager.GetActiveScene().name == "Game" && BoardManager.GetBoardState() == BoardManager.State.Playing;
+	static bool BoardPlays() => World.InScene("Game") && BoardManager.GetBoardState() == BoardManager.State.Playing;
 
 	// Once the runes have dropped in, they are given the pattern's ids and sprites.
 	static void Lay()
@@ -58,21 +55,9 @@ public class Match3Tests
 	// The player drags the rune of one square onto another.
 	static void Drag(int pY, int pX, int pToY, int pToX)
 	{
-		Vector3 lFrom = Grid[pY, pX].transform.position, lTo = Grid[pToY, pToX].transform.position;
-		HeadlessConsole.Execute(FormattableString.Invariant($"down {lFrom.x} {lFrom.y}"));
-		HeadlessConsole.Execute(FormattableString.Invariant($"move {lTo.x} {lTo.y}"));
-		HeadlessConsole.Execute(FormattableString.Invariant($"up {lTo.x} {lTo.y}"));
+		World.Press(Grid[pY, pX].transform.position, Grid[pToY, pToX].transform.position);
 		Headless.Advance(1f);
 	}
-
-	static string Shown()
-	{
-		World.Output.GetStringBuilder().Clear();
-		HeadlessConsole.Execute("show");
-		return World.Output.ToString();
-	}
-
-	static bool Ready(string pButton) => Headless.Find(pButton)?.GetComponent<Button>().interactable == true;
 
 	[Fact]
 	public void ASwapThatLinesUpThreeRemovesThemAndScores()
@@ -82,7 +67,7 @@ public class Match3Tests
 		Assert.Equal(1, Stats.mMoves);
 		Assert.True(Stats.mRunesMatchedCount[A] >= 3);
 		Assert.True(Stats.mScore >= 300);
-		Assert.Contains("LoseValue: text \"24\"", Shown());
+		Assert.Contains("LoseValue: text \"24\"", World.Show());
 	}
 
 	[Fact]
@@ -96,20 +81,20 @@ public class Match3Tests
 		Assert.True(lLeft.transform.position == Grid[7, 10].transform.position);
 		Assert.Equal(0, Stats.mMoves);
 		Assert.Empty(Stats.mRunesMatchedCount);
-		Assert.Contains("LoseValue: text \"25\"", Shown());
+		Assert.Contains("LoseValue: text \"25\"", World.Show());
 	}
 
 	[Fact]
 	public void AMatchOnCoveredSquaresFlipsThemTowardClearingAllTiles()
 	{
 		Play(25, (5, 7), (5, 8), (5, 9), (7, 11));
-		Assert.Contains("Count: text \"4\"", Shown());
+		Assert.Contains("Count: text \"4\"", World.Show());
 		Drag(6, 8, 5, 8);
 		Assert.Equal(SquareType.CLEARED, Grid[5, 7].mType);
 		Assert.Equal(SquareType.CLEARED, Grid[5, 9].mType);
 		Assert.Equal(SquareType.COVERED, Grid[7, 11].mType);
 		Assert.Equal(3, Stats.mOneStarActionsDone);
-		Assert.Contains("Count: text \"1\"", Shown());
+		Assert.Contains("Count: text \"1\"", World.Show());
 	}
 
 	[Fact]
@@ -118,8 +103,8 @@ public class Match3Tests
 		Play(1, (7, 7));
 		Drag(6, 8, 5, 8);
 		Assert.True(World.RunUntil(() => Headless.Find("LoseDialog") != null, 8f));
-		Assert.Contains("Text: text \"Ходы закончились!\"", Shown());
-		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == "Tower", 10f));
+		Assert.Contains("Text: text \"Ходы закончились!\"", World.Show());
+		Assert.True(World.RunUntil(() => World.InScene("Tower"), 10f));
 		Assert.Equal(1, SaveGameManager.GetSaveData().mPlayerStats.mLevelStats[0].mLosses);
 		Assert.Equal(0, SaveGameManager.GetSaveData().mCurLevel);
 	}
@@ -133,18 +118,18 @@ public class Match3Tests
 
 		World.New(lData);
 		Headless.LoadScene(0);
-		Assert.True(World.RunUntil(() => Ready("MainMenu/PlayButton"), 20f));
+		Assert.True(World.RunUntil(() => World.Ready("MainMenu/PlayButton"), 20f));
 		SmallLevel(25, (5, 7), (5, 8), (5, 9));
 		HeadlessConsole.Execute("click PlayButton");
-		Assert.True(World.RunUntil(() => Ready("TowerMenu/PlayButton"), 10f));
+		Assert.True(World.RunUntil(() => World.Ready("TowerMenu/PlayButton"), 10f));
 		HeadlessConsole.Execute("click TowerMenu/PlayButton");
 		Lay();
 		Drag(6, 8, 5, 8);
-		Assert.True(World.RunUntil(() => Ready("WinDialog/Window/ContinueButton"), 15f));
+		Assert.True(World.RunUntil(() => World.Ready("WinDialog/Window/ContinueButton"), 15f));
 		Headless.Advance(1f);
-		Assert.Contains("Title: text \"Уровень пройден!\"", Shown());
+		Assert.Contains("Title: text \"Уровень пройден!\"", World.Show());
 		HeadlessConsole.Execute("click ContinueButton");
-		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == "Tower", 10f));
+		Assert.True(World.RunUntil(() => World.InScene("Tower"), 10f));
 		Assert.Equal(1, SaveGameManager.GetSaveData().mCurLevel);
 	}
 
@@ -156,9 +141,9 @@ public class Match3Tests
 		World.PlayFromTower();
 		Lay();
 		HeadlessConsole.Execute("click PauseButton");
-		Assert.True(World.RunUntil(() => Ready("QuitButton"), 3f));
+		Assert.True(World.RunUntil(() => World.Ready("QuitButton"), 3f));
 		HeadlessConsole.Execute("click QuitButton");
-		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == "Tower", 10f));
+		Assert.True(World.RunUntil(() => World.InScene("Tower"), 10f));
 		Headless.Advance(1f);
 		Assert.Equal(0, GameManagerIc.GetPlayStats().mPlrSaveData.mCurLevel);
 		Assert.Equal(0, SaveGameManager.GetSaveData().mCurLevel);

@@ -1,7 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 public class MiniGamesTests
@@ -13,33 +11,11 @@ public class MiniGamesTests
 		if (pLimits != null)
 			LevelDataMananger.GetLevelData("ToG1", pDifficulty, pLevel).mLoseVals = pLimits;
 		World.PlayFromTower();
-		return World.RunUntil(() => SceneManager.GetActiveScene().name == "MiniGames", 5f) && World.RunUntil(BoardReady, 6f);
-	}
-
-	static void Boot()
-	{
-		Headless.LoadScene("Logo");
-		Headless.Step(2);
-		PlrProfileManager.AddPlrProfile("Ann");
-		PlrProfileManager.SetCurrentProfile("Ann");
+		return World.RunUntil(() => World.InScene("MiniGames"), 5f) && World.RunUntil(BoardReady, 6f);
 	}
 
 	// every board sends the level-start sound once it takes input
 	static bool BoardReady() => World.Output.ToString().Contains("[sound] sfx_level_start (Sfx)");
-
-	static void Press(Vector3 pAt, Vector3? pTo = null)
-	{
-		HeadlessConsole.Execute($"down {pAt.x} {pAt.y}");
-		Vector3 lTo = pTo ?? pAt;
-		HeadlessConsole.Execute($"up {lTo.x} {lTo.y}");
-	}
-
-	static string Shown()
-	{
-		World.Output.GetStringBuilder().Clear();
-		HeadlessConsole.Execute("show");
-		return World.Output.ToString();
-	}
 
 	static PlayerSaveDataIc Saved() => SaveGameManager.GetSaveData();
 
@@ -61,7 +37,7 @@ public class MiniGamesTests
 	{
 		Assert.True(Play(8));
 		Assert.Equal(24, Cards().Length);
-		Assert.Contains("LoseLabel: text \"БЕЗ ОГРАНИЧЕНИЙ\"", Shown());
+		Assert.Contains("LoseLabel: text \"БЕЗ ОГРАНИЧЕНИЙ\"", World.Show());
 		foreach (IGrouping<int, FlipCards> lPair in Cards().GroupBy(c => c.mCardIndex).ToList())
 			TurnPair(lPair.First(), lPair.Last());
 		Assert.Contains("[sound] sfx_combine_anystone (Sfx)", World.Output.ToString());
@@ -70,9 +46,9 @@ public class MiniGamesTests
 		Assert.Equal(130000, Saved().mPlayerStats.mLevelStats[8].mScore);
 		Assert.True(Saved().mMemoryHelpCheck);
 
-		World.RunUntil(() => Headless.Find("WinDialog/Window/Score")?.GetComponent<Text>().text == "130000", 8f);
+		World.RunUntil(() => World.TextOf("WinDialog/Window/Score") == "130000", 8f);
 		HeadlessConsole.Execute("click ContinueButton");
-		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == "Tower", 30f));
+		Assert.True(World.RunUntil(() => World.InScene("Tower"), 30f));
 	}
 
 	[Fact]
@@ -121,17 +97,17 @@ public class MiniGamesTests
 	public void RunningOutOfMovesLosesSavesTheLossAndReturnsToTheTower()
 	{
 		Assert.True(Play(8, GameLoseCondition.MOVES, 0, new float[] { 2, 0 }));
-		Assert.Contains("LoseValue: text \"2\"", Shown());
+		Assert.Contains("LoseValue: text \"2\"", World.Show());
 		FlipCards[] lCards = Cards();
 		for (int i = 0; i < 2; i++)
 			TurnPair(lCards[2 * i], lCards.First(c => c.mCardIndex != lCards[2 * i].mCardIndex && !c.mIsFlipped));
 		Assert.Contains("[sound] sfx_game_over (Sfx)", World.Output.ToString());
 		Assert.True(World.RunUntil(() => Headless.Find("LoseDialog") != null, 8f));
 		Headless.Advance(1f);
-		Assert.Contains("Text: text \"Ходы закончились!\"", Shown());
+		Assert.Contains("Text: text \"Ходы закончились!\"", World.Show());
 		Assert.Equal(1, Saved().mPlayerStats.mLevelStats[8].mLosses);
 		Assert.Equal(8, Saved().mCurLevel);
-		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == "Tower", 10f));
+		Assert.True(World.RunUntil(() => World.InScene("Tower"), 10f));
 	}
 
 	[Fact]
@@ -141,13 +117,13 @@ public class MiniGamesTests
 		HeadlessConsole.Execute("click PauseButton");
 		float lTime = GameManagerIc.GetPlayStats().mPlayTimer;
 		Headless.Advance(1f);
-		Assert.Contains("ResumeButton: [button]", Shown());
-		Press(Cards()[0].transform.position);
+		Assert.Contains("ResumeButton: [button]", World.Show());
+		World.Press(Cards()[0].transform.position);
 		Headless.Advance(0.5f);
 		Assert.False(Cards()[0].mIsFlipped);
 		Assert.Equal(lTime, GameManagerIc.GetPlayStats().mPlayTimer);
 		HeadlessConsole.Execute("click ResumeButton");
-		Press(Cards()[0].transform.position);
+		World.Press(Cards()[0].transform.position);
 		Headless.Advance(0.5f);
 		Assert.True(Cards()[0].mIsFlipped);
 		Assert.True(GameManagerIc.GetPlayStats().mPlayTimer > lTime);
@@ -160,8 +136,8 @@ public class MiniGamesTests
 		PlayerPrefs.SetString("EditorPlayFile", "ToG1");
 		PlayerPrefs.SetInt("EditorPlayLevel", 5);
 		PlayerPrefs.SetInt("EditorLosingCond", (int)GameLoseCondition.NONE);
-		Boot();
-		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == "MiniGames", 20f));
+		World.BootAnn();
+		Assert.True(World.RunUntil(() => World.InScene("MiniGames"), 20f));
 		Assert.True(World.RunUntil(BoardReady, 6f));
 		HeadlessConsole.Execute("click PauseButton");
 		Headless.Advance(1f);
@@ -170,7 +146,7 @@ public class MiniGamesTests
 		Assert.Equal(1, GameManagerIc.GetPlayStats().mPlrSaveData.mJigsawPuzzleIx);
 		HeadlessConsole.Execute("click ContinueButton");
 		HeadlessConsole.Execute("click ContinueButton");
-		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == "GameEditor", 15f));
+		Assert.True(World.RunUntil(() => World.InScene("GameEditor"), 15f));
 		Assert.False(PlayerPrefs.HasKey("EditorPlayFile"));
 	}
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -12,13 +11,11 @@ public class TowerTests
 		World.NewPlayer((ref PlayerSaveDataIc s) => { s.mCurLevel = pLevel; s.mPlayerStats.mCountLevelsCompleted = pCompleted; s.mPlayerStats.mWholeTowerScroll = pWholeScroll; });
 	}
 
-	static bool Ready(string pButton) => Headless.Find(pButton)?.GetComponent<Button>().interactable == true;
-
 	static void OpenTower(int pLevel, int pCompleted = 0, bool pWholeScroll = false)
 	{
 		NewPlayer(pLevel, pCompleted, pWholeScroll);
 		Scenes.OpenAfterBoot("Tower");
-		Assert.True(World.RunUntil(() => Ready("TowerMenu/PlayButton"), 20f));
+		Assert.True(World.RunUntil(() => World.Ready("TowerMenu/PlayButton"), 20f));
 	}
 
 	static bool Shown(string pPanel) => Headless.Find(pPanel)?.GetComponent<CanvasGroup>().alpha > 0.99f;
@@ -37,9 +34,9 @@ public class TowerTests
 	public void PlayInTheMenuOpensTheTowerAtTheSavedLevel()
 	{
 		NewPlayer(5);
-		Assert.True(World.RunUntil(() => Ready("MainMenu/PlayButton"), 20f));
+		Assert.True(World.RunUntil(() => World.Ready("MainMenu/PlayButton"), 20f));
 		HeadlessConsole.Execute("click PlayButton");
-		Assert.True(World.RunUntil(() => Ready("TowerMenu/PlayButton"), 10f));
+		Assert.True(World.RunUntil(() => World.Ready("TowerMenu/PlayButton"), 10f));
 		HeadlessConsole.Execute("show");
 		Assert.Contains("scene: Tower", World.Output.ToString());
 		Assert.Contains("LevelTitle: text \"УРОВЕНЬ 5\"", World.Output.ToString());
@@ -73,7 +70,7 @@ public class TowerTests
 		HeadlessConsole.Execute("click UpButton");
 		Headless.Advance(2f);
 		Assert.Equal(lFloor, TowerGenerator.GetActiveTowerIndex());
-		Assert.False(Ready("UpButton"));
+		Assert.False(World.Ready("UpButton"));
 	}
 
 	[Fact]
@@ -90,7 +87,7 @@ public class TowerTests
 		Assert.False(Shown("OptionsPanel"));
 		HeadlessConsole.Execute("click AchievementsPanel/Dialog/BackButton");
 		HeadlessConsole.Execute("click MenuButton");
-		Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == "MainMenu", 5f));
+		Assert.True(World.RunUntil(() => World.InScene("MainMenu"), 5f));
 	}
 
 	[Fact]

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 // The engine stand-in is one world per process: tests run one at a time.
@@ -28,10 +31,7 @@ static class World
 	public static void NewPlayer(SaveEdit pEdit = null)
 	{
 		New();
-		Headless.LoadScene("Logo");
-		Headless.Step(2);
-		PlrProfileManager.AddPlrProfile("Ann");
-		PlrProfileManager.SetCurrentProfile("Ann");
+		BootAnn();
 		RunUntil(() => GameManagerIc.GetGameState() >= GameManagerIc.GameState.Logo, 5f);
 		GameManagerIc.LoadSaveGame();
 		PlayerSaveDataIc lSave = SaveGameManager.GetSaveData();
@@ -42,12 +42,52 @@ static class World
 		SaveGameManager.Save();
 	}
 
+	/// <summary>Starts the boot (the persistent managers) and makes Ann the current player.</summary>
+	public static void BootAnn()
+	{
+		Headless.LoadScene("Logo");
+		Headless.Step(2);
+		PlrProfileManager.AddPlrProfile("Ann");
+		PlrProfileManager.SetCurrentProfile("Ann");
+	}
+
 	/// <summary>Opens the tower and presses its Play button once it takes clicks.</summary>
 	public static void PlayFromTower()
 	{
 		Scenes.OpenAfterBoot("Tower");
-		RunUntil(() => Headless.Find("TowerMenu/PlayButton")?.GetComponent<UnityEngine.UI.Button>().interactable == true, 20f);
+		RunUntil(() => Ready("TowerMenu/PlayButton"), 20f);
 		HeadlessConsole.Execute("click TowerMenu/PlayButton");
+	}
+
+	public static bool InScene(string pName) => SceneManager.GetActiveScene().name == pName;
+
+	/// <summary>Whether the button is there and takes clicks.</summary>
+	public static bool Ready(string pButton) => Headless.Find(pButton)?.GetComponent<Button>().interactable == true;
+
+	/// <summary>The text an object shows (a Text or a TextMeshPro text); null when it is not there.</summary>
+	public static string TextOf(string pPath) => Headless.Find(pPath)?.GetComponent<Graphic>() switch
+	{
+		Text lText => lText.text,
+		TMP_Text lTmp => lTmp.text,
+		_ => null
+	};
+
+	/// <summary>The screen as the show command prints it.</summary>
+	public static string Show()
+	{
+		Output.GetStringBuilder().Clear();
+		HeadlessConsole.Execute("show");
+		return Output.ToString();
+	}
+
+	/// <summary>The player presses the mouse at pAt and lets go there or, dragged, at pTo.</summary>
+	public static void Press(Vector3 pAt, Vector3? pTo = null)
+	{
+		HeadlessConsole.Execute(FormattableString.Invariant($"down {pAt.x} {pAt.y}"));
+		if (pTo is Vector3 lTo)
+			HeadlessConsole.Execute(FormattableString.Invariant($"move {lTo.x} {lTo.y}"));
+		Vector3 lUp = pTo ?? pAt;
+		HeadlessConsole.Execute(FormattableString.Invariant($"up {lUp.x} {lUp.y}"));
 	}
 
 	/// <summary>Runs frames until the condition holds, at most pSeconds of game time.</summary>

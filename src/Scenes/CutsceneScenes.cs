@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -131,7 +130,7 @@ public static partial class Scenes
 		lDisplay.TextPosSmall = new Vector3(120f, 0f, 0f);
 		Cutscenes lCutscenes = lStory.AddComponent<Cutscenes>();
 		lCutscenes.mUIObjects = new GameObject[] { lDialog, lImage, lName, lLine, lHint, lNarration, lPanel };
-		lCutscenes.LevelInfoDialog = VillageLevelInfo(lCanvas);
+		lCutscenes.LevelInfoDialog = LevelInfoObj("LevelInfoDialog", lCanvas, "Heading", out _);
 		Sprite lElder = Art("portrait_elder");
 		lCutscenes.mCutsceneData = new CutsceneDataAk[] {
 			new CutsceneDataAk { mTriggerLevel = 0, mDialogs = new DlgDataAk[] {
@@ -142,31 +141,5 @@ public static partial class Scenes
 				new DlgDataAk { mSpeechText = "STORY_2_1" },
 				new DlgDataAk { mSpeakerName = "STORY_Elder", mSpeakerImg = lElder, mSpeechText = "STORY_2_2", mAction = "startgameonend" } } } };
 		lStory.AddComponent<ScreenShakerUI>().mUIObjs = new GameObject[] { lBack.gameObject, lDialog };
-	}
-
-	// LevelInfoPanel: [0] close, [2..5] goal counts, [6..9] goal icons, [10..13] goal slots,
-	// [14] lose label, [15] goal heading, [16] body, [18] lose value, [19] level heading
-	static GameObject VillageLevelInfo(GameObject pParent)
-	{
-		GameObject lPanel = Panel("LevelInfoDialog", pParent, false);
-		lPanel.GetComponent<CanvasGroup>().alpha = 0f;
-		LevelInfoPanel lInfo = lPanel.AddComponent<LevelInfoPanel>();
-		lInfo.TileSprite = Art("tile");
-		GameObject lBody = Panel("Dialog", lPanel);
-		GameObject[] lUI = new GameObject[20];
-		lUI[19] = Label("Heading", lBody).gameObject;
-		lUI[15] = Label("GoalHeading", lBody).gameObject;
-		for (int i = 0; i < 4; i++)
-		{
-			lUI[10 + i] = Panel("Goal" + (i + 1), lBody);
-			lUI[6 + i] = Add<Image>("Icon", lUI[10 + i]).gameObject;
-			lUI[2 + i] = Label("Count", lUI[10 + i]).gameObject;
-		}
-		lUI[14] = Label("LoseLabel", lBody).gameObject;
-		lUI[18] = Label("LoseValue", lBody).gameObject;
-		lUI[16] = lBody;
-		lUI[0] = Btn("CloseButton", lBody, "UI_Close", () => lInfo.OnButtonClick(0)).gameObject;
-		lInfo.UIObjs = new List<GameObject>(lUI);
-		return lPanel;
 	}
 }

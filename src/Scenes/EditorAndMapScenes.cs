@@ -166,7 +166,9 @@ public static partial class Scenes
 			lFlag.AddComponent<SimpleAnimImage>().mSprArray = new Sprite[] { Art("flag_0"), Art("flag_1") };
 			lUI[6 + i] = lIcon;
 		}
-		lUI[18] = MapInfoPanel(lRoot, lMap);
+		lUI[18] = LevelInfoObj("LevelInfoPanel", lRoot, "LevelHeading", out GameObject lInfoBody);
+		Btn("StartTimedButton", lInfoBody, "MAP_Timer", () => lMap.OnButtonClick(19));
+		Btn("StartButton", lInfoBody, "MAP_NoTimer", () => lMap.OnButtonClick(20));
 		lUI[3] = Panel("FadeToBlack", lRoot);
 		lUI[3].AddComponent<PanelFadeToBlack>().StartWithBlack = true;
 		lMap.mUIElements = lUI;
@@ -191,48 +193,40 @@ public static partial class Scenes
 		lSpawner.MainLevelPanel = Headless.Prefab("LevelPage");
 		Obj("Holder", Obj("Frame", lSpawner.MainLevelPanel));
 
-		GameObject lButton = Headless.Prefab("LevelButton");
-		lButton.AddComponent<RectTransform>();
-		LevelButton lLevel = lButton.AddComponent<LevelButton>();
-		lLevel.BgImage = lButton.AddComponent<Image>();
-		lButton.AddComponent<Button>();
-		lLevel.LevelNumber = Label("Number", lButton);
+		LevelButton lLevel = ButtonPrefab<LevelButton>("LevelButton", out Button _, out Text lNumber);
+		lLevel.BgImage = lLevel.GetComponent<Image>();
+		lLevel.LevelNumber = lNumber;
 		lLevel.StarsAchieved = new GameObject[3];
 		for (int i = 0; i < 3; i++)
 		{
-			lLevel.StarsAchieved[i] = Add<Image>("Star" + (i + 1), lButton).gameObject;
+			lLevel.StarsAchieved[i] = Add<Image>("Star" + (i + 1), lLevel.gameObject).gameObject;
 			lLevel.StarsAchieved[i].GetComponent<Image>().sprite = Art("star");
 		}
 		lLevel.BgImgCol = new Color[] { Color.white, new Color(1f, 0.9f, 0.3f, 1f), new Color(0.5f, 0.5f, 0.5f, 1f) };
-		lSpawner.EachLevelGameObject = lButton;
+		lSpawner.EachLevelGameObject = lLevel.gameObject;
 		return lSpawner;
 	}
 
-	// LevelInfoPanel.UIObjs: [2..5] goal counts, [6..9] goal icons, [10..13] goal slots, [14] limit label,
-	// [15] goal heading, [16] body, [18] limit value, [19] level heading
-	static GameObject MapInfoPanel(GameObject pParent, MapMenu pMap)
+	// LevelInfoPanel, hidden: UIObjs [0] close, [2..5] goal counts, [6..9] goal icons, [10..13] goal slots, [14] limit label,
+	// [15] goal heading, [16] body (pBody), [18] limit value, [19] level heading (named pHeading)
+	static GameObject LevelInfoObj(string pName, GameObject pParent, string pHeading, out GameObject pBody)
 	{
-		GameObject lPanel = Panel("LevelInfoPanel", pParent, false);
-		lPanel.GetComponent<CanvasGroup>().alpha = 0;
-		LevelInfoPanel lInfo = lPanel.AddComponent<LevelInfoPanel>();
+		LevelInfoPanel lInfo = ClearDialog<LevelInfoPanel>(pName, pParent, out pBody);
 		lInfo.TileSprite = Art("tile");
-		GameObject lDialog = Panel("Dialog", lPanel);
 		GameObject[] lUI = new GameObject[20];
-		lUI[16] = lDialog;
-		lUI[19] = Label("LevelHeading", lDialog).gameObject;
-		lUI[15] = Label("GoalHeading", lDialog).gameObject;
+		lUI[16] = pBody;
+		lUI[19] = Label(pHeading, pBody).gameObject;
+		lUI[15] = Label("GoalHeading", pBody).gameObject;
 		for (int i = 0; i < 4; i++)
 		{
-			lUI[10 + i] = Panel("Goal" + (i + 1), lDialog);
-			lUI[2 + i] = Label("Count", lUI[10 + i]).gameObject;
+			lUI[10 + i] = Panel("Goal" + (i + 1), pBody);
 			lUI[6 + i] = Add<Image>("Icon", lUI[10 + i]).gameObject;
+			lUI[2 + i] = Label("Count", lUI[10 + i]).gameObject;
 		}
-		lUI[14] = Label("LimitLabel", lDialog).gameObject;
-		lUI[18] = Label("LimitValue", lDialog).gameObject;
+		lUI[14] = Label("LoseLabel", pBody).gameObject;
+		lUI[18] = Label("LoseValue", pBody).gameObject;
+		lUI[0] = Btn("CloseInfoButton", pBody, "UI_Close", () => lInfo.OnButtonClick(0)).gameObject;
 		lInfo.UIObjs = new List<GameObject>(lUI);
-		Btn("CloseInfoButton", lDialog, "UI_Close", () => lInfo.OnButtonClick(0));
-		Btn("StartTimedButton", lDialog, "MAP_Timer", () => pMap.OnButtonClick(19));
-		Btn("StartButton", lDialog, "MAP_NoTimer", () => pMap.OnButtonClick(20));
-		return lPanel;
+		return lInfo.gameObject;
 	}
 }

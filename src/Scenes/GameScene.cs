@@ -1,5 +1,6 @@
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static partial class Scenes
@@ -164,14 +165,7 @@ public static partial class Scenes
 		lUI[31] = Add<ParticleSystem>("EssenceParticles", lHudObj).gameObject;
 		Btn("PauseButton", lHudObj, null, () => lHud.OnButtonPress(8));
 
-		GameObject lPause = Panel("PauseMenu", pCanvas, false);
-		lPause.GetComponent<CanvasGroup>().alpha = 0f;
-		GameObject lPauseDialog = Panel("Dialog", lPause);
-		lPause.AddComponent<UIInGameMenu>().mUIObjects = new GameObject[] { lPauseDialog };
-		Btn("ResumeButton", lPauseDialog, "MG_Resume", () => lHud.OnButtonPress(11));
-		Btn("OptionsButton", lPauseDialog, "MENU_Options", () => lHud.OnButtonPress(10));
-		Btn("QuitButton", lPauseDialog, "MG_Quit", () => lHud.OnButtonPress(9));
-		lUI[12] = lPause;
+		lUI[12] = PauseMenu(pCanvas, lHud.OnButtonPress, 11, 10, 9).gameObject;
 		lUI[14] = OptionsPanelObj(pCanvas);
 
 		lHud.UIObjs = lUI;
@@ -180,6 +174,17 @@ public static partial class Scenes
 		lHud.PosStart = new Vector2(0f, 150f);
 		lHud.PosEnd = Vector2.zero;
 		return lHud;
+	}
+
+	// a HUD's pause menu, hidden: its body is mUIObjects[0]; its buttons call pOnButton with the ids given
+	static UIInGameMenu PauseMenu(GameObject pCanvas, UnityAction<int> pOnButton, int pResume, int pOptions, int pQuit)
+	{
+		UIInGameMenu lMenu = ClearDialog<UIInGameMenu>("PauseMenu", pCanvas, out GameObject lDialog);
+		lMenu.mUIObjects = new GameObject[] { lDialog };
+		Btn("ResumeButton", lDialog, "MG_Resume", () => pOnButton(pResume));
+		Btn("OptionsButton", lDialog, "MENU_Options", () => pOnButton(pOptions));
+		Btn("QuitButton", lDialog, "MG_Quit", () => pOnButton(pQuit));
+		return lMenu;
 	}
 
 	// VisualEffectsManagerAk and its pooled effects; life +1/-1 texts fly to the moves left, star essence to goal slot 1
@@ -269,26 +274,38 @@ public static partial class Scenes
 	// UIWinDialogSimple: [0] window, [1] score, [3] score icon (a Text), [4] title, [5]/[9] background stars, [6]-[8] stars
 	static UIWinDialogSimple WinDialogSimpleObj(GameObject pParent)
 	{
-		GameObject lDialog = Panel("WinDialog", pParent, false);
-		lDialog.GetComponent<CanvasGroup>().alpha = 0f;
-		UIWinDialogSimple lWin = lDialog.AddComponent<UIWinDialogSimple>();
-		GameObject lWindow = Panel("Window", lDialog);
 		GameObject[] lUI = new GameObject[10];
-		lUI[0] = lWindow;
-		lUI[4] = Label("Title", lWindow, "MG_LevelComplete").gameObject;
-		lUI[5] = Add<Image>("BgStar1", lWindow).gameObject;
-		lUI[9] = Add<Image>("BgStar2", lWindow).gameObject;
-		lUI[3] = Label("ScoreIcon", lWindow).gameObject;
-		lUI[1] = Label("Score", lWindow).gameObject;
-		for (int i = 0; i < 3; i++)
-		{
-			lUI[6 + i] = Panel("Star" + (i + 1), lWindow);
-			lUI[6 + i].GetComponent<CanvasGroup>().alpha = 0f;
-			lUI[6 + i].AddComponent<Image>().sprite = Art("win_star");
-		}
-		Btn("ContinueButton", lWindow, "MG_Continue", () => lWin.OnClick(0));
-		Btn("ExitButton", lWindow, "MG_Exit", () => lWin.OnClick(1));
+		UIWinDialogSimple lWin = WinDialog<UIWinDialogSimple>(pParent, lUI, 3, "MG_LevelComplete", null);
+		WinButtons(lUI[0], "MG_Continue", lWin.OnClick, true);
 		lWin.mUIObjects = lUI;
 		return lWin;
+	}
+
+	// a win dialog T, hidden, and its window: pUI[0] the window, [1] the score, then from pAt the score label (a Text,
+	// pScoreTerm), the title, a background star, the three stars and the other background star
+	static T WinDialog<T>(GameObject pParent, GameObject[] pUI, int pAt, string pTitleTerm, string pScoreTerm) where T : Component
+	{
+		T lWin = ClearDialog<T>("WinDialog", pParent, out GameObject lWindow, false, "Window");
+		pUI[0] = lWindow;
+		pUI[pAt + 1] = Label("Title", lWindow, pTitleTerm).gameObject;
+		pUI[pAt] = Label("ScoreIcon", lWindow, pScoreTerm).gameObject;
+		pUI[1] = Label("Score", lWindow).gameObject;
+		pUI[pAt + 2] = Add<Image>("BgStar1", lWindow).gameObject;
+		pUI[pAt + 6] = Add<Image>("BgStar2", lWindow).gameObject;
+		for (int i = 0; i < 3; i++)
+		{
+			pUI[pAt + 3 + i] = Panel("Star" + (i + 1), lWindow);
+			pUI[pAt + 3 + i].GetComponent<CanvasGroup>().alpha = 0f;
+			pUI[pAt + 3 + i].AddComponent<Image>().sprite = Art("win_star");
+		}
+		return lWin;
+	}
+
+	// the win dialog's last buttons: Continue (pOnClick(0)) and, with pExit, Exit (pOnClick(1))
+	static void WinButtons(GameObject pWindow, string pContinueTerm, UnityAction<int> pOnClick, bool pExit)
+	{
+		Btn("ContinueButton", pWindow, pContinueTerm, () => pOnClick(0));
+		if (pExit)
+			Btn("ExitButton", pWindow, "MG_Exit", () => pOnClick(1));
 	}
 }

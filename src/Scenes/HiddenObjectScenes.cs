@@ -68,7 +68,7 @@ public static partial class Scenes
 		InfoDisplayTop lInfo = Panel("InfoTop", lCanvas).AddComponent<InfoDisplayTop>();
 		lInfo.GetComponent<CanvasGroup>().alpha = 0;
 		lInfo.mText = Label("Text", lInfo.gameObject);
-		lUI.mWinDialog = HOGWinDialog(lCanvas);
+		lUI.mWinDialog = WinDialogObj(lCanvas, "HOG_WinTitle", "HOG_Score", "HOG_Continue", false);
 		TutorialElements(lCanvas, "TutorialPanel");
 		lUI.mFader = Panel("Fader", lCanvas);
 		lUI.mFader.AddComponent<PanelFadeToBlack>().StartWithBlack = true;
@@ -92,56 +92,6 @@ public static partial class Scenes
 		lPickable.mObjData = new HOGSceneOBJI.SceneObjectData { mId = pName, mName = "HOG_" + pName, mEvents = new string[] { "ObjectActivatedHOG" } };
 		lPickable.mObjDataStatic = new HOGSceneOBJI.SceneObjectDataStatic { mObjs = new GameObject[] { lCopy } };
 		return lObj;
-	}
-
-	/// <summary>
-	/// UIWinDialog, hidden until shown (mUIObjects as it reads them; the wood, iron and stone
-	/// counters are never reached): trophy part first, then the door part with the tower's fill bar.
-	/// </summary>
-	static GameObject HOGWinDialog(GameObject pCanvas)
-	{
-		GameObject lDialog = Panel("WinDialog", pCanvas, false);
-		UIWinDialog lWin = lDialog.AddComponent<UIWinDialog>();
-		GameObject lWindow = Panel("Window", lDialog);
-		GameObject[] lUI = new GameObject[21];
-		lUI[0] = lWindow;
-		lUI[12] = Label("Title", lWindow, "HOG_WinTitle").gameObject;
-		lUI[11] = Label("ScoreLabel", lWindow, "HOG_Score").gameObject;
-		lUI[1] = Label("Score", lWindow).gameObject;
-		lUI[10] = Obj("GoldIcon", lWindow);
-		lUI[5] = Label("Gold", lWindow).gameObject;
-		lUI[13] = Obj("BackStars1", lWindow);
-		lUI[17] = Obj("BackStars2", lWindow);
-		for (int i = 0; i < 3; i++)
-		{
-			lUI[14 + i] = Panel("Star" + (i + 1), lWindow);
-			lUI[14 + i].GetComponent<CanvasGroup>().alpha = 0;
-			lUI[14 + i].AddComponent<Image>().sprite = Art("win_star");
-		}
-		lUI[18] = Add<ParticleSystem>("Particles", lWindow).gameObject;
-
-		GameObject lTrophy = Panel("Trophy", lWindow);
-		lTrophy.AddComponent<FadeCanvasGroupPanel>().mUIObjects = new GameObject[] { lTrophy };
-		lTrophy.AddComponent<UIWinDialogPanelTrophy>().ObjParticleSystem = Add<ParticleSystem>("Particles", lTrophy).gameObject;
-		lUI[19] = lTrophy;
-
-		GameObject lDoor = Panel("Door", lWindow, false);
-		lDoor.AddComponent<FadeCanvasGroupPanel>().mUIObjects = new GameObject[] { lDoor };
-		UIWindialogPanelDoor lDoorCtrl = lDoor.AddComponent<UIWindialogPanelDoor>();
-		lDoorCtrl.ObjFiller = Add<Image>("Fill", lDoor).gameObject;
-		lDoorCtrl.ObjFillerHiLight = Add<Image>("FillHighlight", lDoor).gameObject;
-		lDoorCtrl.ObjFillerCollide = Add<Image>("FillHit", lDoor).gameObject;
-		lDoorCtrl.ObjLock = Add<Image>("Lock", lDoor).gameObject;
-		lDoorCtrl.ObjLockGlow = Add<Image>("LockGlow", lDoor).gameObject;
-		lDoorCtrl.ObjLockUnlocked = Add<Image>("LockOpen", lDoor).gameObject;
-		lDoorCtrl.ObjAnimStart = Add<Image>("EssenceStart", lDoor).gameObject;
-		lDoorCtrl.PrefabStarEssenceCollision = Headless.Prefab("EssenceHit");
-		lDoorCtrl.PrefabStarEssenceCollision.AddComponent<RectTransform>();
-		lUI[20] = lDoor;
-
-		Btn("ContinueButton", lWindow, "HOG_Continue", () => lWin.OnClick(0));
-		lWin.mUIObjects = lUI;
-		return lDialog;
 	}
 
 	/// <summary>

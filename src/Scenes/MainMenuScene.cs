@@ -59,35 +59,26 @@ public static partial class Scenes
 
 	static GameObject ProfilePanelObj(GameObject pParent)
 	{
-		GameObject lPanel = Panel("ProfilePanel", pParent);
-		lPanel.GetComponent<CanvasGroup>().alpha = 0;
-		ProfilePanel lProfiles = lPanel.AddComponent<ProfilePanel>();
-		GameObject lDialog = Panel("Dialog", lPanel);
+		ProfilePanel lProfiles = ClearDialog<ProfilePanel>("ProfilePanel", pParent, out GameObject lDialog, true);
 		Label("Title", lDialog, "PROF_Title");
 		lProfiles.mUIObjects = new GameObject[] {
 			Btn("AddButton", lDialog, "PROF_Add", () => lProfiles.OnButtonPressed(0)).gameObject,
 			Btn("RemoveButton", lDialog, "PROF_Remove", () => lProfiles.OnButtonPressed(1)).gameObject,
 			Btn("DoneButton", lDialog, "PROF_Done", () => lProfiles.OnButtonPressed(2)).gameObject,
 			Panel("Players", lDialog), lDialog };
-		GameObject lRow = Headless.Prefab("PlayerName");
-		lRow.AddComponent<RectTransform>();
-		lRow.AddComponent<Image>();
-		ProfilePanelPlrNamePrefab lRowCtrl = lRow.AddComponent<ProfilePanelPlrNamePrefab>();
-		lRowCtrl.Button = lRow.AddComponent<Button>();
-		lRowCtrl.ButtonText = Label("Text", lRow);
-		lProfiles.PlayerDataPrefab = lRow;
+		ProfilePanelPlrNamePrefab lRow = ButtonPrefab<ProfilePanelPlrNamePrefab>("PlayerName", out Button lRowButton, out Text lRowText);
+		lRow.Button = lRowButton;
+		lRow.ButtonText = lRowText;
+		lProfiles.PlayerDataPrefab = lRow.gameObject;
 		lProfiles.PrefabTextEntry = TextEntryDialog();
 		lProfiles.PrefabDlgYesNo = YesNoDialog();
 		lProfiles.PrefabDlgInfo = InfoDialog();
-		return lPanel;
+		return lProfiles.gameObject;
 	}
 
 	static GameObject OptionsPanelObj(GameObject pParent)
 	{
-		GameObject lPanel = Panel("OptionsPanel", pParent);
-		lPanel.GetComponent<CanvasGroup>().alpha = 0;
-		OptionsPanel lOptions = lPanel.AddComponent<OptionsPanel>();
-		GameObject lDialog = Panel("Dialog", lPanel);
+		OptionsPanel lOptions = ClearDialog<OptionsPanel>("OptionsPanel", pParent, out GameObject lDialog, true);
 		Label("Title", lDialog, "OPT_Title");
 		Slider lMusic = Add<Slider>("MusicSlider", lDialog);
 		lMusic.onValueChanged.AddListener(lOptions.OnChangeGameVolumeSlider);
@@ -113,27 +104,21 @@ public static partial class Scenes
 			Tgl("FastToggle", lGraphics.gameObject, "OPT_Fast", pOn => lOptions.OnToggleGraphics(0), lGraphics).gameObject,
 			Tgl("HighToggle", lGraphics.gameObject, "OPT_High", pOn => lOptions.OnToggleGraphics(1), lGraphics).gameObject,
 			lLanguage.gameObject };
-		return lPanel;
+		return lOptions.gameObject;
 	}
 
 	static GameObject AchievementsPanelObj(GameObject pParent)
 	{
-		GameObject lPanel = Panel("AchievementsPanel", pParent);
-		lPanel.GetComponent<CanvasGroup>().alpha = 0;
-		PanelAchievements lAchievements = lPanel.AddComponent<PanelAchievements>();
-		GameObject lDialog = Panel("Dialog", lPanel);
+		PanelAchievements lAchievements = ClearDialog<PanelAchievements>("AchievementsPanel", pParent, out GameObject lDialog, true);
 		Label("Title", lDialog, "ACHP_Title");
-		GameObject lSingle = Panel("Achievement", lPanel);
-		lSingle.GetComponent<CanvasGroup>().alpha = 0;
-		lSingle.AddComponent<Image>();
-		PanelIndividualAchievements lOne = lSingle.AddComponent<PanelIndividualAchievements>();
-		GameObject lOneDialog = Panel("Dialog", lSingle);
+		PanelIndividualAchievements lOne = ClearDialog<PanelIndividualAchievements>("Achievement", lAchievements.gameObject, out GameObject lOneDialog, true);
+		lOne.gameObject.AddComponent<Image>();
 		lOne.mUIObjects = new GameObject[] {
 			Btn("BackButton", lOneDialog, "ACHP_Back", () => lOne.OnButtonPressed(0)).gameObject, lOneDialog,
 			Add<Image>("Star", lOneDialog).gameObject, Add<Image>("Rainbow", lOneDialog).gameObject,
 			Add<Image>("Image", lOneDialog).gameObject, Add<Image>("Glow", lOneDialog).gameObject,
 			Label("Name", lOneDialog).gameObject, Label("Description", lOneDialog).gameObject };
-		lAchievements.mUIObjects = new GameObject[] { Btn("BackButton", lDialog, "ACHP_Back", () => lAchievements.OnButtonPressed(0)).gameObject, lDialog, lSingle };
+		lAchievements.mUIObjects = new GameObject[] { Btn("BackButton", lDialog, "ACHP_Back", () => lAchievements.OnButtonPressed(0)).gameObject, lDialog, lOne.gameObject };
 		int lCount = (int)PlrAchievementsManager.AchievementIDs.AchievementCount;
 		lAchievements.mAchievements = new GameObject[lCount];
 		lAchievements.mAchievementSprites = new Sprite[lCount];
@@ -145,18 +130,25 @@ public static partial class Scenes
 			lAchievements.mAchievementSprites[i] = Art("ach_locked_" + lName);
 			lAchievements.mUnlockedAchievementSprites[i] = Art("ach_" + lName);
 		}
-		return lPanel;
+		return lAchievements.gameObject;
+	}
+
+	// a dialog made as a prefab: a fading panel with its controller T and its body, "Dialog" (pBody)
+	static T DialogPrefab<T>(string pName, out GameObject pBody) where T : Component
+	{
+		GameObject lDialog = Headless.Prefab(pName);
+		lDialog.AddComponent<RectTransform>();
+		lDialog.AddComponent<CanvasGroup>();
+		T lCtrl = lDialog.AddComponent<T>();
+		pBody = Panel("Dialog", lDialog);
+		return lCtrl;
 	}
 
 	// DialogTextEntry: [0] input, [1] OK, [2] Cancel, [3] body, [4] instruction, [5] OK+Cancel panel,
 	// [6] OK-only panel, [7] OK (alone), [8..10] the button texts
 	static GameObject TextEntryDialog()
 	{
-		GameObject lDialog = Headless.Prefab("DialogTextEntry");
-		lDialog.AddComponent<RectTransform>();
-		lDialog.AddComponent<CanvasGroup>();
-		DialogTextEntry lEntry = lDialog.AddComponent<DialogTextEntry>();
-		GameObject lBody = Panel("Dialog", lDialog);
+		DialogTextEntry lEntry = DialogPrefab<DialogTextEntry>("DialogTextEntry", out GameObject lBody);
 		GameObject lBoth = Panel("OkCancel", lBody);
 		GameObject lOne = Panel("OkOnly", lBody);
 		Button lOk1 = Btn("OkButton", lBoth, null, () => lEntry.OnButtonPressed(1));
@@ -165,34 +157,26 @@ public static partial class Scenes
 		lEntry.mUIObjects = new GameObject[] { Add<InputField>("NameInput", lBody).gameObject, lOk1.gameObject, lCancel.gameObject, lBody,
 			Label("Instruction", lBody).gameObject, lBoth, lOne, lOk2.gameObject,
 			Label("Text", lOk1.gameObject).gameObject, Label("Text", lOk2.gameObject).gameObject, Label("Text", lCancel.gameObject).gameObject };
-		return lDialog;
+		return lEntry.gameObject;
 	}
 
 	// DialogYesNo: [0] OK, [1] Cancel, [2] body, [3] instruction, [4] OK text, [5] Cancel text
 	static GameObject YesNoDialog()
 	{
-		GameObject lDialog = Headless.Prefab("DialogYesNo");
-		lDialog.AddComponent<RectTransform>();
-		lDialog.AddComponent<CanvasGroup>();
-		DialogYesNo lYesNo = lDialog.AddComponent<DialogYesNo>();
-		GameObject lBody = Panel("Dialog", lDialog);
+		DialogYesNo lYesNo = DialogPrefab<DialogYesNo>("DialogYesNo", out GameObject lBody);
 		Button lOk = Btn("YesButton", lBody, null, () => lYesNo.OnButtonPressed(0));
 		Button lCancel = Btn("NoButton", lBody, null, () => lYesNo.OnButtonPressed(1));
 		lYesNo.mUIObjects = new GameObject[] { lOk.gameObject, lCancel.gameObject, lBody, Label("Instruction", lBody).gameObject,
 			Label("Text", lOk.gameObject).gameObject, Label("Text", lCancel.gameObject).gameObject };
-		return lDialog;
+		return lYesNo.gameObject;
 	}
 
 	// DialogInfo: [0] OK, [1] body, [2] instruction, [3] OK text
 	static GameObject InfoDialog()
 	{
-		GameObject lDialog = Headless.Prefab("DialogInfo");
-		lDialog.AddComponent<RectTransform>();
-		lDialog.AddComponent<CanvasGroup>();
-		DialogInfo lInfo = lDialog.AddComponent<DialogInfo>();
-		GameObject lBody = Panel("Dialog", lDialog);
+		DialogInfo lInfo = DialogPrefab<DialogInfo>("DialogInfo", out GameObject lBody);
 		Button lOk = Btn("OkButton", lBody, null, () => lInfo.OnButtonPressed(0));
 		lInfo.mUIObjects = new GameObject[] { lOk.gameObject, lBody, Label("Instruction", lBody).gameObject, Label("Text", lOk.gameObject).gameObject };
-		return lDialog;
+		return lInfo.gameObject;
 	}
 }

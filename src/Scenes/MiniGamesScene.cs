@@ -37,16 +37,10 @@ public static partial class Scenes
 		lHudCtrl.PosStart = new Vector2(0f, 150f);
 		lHudCtrl.PosEnd = Vector2.zero;
 
-		GameObject lPause = Panel("PauseMenu", lCanvas, false);
-		lPause.GetComponent<CanvasGroup>().alpha = 0f;
-		GameObject lPauseDialog = Panel("Dialog", lPause);
-		lPause.AddComponent<UIInGameMenu>().mUIObjects = new GameObject[] { lPauseDialog };
-		Btn("ResumeButton", lPauseDialog, "MG_Resume", () => lHudCtrl.OnButtonPress(7));
-		Btn("OptionsButton", lPauseDialog, "MENU_Options", () => lHudCtrl.OnButtonPress(6));
-		Btn("QuitButton", lPauseDialog, "MG_Quit", () => lHudCtrl.OnButtonPress(5));
+		UIInGameMenu lPause = PauseMenu(lCanvas, lHudCtrl.OnButtonPress, 7, 6, 5);
 		// skipping wins only in play, so the button resumes first
-		Btn("SkipButton", lPauseDialog, "MG_Skip", () => lHudCtrl.OnButtonPress(7)).onClick.AddListener(() => lHudCtrl.OnButtonPress(10));
-		lHudCtrl.UIObjs[8] = lPause;
+		Btn("SkipButton", lPause.mUIObjects[0], "MG_Skip", () => lHudCtrl.OnButtonPress(7)).onClick.AddListener(() => lHudCtrl.OnButtonPress(10));
+		lHudCtrl.UIObjs[8] = lPause.gameObject;
 		lHudCtrl.UIObjs[9] = OptionsPanelObj(lCanvas);
 
 		// TutorialScript takes child 0 as the help background and child 1 as the balloon
@@ -58,7 +52,7 @@ public static partial class Scenes
 		lBalloonCtrl.TextDescription = Label("Description", lBalloon);
 		lTut.AddComponent<MiniGameHelp>().mHelpPanel = lBalloonCtrl;
 
-		lGame.mWinDialog = WinDialogObj(lCanvas);
+		lGame.mWinDialog = WinDialogObj(lCanvas, "MG_LevelComplete", null, "MG_Continue", true);
 		lGame.mLoseDialog = LoseDialogObj(lCanvas);
 
 		GameObject lFader = Panel("FadeToBlack", lCanvas);
@@ -182,41 +176,26 @@ public static partial class Scenes
 		return lObj;
 	}
 
-	// UIWinDialog: [0] window, [1]-[5] score/wood/iron/stone/gold, [7]-[10] their icons, [11] score icon,
-	// [12] title, [13]/[17] background stars, [14]-[16] stars, [18] particles, [19] trophy panel, [20] door panel
-	static GameObject WinDialogObj(GameObject pParent)
+	// UIWinDialog: [0] window, [1] score, [5] gold, [10] its icon, [11] score label, [12] title, [13]/[17] background stars,
+	// [14]-[16] stars, [18] particles, [19] trophy panel, [20] door panel with the tower's fill bar; the wood, iron and
+	// stone counters ([2]-[4], [7]-[9]) are never reached
+	static GameObject WinDialogObj(GameObject pParent, string pTitleTerm, string pScoreTerm, string pContinueTerm, bool pExit)
 	{
-		GameObject lDialog = Panel("WinDialog", pParent, false);
-		lDialog.GetComponent<CanvasGroup>().alpha = 0f;
-		UIWinDialog lWin = lDialog.AddComponent<UIWinDialog>();
-		GameObject lWindow = Panel("Window", lDialog);
 		GameObject[] lUI = new GameObject[21];
-		lUI[0] = lWindow;
-		string[] lNames = { "Score", "Wood", "Iron", "Stone", "Gold" };
-		for (int i = 0; i < 5; i++)
-			lUI[1 + i] = Label(lNames[i], lWindow).gameObject;
-		for (int i = 1; i < 5; i++)
-			lUI[6 + i] = Add<Image>(lNames[i] + "Icon", lWindow).gameObject;
-		lUI[11] = Label("ScoreIcon", lWindow).gameObject;
-		lUI[12] = Label("Title", lWindow, "MG_LevelComplete").gameObject;
-		lUI[13] = Add<Image>("BgStar1", lWindow).gameObject;
-		lUI[17] = Add<Image>("BgStar2", lWindow).gameObject;
-		for (int i = 0; i < 3; i++)
-		{
-			lUI[14 + i] = Panel("Star" + (i + 1), lWindow);
-			lUI[14 + i].GetComponent<CanvasGroup>().alpha = 0f;
-			lUI[14 + i].AddComponent<Image>();
-		}
+		UIWinDialog lWin = WinDialog<UIWinDialog>(pParent, lUI, 11, pTitleTerm, pScoreTerm);
+		GameObject lWindow = lUI[0];
+		lUI[5] = Label("Gold", lWindow).gameObject;
+		lUI[10] = Add<Image>("GoldIcon", lWindow).gameObject;
 		lUI[18] = Add<ParticleSystem>("Particles", lWindow).gameObject;
 
 		GameObject lTrophy = Panel("TrophyPanel", lWindow);
-		lTrophy.AddComponent<FadeCanvasGroupPanel>().mUIObjects = new GameObject[] { lTrophy, null };
+		lTrophy.AddComponent<FadeCanvasGroupPanel>().mUIObjects = new GameObject[] { lTrophy };
 		lTrophy.AddComponent<UIWinDialogPanelTrophy>().ObjParticleSystem = Add<ParticleSystem>("TrophyParticles", lTrophy).gameObject;
 		lUI[19] = lTrophy;
 
 		GameObject lDoor = Panel("DoorPanel", lWindow, false);
 		lDoor.GetComponent<CanvasGroup>().alpha = 0f;
-		lDoor.AddComponent<FadeCanvasGroupPanel>().mUIObjects = new GameObject[] { lDoor, null };
+		lDoor.AddComponent<FadeCanvasGroupPanel>().mUIObjects = new GameObject[] { lDoor };
 		UIWindialogPanelDoor lDoorCtrl = lDoor.AddComponent<UIWindialogPanelDoor>();
 		lDoorCtrl.ObjLock = Add<Image>("Lock", lDoor).gameObject;
 		lDoorCtrl.ObjLockUnlocked = Add<Image>("LockUnlocked", lDoor).gameObject;
@@ -225,28 +204,23 @@ public static partial class Scenes
 		lDoorCtrl.ObjFillerHiLight = Add<Image>("FillHighlight", lDoor).gameObject;
 		lDoorCtrl.ObjFillerCollide = Add<Image>("FillCollide", lDoor).gameObject;
 		lDoorCtrl.ObjAnimStart = Add<Image>("StarEssence", lDoor).gameObject;
-		GameObject lHit = Headless.Prefab("StarEssenceHit");
-		lHit.AddComponent<RectTransform>();
-		lDoorCtrl.PrefabStarEssenceCollision = lHit;
+		lDoorCtrl.PrefabStarEssenceCollision = Headless.Prefab("StarEssenceHit");
+		lDoorCtrl.PrefabStarEssenceCollision.AddComponent<RectTransform>();
 		lUI[20] = lDoor;
 
-		Btn("ContinueButton", lWindow, "MG_Continue", () => lWin.OnClick(0));
-		Btn("ExitButton", lWindow, "MG_Exit", () => lWin.OnClick(1));
+		WinButtons(lWindow, pContinueTerm, lWin.OnClick, pExit);
 		lWin.mUIObjects = lUI;
-		return lDialog;
+		return lWin.gameObject;
 	}
 
 	// UILoseDialog: [0] pulsing background, [1] dialog, [2] the reason text
 	static GameObject LoseDialogObj(GameObject pParent)
 	{
-		GameObject lDialog = Panel("LoseDialog", pParent, false);
-		lDialog.GetComponent<CanvasGroup>().alpha = 0f;
-		UILoseDialog lLose = lDialog.AddComponent<UILoseDialog>();
-		GameObject lBox = Panel("Dialog", lDialog);
+		UILoseDialog lLose = ClearDialog<UILoseDialog>("LoseDialog", pParent, out GameObject lBox);
 		GameObject lText = Obj("Text", lBox);
 		lText.AddComponent<TextMeshProUGUI>();
 		lText.AddComponent<LocalizationHelper>();
-		lLose.mUIObjects = new GameObject[] { Add<Image>("Background", lDialog).gameObject, lBox, lText };
-		return lDialog;
+		lLose.mUIObjects = new GameObject[] { Add<Image>("Background", lLose.gameObject).gameObject, lBox, lText };
+		return lLose.gameObject;
 	}
 }

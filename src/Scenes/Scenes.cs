@@ -70,6 +70,16 @@ public static partial class Scenes
 		return lObj;
 	}
 
+	/// <summary>A dialog T that waits clear, and hidden unless pActive, until the code fades it in; and its body (pBody).</summary>
+	static T ClearDialog<T>(string pName, GameObject pParent, out GameObject pBody, bool pActive = false, string pBodyName = "Dialog") where T : Component
+	{
+		GameObject lDialog = Panel(pName, pParent, pActive);
+		lDialog.GetComponent<CanvasGroup>().alpha = 0f;
+		T lCtrl = lDialog.AddComponent<T>();
+		pBody = Panel(pBodyName, lDialog);
+		return lCtrl;
+	}
+
 	/// <summary>A text; with a term, LocalizationHelper fills it in the current language.</summary>
 	static Text Label(string pName, GameObject pParent, string pTerm = null)
 	{
@@ -77,6 +87,18 @@ public static partial class Scenes
 		if (pTerm != null)
 			lText.gameObject.AddComponent<LocalizationHelper>().TextID = pTerm;
 		return lText;
+	}
+
+	/// <summary>A button made as a prefab: its image, its controller T, the Button and its text (pButton, pText).</summary>
+	static T ButtonPrefab<T>(string pName, out Button pButton, out Text pText) where T : Component
+	{
+		GameObject lObj = Headless.Prefab(pName);
+		lObj.AddComponent<RectTransform>();
+		lObj.AddComponent<Image>();
+		T lCtrl = lObj.AddComponent<T>();
+		pButton = lObj.AddComponent<Button>();
+		pText = Label("Text", lObj);
+		return lCtrl;
 	}
 
 	static Button Btn(string pName, GameObject pParent, string pTerm, UnityAction pOnClick)

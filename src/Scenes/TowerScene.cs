@@ -49,9 +49,8 @@ public static partial class Scenes
 	// a FadeCanvasGroupPanel dialog, hidden: [0] itself, [1] its body (returned)
 	static GameObject FadingDialog(string pName, GameObject pParent, string pTitleTerm)
 	{
-		GameObject lPanel = Panel(pName, pParent, false);
-		GameObject lBody = Panel("Dialog", lPanel);
-		lPanel.AddComponent<FadeCanvasGroupPanel>().mUIObjects = new GameObject[] { lPanel, lBody };
+		FadeCanvasGroupPanel lPanel = ClearDialog<FadeCanvasGroupPanel>(pName, pParent, out GameObject lBody);
+		lPanel.mUIObjects = new GameObject[] { lPanel.gameObject, lBody };
 		Label("Title", lBody, pTitleTerm);
 		return lBody;
 	}
@@ -63,13 +62,10 @@ public static partial class Scenes
 		UILevelChooseDialog lChooser = lBody.transform.parent.gameObject.AddComponent<UILevelChooseDialog>();
 		lChooser.ContentParent = Obj("Levels", lBody);
 		Btn("CloseButton", lBody, "UI_Close", () => lChooser.OnButtonClose(0));
-		GameObject lButton = Headless.Prefab("LevelButton");
-		lButton.AddComponent<RectTransform>();
-		lButton.AddComponent<Image>();
-		UILevelChooserButton lRef = lButton.AddComponent<UILevelChooserButton>();
-		lRef.mButton = lButton.AddComponent<Button>();
-		lRef.mTextLvlNo = Label("Text", lButton);
-		lChooser.PrefabButton = lButton;
+		UILevelChooserButton lRef = ButtonPrefab<UILevelChooserButton>("LevelButton", out Button lButton, out Text lText);
+		lRef.mButton = lButton;
+		lRef.mTextLvlNo = lText;
+		lChooser.PrefabButton = lRef.gameObject;
 		return lChooser.gameObject;
 	}
 

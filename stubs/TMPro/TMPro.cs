@@ -1,6 +1,5 @@
 // Stand-in for TextMeshPro: TMP_Text, TextMeshProUGUI, TextMeshPro and TMP_InputField (text, colour, a plain glyph-box bounds, input events).
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -37,37 +36,5 @@ namespace TMPro
 
 	public class TextMeshPro : TMP_Text { }
 
-	public class TMP_InputField : Selectable
-	{
-		[SerializeField] string mText = "";
-		public int characterLimit;
-		public UnityEvent<string> onValueChanged = new UnityEvent<string>(), onEndEdit = new UnityEvent<string>();
-
-		public string text
-		{
-			get => mText;
-			set
-			{
-				string lV = Limit(value);
-				if (lV == mText) return;
-				mText = lV;
-				onValueChanged.Invoke(mText);
-			}
-		}
-
-		string Limit(string pText)
-		{
-			pText = pText ?? "";
-			return characterLimit > 0 && pText.Length > characterLimit ? pText.Substring(0, characterLimit) : pText;
-		}
-
-		internal void HeadlessType(string pText)
-		{
-			mText = Limit(pText);
-			onValueChanged.Invoke(mText);
-			onEndEdit.Invoke(mText);
-		}
-
-		internal override string ScreenInfo() => "[input " + Graphic.Quote(mText) + "]";
-	}
+	public class TMP_InputField : InputFieldBase { }
 }

@@ -125,7 +125,8 @@ namespace UnityEngine.UI
 		internal override string ScreenInfo() => "[slider " + mValue.ToString(CultureInfo.InvariantCulture) + "]";
 	}
 
-	public class InputField : Selectable
+	// The text entry of InputField and TMP_InputField: the text, its limit and events, and typing.
+	public abstract class InputFieldBase : Selectable
 	{
 		[SerializeField] string mText = "";
 		public int characterLimit;
@@ -149,9 +150,6 @@ namespace UnityEngine.UI
 			return characterLimit > 0 && pText.Length > characterLimit ? pText.Substring(0, characterLimit) : pText;
 		}
 
-		// Focus and caret have no effect headless.
-		public void ActivateInputField() { }
-
 		internal void HeadlessType(string pText)
 		{
 			mText = Limit(pText);
@@ -160,6 +158,12 @@ namespace UnityEngine.UI
 		}
 
 		internal override string ScreenInfo() => "[input " + Graphic.Quote(mText) + "]";
+	}
+
+	public class InputField : InputFieldBase
+	{
+		// Focus and caret have no effect headless.
+		public void ActivateInputField() { }
 	}
 
 	public class Dropdown : Selectable

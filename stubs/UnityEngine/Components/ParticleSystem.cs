@@ -11,7 +11,7 @@ namespace UnityEngine
 	{
 		bool mPlaying;
 		internal MinMaxGradient mStartColor = new MinMaxGradient(Color.white);
-		internal MinMaxCurve mStartLifetime = 5f, mRateOverTime = 10f;
+		internal MinMaxCurve mStartLifetime = new MinMaxCurve(5f), mRateOverTime = new MinMaxCurve(10f);
 		internal bool mEmissionEnabled = true;
 
 		public bool isPlaying => mPlaying;
@@ -44,24 +44,17 @@ namespace UnityEngine
 
 		ParticleSystem[] Systems(bool pWithChildren) => pWithChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
 
+		// A min/max pair in Unity; the code reads only the constant (its max) and the colour.
 		public struct MinMaxCurve
 		{
-			public float constantMin, constantMax;
-			public float constant { get => constantMax; set => constantMax = value; }
-
-			public MinMaxCurve(float pConstant) { constantMin = constantMax = pConstant; }
-			public MinMaxCurve(float pMin, float pMax) { constantMin = pMin; constantMax = pMax; }
-			public static implicit operator MinMaxCurve(float pConstant) => new MinMaxCurve(pConstant);
+			public float constantMax;
+			public MinMaxCurve(float pConstant) { constantMax = pConstant; }
 		}
 
 		public struct MinMaxGradient
 		{
-			public Color colorMin, colorMax;
-			public Color color { get => colorMax; set => colorMax = value; }
-
-			public MinMaxGradient(Color pColor) { colorMin = colorMax = pColor; }
-			public MinMaxGradient(Color pMin, Color pMax) { colorMin = pMin; colorMax = pMax; }
-			public static implicit operator MinMaxGradient(Color pColor) => new MinMaxGradient(pColor);
+			public Color color;
+			public MinMaxGradient(Color pColor) { color = pColor; }
 		}
 
 		public struct MainModule

@@ -165,8 +165,7 @@ namespace UnityEngine
 			GameObject lObj = Find(lParts[0]);
 			if (lObj == null) return;
 			string lText = lParts.Length > 1 ? lParts[1] : "";
-			if (lObj.GetComponent<UI.InputField>() is UI.InputField lField) lField.HeadlessType(lText);
-			else if (lObj.GetComponent<TMPro.TMP_InputField>() is TMPro.TMP_InputField lTmp) lTmp.HeadlessType(lText);
+			if (lObj.GetComponent<UI.InputFieldBase>() is UI.InputFieldBase lField) lField.HeadlessType(lText);
 			else if (lObj.GetComponent<UI.Dropdown>() is UI.Dropdown lDrop && lDrop.options.FindIndex(o => o.text == lText) is int lIx && lIx >= 0) lDrop.value = lIx; // picks the option with that text
 			else
 			{
