@@ -660,7 +660,7 @@ public class PlayStatsManagerIc : MonoBehaviour
 		if( aPerLevel.mScore < aPlayStats.mScore )
 			aPerLevel.mScore = aPlayStats.mScore;
 		
-		if( aPerLevel.mBestPlayTime <= 0.1f || aPerLevel.mBestPlayTime < aPlayStats.mPlayTimer )
+		if( aPerLevel.mBestPlayTime <= 0.1f || aPlayStats.mPlayTimer < aPerLevel.mBestPlayTime )
 			aPerLevel.mBestPlayTime = aPlayStats.mPlayTimer;
 		
 		aPerLevel.mTotalPlayTime += aPlayStats.mPlayTimer;

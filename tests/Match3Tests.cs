@@ -148,4 +148,16 @@ public class Match3Tests
 		Assert.Equal(0, GameManagerIc.GetPlayStats().mPlrSaveData.mCurLevel);
 		Assert.Equal(0, SaveGameManager.GetSaveData().mCurLevel);
 	}
+
+	[Fact]
+	public void AWinKeepsTheShortestPlayTimeAsTheBest()
+	{
+		Play(25, (7, 7));
+		foreach (float lTime in new[] { 50f, 30f, 40f })
+		{
+			Stats.mPlayTimer = lTime;
+			PlayStatsManagerIc.CopyStatsToSaveGameOnWin();
+		}
+		Assert.Equal(30f, Stats.mPlrSaveData.mPlayerStats.mLevelStats[0].mBestPlayTime);
+	}
 }
