@@ -260,7 +260,7 @@ public static partial class Scenes
 		GameObject lObj = Headless.Prefab(pName);
 		lObj.AddComponent<SpriteRenderer>();
 		lObj.AddComponent<ParticleSystem>();
-		lObj.AddComponent<SpriteAnimSimpleIc>();
+		lObj.AddComponent<SpriteAnimSimpleIc>().mSprArray = new Sprite[] { Art(pName) };
 		return lObj;
 	}
 
