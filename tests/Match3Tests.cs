@@ -60,17 +60,6 @@ public class Match3Tests
 	}
 
 	[Fact]
-	public void ASwapThatLinesUpThreeRemovesThemAndScores()
-	{
-		Play(25, (7, 7));
-		Drag(6, 8, 5, 8);
-		Assert.Equal(1, Stats.mMoves);
-		Assert.True(Stats.mRunesMatchedCount[A] >= 3);
-		Assert.True(Stats.mScore >= 300);
-		Assert.Contains("LoseValue: text \"24\"", World.Show());
-	}
-
-	[Fact]
 	public void ASwapThatLinesUpNothingIsUndoneAndCostsNoRune()
 	{
 		Play(25, (7, 7));
@@ -85,11 +74,15 @@ public class Match3Tests
 	}
 
 	[Fact]
-	public void AMatchOnCoveredSquaresFlipsThemTowardClearingAllTiles()
+	public void ASwapThatLinesUpThreeRemovesThemScoresAndFlipsTheCoveredSquares()
 	{
 		Play(25, (5, 7), (5, 8), (5, 9), (7, 11));
 		Assert.Contains("Count: text \"4\"", World.Show());
 		Drag(6, 8, 5, 8);
+		Assert.Equal(1, Stats.mMoves);
+		Assert.True(Stats.mRunesMatchedCount[A] >= 3);
+		Assert.True(Stats.mScore >= 300);
+		Assert.Contains("LoseValue: text \"24\"", World.Show());
 		Assert.Equal(SquareType.CLEARED, Grid[5, 7].mType);
 		Assert.Equal(SquareType.CLEARED, Grid[5, 9].mType);
 		Assert.Equal(SquareType.COVERED, Grid[7, 11].mType);

@@ -46,7 +46,7 @@ public class MiniGamesTests
 		Assert.Equal(130000, Saved().mPlayerStats.mLevelStats[8].mScore);
 		Assert.True(Saved().mMemoryHelpCheck);
 
-		World.RunUntil(() => World.TextOf("WinDialog/Window/Score") == "130000", 8f);
+		Assert.True(World.RunUntil(() => World.TextOf("WinDialog/Window/Score") == "130000", 8f));
 		HeadlessConsole.Execute("click ContinueButton");
 		Assert.True(World.RunUntil(() => World.InScene("Tower"), 30f));
 	}

@@ -91,10 +91,10 @@ public class TowerTests
 	}
 
 	[Fact]
-	public void TheDemoCapShowsTheUnlockDialogAndAPurchaseAttemptLeavesItLocked()
+	public void TheCapStartsAtLevel24AndAPurchaseAttemptLeavesItLockedAndTheDialogSliding()
 	{
-		OpenTower(25);
-		HeadlessConsole.Execute("click PlayButton");
+		OpenTower(25, 26);
+		ChooseLevel(24);
 		Headless.Advance(1f);
 		Assert.True(Shown("UnlockFullVersion"));
 		HeadlessConsole.Execute("click BuyButton");
@@ -102,15 +102,6 @@ public class TowerTests
 		Assert.False(IAPHelper.IsBoughtIAP("BuyFullVersion"));
 		Assert.True(Shown("UnlockFullVersion"));
 		Assert.Equal(GameManagerIc.GameState.Tower, GameManagerIc.GetGameState());
-	}
-
-	[Fact]
-	public void TheCapStartsAtLevel24AndTheDialogKeepsSlidingWhenReopened()
-	{
-		OpenTower(25, 26);
-		ChooseLevel(24);
-		Headless.Advance(1f);
-		Assert.True(Shown("UnlockFullVersion"));
 		HeadlessConsole.Execute("click UnlockFullVersion/Dialog/CloseButton");
 		Headless.Advance(1f);
 		Assert.Null(Headless.Find("UnlockFullVersion"));

@@ -7,10 +7,10 @@ namespace TMPro
 	public abstract class TMP_Text : Graphic
 	{
 		[SerializeField] string mText = "";
-		public float fontSize = 36f;
 		public string text { get => mText; set => mText = value ?? ""; }
+		const float FontSize = 36f;
 
-		// Glyphs are taken as fontSize/2 wide and fontSize high, set from the top left of the rect
+		// Glyphs are taken as FontSize/2 wide and FontSize high, set from the top left of the rect
 		// (TMP's default alignment), in the text's local space.
 		public Bounds bounds
 		{
@@ -20,7 +20,7 @@ namespace TMPro
 				string[] lLines = mText.Split('\n');
 				int lMax = 0;
 				foreach (string lL in lLines) lMax = Mathf.Max(lMax, lL.Length);
-				Vector2 lSize = new Vector2(lMax * fontSize * 0.5f, lLines.Length * fontSize);
+				Vector2 lSize = new Vector2(lMax * FontSize * 0.5f, lLines.Length * FontSize);
 				Rect lR = rectTransform != null ? rectTransform.rect : new Rect(0f, 0f, 0f, 0f);
 				return new Bounds(new Vector3(lR.x + lSize.x / 2f, lR.y + lR.height - lSize.y / 2f, 0f), new Vector3(lSize.x, lSize.y, 0f));
 			}

@@ -11,10 +11,9 @@ namespace UnityEngine.UI.Extensions
 	[RequireComponent(typeof(ScrollRect))]
 	public class ScrollSnapBase : MonoBehaviour
 	{
-		public int StartingScreen;
 		int mCurrentPage;
 
-		protected virtual void Start() => GoToScreen(StartingScreen);
+		protected virtual void Start() => GoToScreen(0);
 
 		public void NextScreen() => GoToScreen(mCurrentPage + 1);
 

@@ -21,10 +21,8 @@ namespace UnityEngine.UI
 			return interactable;
 		}
 
-		public void Select()
-		{
-			if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject);
-		}
+		// Nothing in the game reads which control is selected.
+		public void Select() { }
 	}
 
 	public class Button : Selectable, IPointerClickHandler
@@ -104,18 +102,15 @@ namespace UnityEngine.UI
 
 	public class Slider : Selectable
 	{
-		[SerializeField] float mMinValue, mMaxValue = 1f, mValue;
+		[SerializeField] float mValue;
 		public UnityEvent<float> onValueChanged = new UnityEvent<float>();
-
-		public float minValue { get => mMinValue; set { mMinValue = value; this.value = mValue; } }
-		public float maxValue { get => mMaxValue; set { mMaxValue = value; this.value = mValue; } }
 
 		public float value
 		{
 			get => mValue;
 			set
 			{
-				float lV = Mathf.Clamp(value, mMinValue, mMaxValue);
+				float lV = Mathf.Clamp01(value); // Unity's default range, 0 to 1
 				if (lV == mValue) return;
 				mValue = lV;
 				onValueChanged.Invoke(lV);
@@ -208,8 +203,6 @@ namespace UnityEngine.UI
 	public class ScrollRect : MonoBehaviour
 	{
 		public RectTransform content;
-		public Vector2 normalizedPosition;
-		public float horizontalNormalizedPosition { get => normalizedPosition.x; set => normalizedPosition.x = value; }
-		public float verticalNormalizedPosition { get => normalizedPosition.y; set => normalizedPosition.y = value; }
+		public float horizontalNormalizedPosition;
 	}
 }

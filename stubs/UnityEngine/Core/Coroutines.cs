@@ -53,20 +53,19 @@ namespace UnityEngine
 			foreach (Coroutine c in Headless.mCoroutines.ToArray()) if (!c.mDone && c.mWait == this) c.Resume();
 		}
 
-		bool Ready(bool pEndOfFrame)
+		bool Ready()
 		{
-			if (mWait is WaitForEndOfFrame) return pEndOfFrame;
-			if (pEndOfFrame || mFrame == Time.frameCount) return false;
+			if (mFrame == Time.frameCount) return false;
 			if (mWait is WaitForSeconds) return Time.mTime >= mUntil - 1e-5;
 			if (mWait is Coroutine c) return c.mDone;
 			return true;
 		}
 
-		internal static void RunAll(bool pEndOfFrame)
+		internal static void RunAll()
 		{
 			foreach (Coroutine c in Headless.mCoroutines.ToArray())
-				if (!c.mDone && c.Ready(pEndOfFrame)) c.Resume();
-			if (!pEndOfFrame) Headless.mCoroutines.RemoveAll(c => c.mDone);
+				if (!c.mDone && c.Ready()) c.Resume();
+			Headless.mCoroutines.RemoveAll(c => c.mDone);
 		}
 
 		internal static void StopAll(MonoBehaviour pOwner)
@@ -80,7 +79,6 @@ namespace UnityEngine
 		internal float mSeconds;
 		public WaitForSeconds(float pSeconds) { mSeconds = pSeconds; }
 	}
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
@@ -88,22 +86,6 @@ namespace UnityEngine
 		public object Current => null;
 		public bool MoveNext() => keepWaiting;
 		public virtual void Reset() { }
-	}
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		public float waitTime { get; set; }
-		double mUntil = -1;
-		public WaitForSecondsRealtime(float pTime) { waitTime = pTime; }
-		public override bool keepWaiting
-		{
-			get
-			{
-				if (mUntil < 0) mUntil = Time.mUnscaled + waitTime;
-				if (Time.mUnscaled < mUntil - 1e-5) return true;
-				mUntil = -1;
-				return false;
-			}
-		}
 	}
 	public sealed class WaitUntil : CustomYieldInstruction
 	{

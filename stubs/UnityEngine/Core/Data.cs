@@ -27,8 +27,6 @@ namespace UnityEngine
 		public static void LogWarning(object pMsg) => Headless.Out.WriteLine("[warning] " + S(pMsg));
 		public static void LogError(object pMsg) => Headless.Out.WriteLine("[error] " + S(pMsg));
 		public static void LogErrorFormat(string pFormat, params object[] pArgs) => LogError(string.Format(pFormat, pArgs));
-		public static void LogException(Exception e) => Headless.LogException(e);
-		public static void Assert(bool pCond, object pMsg = null) { if (!pCond) LogError("Assertion failed" + (pMsg != null ? ": " + pMsg : "")); }
 	}
 
 	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
@@ -56,20 +54,18 @@ namespace UnityEngine
 
 	public static class PlayerPrefs
 	{
-		class Store { public Dictionary<string, int> ints { get; set; } = new(); public Dictionary<string, float> floats { get; set; } = new(); public Dictionary<string, string> strings { get; set; } = new(); }
+		class Store { public Dictionary<string, int> ints { get; set; } = new(); public Dictionary<string, string> strings { get; set; } = new(); }
 		static Store sStore;
 		static string FilePath => Path.Combine(Application.persistentDataPath, "unity_prefs.json");
 		static Store S { get { if (sStore == null) Load(); return sStore; } }
 		internal static void Load() => sStore = File.Exists(FilePath) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(FilePath)) : new Store();
 		public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(S));
 		public static int GetInt(string k, int d = 0) => S.ints.TryGetValue(k, out int v) ? v : d;
-		public static float GetFloat(string k, float d = 0) => S.floats.TryGetValue(k, out float v) ? v : d;
 		public static string GetString(string k, string d = "") => S.strings.TryGetValue(k, out string v) ? v : d;
-		static void Clear(string k) { S.ints.Remove(k); S.floats.Remove(k); S.strings.Remove(k); }
+		static void Clear(string k) { S.ints.Remove(k); S.strings.Remove(k); }
 		public static void SetInt(string k, int v) { Clear(k); S.ints[k] = v; Save(); }
-		public static void SetFloat(string k, float v) { Clear(k); S.floats[k] = v; Save(); }
 		public static void SetString(string k, string v) { Clear(k); S.strings[k] = v; Save(); }
-		public static bool HasKey(string k) => S.ints.ContainsKey(k) || S.floats.ContainsKey(k) || S.strings.ContainsKey(k);
+		public static bool HasKey(string k) => S.ints.ContainsKey(k) || S.strings.ContainsKey(k);
 		public static void DeleteKey(string k) { Clear(k); Save(); }
 	}
 

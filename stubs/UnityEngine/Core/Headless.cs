@@ -87,9 +87,7 @@ namespace UnityEngine
 			if (Time.timeScale > 0) UpdatePass("FixedUpdate");
 			UpdatePass("Update");
 			sAfter?.Invoke();
-			Coroutine.RunAll(false);
-			UpdatePass("LateUpdate");
-			Coroutine.RunAll(true);
+			Coroutine.RunAll();
 			foreach (var d in mDelayedDestroys.ToArray())
 				if (d.Item2 <= Time.time + 1e-4f) { mDelayedDestroys.Remove(d); Object.Destroy(d.Item1); }
 			while (mDestroyQueue.Count > 0)

@@ -19,11 +19,6 @@ namespace UnityEngine
 			using (JsonDocument d = Parse(pJson)) o = Fill(d.RootElement, o);
 			return o;
 		}
-		public static void FromJsonOverwrite(string pJson, object pTarget)
-		{
-			if (string.IsNullOrWhiteSpace(pJson)) return;
-			using (JsonDocument d = Parse(pJson)) Fill(d.RootElement, pTarget);
-		}
 		public static string ToJson(object pObj) => ToJson(pObj, false);
 		public static string ToJson(object pObj, bool pPretty)
 		{

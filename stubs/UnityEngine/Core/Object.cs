@@ -39,7 +39,6 @@ namespace UnityEngine
 			if (pObj is GameObject g) foreach (Transform t in g.transform.SelfAndDescendants()) t.gameObject.mDestroyQueued = true;
 			Headless.mDestroyQueue.Add(pObj);
 		}
-		public static void DestroyImmediate(Object pObj, bool pAllowAssets = false) { if (pObj) Life.DestroyNow(pObj); }
 		public static void DontDestroyOnLoad(Object pObj)
 		{
 			GameObject g = pObj is Component c ? c.gameObject : pObj as GameObject;

@@ -88,14 +88,6 @@ namespace UnityEngine
 			return l;
 		}
 		public int GetSiblingIndex() => Siblings().IndexOf(this);
-		public void SetSiblingIndex(int i)
-		{
-			if (mParent == null) return;
-			mParent.mChildren.Remove(this);
-			mParent.mChildren.Insert(Mathf.Clamp(i, 0, mParent.mChildren.Count), this);
-		}
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
-		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 
 		public Transform Find(string pPath)
 		{

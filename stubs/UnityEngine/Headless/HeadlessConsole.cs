@@ -14,8 +14,7 @@ namespace UnityEngine
 		// Collider objects for the OnMouse messages: pressed with button 0, and under the mouse last frame.
 		static GameObject sMouseDown, sMouseOver;
 		// UI pointer targets of down/move/up.
-		static GameObject sPointerPress, sPointerDrag, sPointerEnter;
-		static bool sDragging;
+		static GameObject sPointerPress, sPointerEnter;
 
 		public static void Run(TextReader pIn)
 		{
@@ -86,19 +85,15 @@ namespace UnityEngine
 		{
 			GameObject lObj = Find(pName);
 			if (lObj == null) return;
-			GameObject lDown = Handler<IPointerDownHandler>(lObj), lUp = Handler<IPointerUpHandler>(lObj), lClick = Handler<IPointerClickHandler>(lObj);
-			if (lDown == null && lUp == null && lClick == null)
+			GameObject lClick = Handler<IPointerClickHandler>(lObj);
+			if (lClick == null)
 			{
 				MoveMouse(Position(lObj));
 				Press(true);
 				Press(false);
 				return;
 			}
-			PointerEventData lData = Data();
-			lData.pointerPress = lClick ?? lDown;
-			Send<IPointerDownHandler>(lDown, h => h.OnPointerDown(lData));
-			Send<IPointerUpHandler>(lUp, h => h.OnPointerUp(lData));
-			Send<IPointerClickHandler>(lClick, h => h.OnPointerClick(lData));
+			Send<IPointerClickHandler>(lClick, h => h.OnPointerClick(new PointerEventData()));
 			Headless.Step();
 		}
 
@@ -114,33 +109,18 @@ namespace UnityEngine
 				MoveMouse(Position(lObj));
 			else
 				return;
-			PointerEventData lData = Data();
+			PointerEventData lData = new PointerEventData();
 			if (pDir == 0 && lObj != null && Handler<IPointerEnterHandler>(lObj) != sPointerEnter)
 			{
 				Send<IPointerExitHandler>(Handler<IPointerExitHandler>(sPointerEnter), h => h.OnPointerExit(lData));
 				sPointerEnter = Handler<IPointerEnterHandler>(lObj);
 				Send<IPointerEnterHandler>(sPointerEnter, h => h.OnPointerEnter(lData));
 			}
-			if (pDir == 1 && lObj != null)
-			{
-				sPointerPress = Handler<IPointerDownHandler>(lObj) ?? Handler<IPointerClickHandler>(lObj);
-				sPointerDrag = Handler<IDragHandler>(lObj);
-				sDragging = false;
-				Send<IPointerDownHandler>(sPointerPress, h => h.OnPointerDown(lData));
-			}
-			if (pDir == 0 && sPointerDrag != null)
-			{
-				if (!sDragging) Send<IBeginDragHandler>(sPointerDrag, h => h.OnBeginDrag(lData));
-				sDragging = true;
-				Send<IDragHandler>(sPointerDrag, h => h.OnDrag(lData));
-			}
+			if (pDir == 1 && lObj != null) sPointerPress = Handler<IPointerClickHandler>(lObj);
 			if (pDir == -1)
 			{
-				if (sDragging) Send<IEndDragHandler>(sPointerDrag, h => h.OnEndDrag(lData));
-				Send<IPointerUpHandler>(sPointerPress, h => h.OnPointerUp(lData));
-				if (!sDragging) Send<IPointerClickHandler>(sPointerPress, h => h.OnPointerClick(lData));
-				sPointerPress = sPointerDrag = null;
-				sDragging = false;
+				Send<IPointerClickHandler>(sPointerPress, h => h.OnPointerClick(lData));
+				sPointerPress = null;
 			}
 			if (pDir != 0) Press(pDir == 1);
 			else Headless.Step();
@@ -174,8 +154,6 @@ namespace UnityEngine
 			}
 			Headless.Step();
 		}
-
-		static PointerEventData Data() => new PointerEventData(EventSystem.current) { position = Input.mousePosition, pressPosition = Input.mousePosition, clickCount = 1 };
 
 		// Where a press on the object lands: the middle of its collider, else its position.
 		static Vector3 Position(GameObject pObj)
@@ -227,7 +205,6 @@ namespace UnityEngine
 			}
 			else if (!Input.GetMouseButton(0))
 			{
-				if (sMouseDown != null && sMouseDown == lOver) Message(sMouseDown, "OnMouseUpAsButton");
 				Message(sMouseDown, "OnMouseUp");
 				sMouseDown = null;
 			}
@@ -239,7 +216,6 @@ namespace UnityEngine
 				Message(lOver, "OnMouseEnter");
 				sMouseOver = lOver;
 			}
-			Message(lOver, "OnMouseOver");
 		}
 
 		static void Message(GameObject pObj, string pName)
@@ -250,8 +226,7 @@ namespace UnityEngine
 		internal static void Clear()
 		{
 			Input.Clear();
-			sMouseDown = sMouseOver = sPointerPress = sPointerDrag = sPointerEnter = null;
-			sDragging = false;
+			sMouseDown = sMouseOver = sPointerPress = sPointerEnter = null;
 		}
 	}
 }
