@@ -141,6 +141,13 @@ public class LevelLoader : MonoBehaviour
 
         mCurLevelNumber = -1;
 
+        // The loaded set is emptied, so a save after New holds only the levels added since.
+        while (GameEditorLevelDataHandler.GetNumLevels() > 0)
+        {
+            GameEditorLevelDataHandler.RemoveAt(0);
+        }
+        GameEditorLevelDataHandler.UpdateLevelsetName("");
+
         // mCurDifficulty is set before the toggle. If the toggle's change event reaches
         // OnDifficultyToggleSelect, it sees no change and does not save the outgoing level.
         mCurDifficulty = 0;
@@ -468,8 +475,20 @@ public class LevelLoader : MonoBehaviour
 
     void GetWinningRunesData()
     {
-        mCurLevelData.mWinningRunes = null;
-        mCurLevelData.mWinningRuneNumber = null;
+        // One count field per rune ID, laid out as the rune buttons are; an empty field means the
+        // rune is not needed to win. A score level keeps its target score under rune 0.
+        List<int> lRuneIxList = new List<int>();
+        List<int> lRuneNumList = new List<int>();
+        for (int i = 0; i < WinningRunesNum.Length; i++)
+        {
+            if (!string.IsNullOrEmpty(WinningRunesNum[i].text))
+            {
+                lRuneIxList.Add(i);
+                lRuneNumList.Add(Convert.ToInt32(WinningRunesNum[i].text));
+            }
+        }
+        mCurLevelData.mWinningRunes = lRuneIxList.ToArray();
+        mCurLevelData.mWinningRuneNumber = lRuneNumList.ToArray();
     }
 
     void GetAllowedRunesData()
@@ -657,6 +676,18 @@ public class LevelLoader : MonoBehaviour
 
     void PushLevelDataToWinningRunes(LevelData pLevelData)
     {
+        for (int i = 0; i < WinningRunesNum.Length; i++)
+        {
+            WinningRunesNum[i].text = "";
+        }
+        // mWinningRunes and mWinningRuneNumber are parallel: the count goes into the rune's own field.
+        if (pLevelData.mWinningRunes != null)
+        {
+            for (int i = 0; i < pLevelData.mWinningRunes.Length; i++)
+            {
+                WinningRunesNum[pLevelData.mWinningRunes[i]].text = pLevelData.mWinningRuneNumber[i].ToString();
+            }
+        }
     }
 
     void PushLevelDataToRunes(LevelData pLevelData)

@@ -139,4 +139,28 @@ public class EditorAndMapTests : IDisposable
 		Assert.NotNull(Headless.Find("Goal1"));
 		Assert.Null(Headless.Find("Goal2"));
 	}
+
+	[Fact]
+	public void EditorSavesTheWinningRunesItShows()
+	{
+		World.New();
+		OpenEditorWith("ToG1");
+		Do("click NextLevelButton", "type WinningRune14 20", "type FileNameInput Kept", "click SaveButton");
+		LevelDataMananger.LoadLevels("Kept");
+		LevelData lLevel = LevelDataMananger.GetLevelData("Kept", 0, 1);
+		Assert.Equal(GameWinningCondition.MATCH_RUNES, lLevel.mWinningCond);
+		Assert.Equal(new int[] { 11, 14 }, lLevel.mWinningRunes);
+		Assert.Equal(new int[] { 12, 20 }, lLevel.mWinningRuneNumber);
+	}
+
+	[Fact]
+	public void NewStartsAnEmptySet()
+	{
+		World.New();
+		OpenEditorWith("ToG1");
+		Do("click NewButton", "click OkButton", "wait 1", "click AddLevelButton", "type FileNameInput Fresh", "click SaveButton");
+		LevelDataMananger.LoadLevels("Fresh");
+		Assert.Equal(1, LevelDataMananger.GetLevelSetNumLevels("Fresh"));
+		Assert.Equal("", LevelDataMananger.GetLevelSetName("Fresh"));
+	}
 }

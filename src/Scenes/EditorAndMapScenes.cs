@@ -107,6 +107,10 @@ public static partial class Scenes
 		lGrid.WinningConditionsDropdown = lLoader.WinningConditionsDropdown;
 		lGrid.WinningRunesNumPanel = Add<Image>("WinningRunesPanel", lRoot).gameObject;
 		lGrid.WinningRunesNumPanel.GetComponent<Image>().sprite = Art("winning_runes");
+		// the count to win of each rune, index = rune id as on the rune palette
+		lLoader.WinningRunesNum = new InputField[lUI.RuneButtons.Length];
+		for (int i = 0; i < lLoader.WinningRunesNum.Length; i++)
+			lLoader.WinningRunesNum[i] = Add<InputField>("WinningRune" + i, lGrid.WinningRunesNumPanel);
 		lGrid.LevelBGDropdown = lLoader.LevelBGDropdown;
 		lGrid.BorderDropdown = lLoader.BorderDropdown;
 		lGrid.SquareUnlockCount = Add<InputField>("UnlockCountInput", lSquares);
