@@ -163,4 +163,13 @@ public class EditorAndMapTests : IDisposable
 		Assert.Equal(1, LevelDataMananger.GetLevelSetNumLevels("Fresh"));
 		Assert.Equal("", LevelDataMananger.GetLevelSetName("Fresh"));
 	}
+
+	[Fact]
+	public void MapOpensTheAchievements()
+	{
+		OpenMapForAnn();
+		Assert.DoesNotContain("GrandmasterMatcher", World.Show());
+		Do("click AchievementsButton", "wait 1");
+		Assert.Contains("GrandmasterMatcher: [button, disabled]", World.Show());
+	}
 }

@@ -138,8 +138,8 @@ public static partial class Scenes
 
 	/// <summary>
 	/// The world map: MapMenu (mUIElements: [3] fader, [4] menu bar, [5] play, [6..15] world icons,
-	/// [18] level info), the level grid of a world (LevelButtonSpawner) and the level info panel with
-	/// its start buttons. A RuneSpawner lends the info panel its rune icons.
+	/// [17] achievements, [18] level info), the level grid of a world (LevelButtonSpawner) and the
+	/// level info panel with its start buttons. A RuneSpawner lends the info panel its rune icons.
 	/// </summary>
 	static void BuildMap()
 	{
@@ -158,6 +158,7 @@ public static partial class Scenes
 		Btn("BackButton", lUI[4], "MAP_Back", () => lMap.OnButtonClick(0));
 		Btn("VillageButton", lUI[4], "MAP_Village", () => lMap.OnButtonClick(1));
 		lUI[5] = Btn("PlayButton", lUI[4], "MENU_Play", () => lMap.OnButtonClick(2)).gameObject;
+		Btn("AchievementsButton", lUI[4], "MENU_Achievements", () => lMap.OnButtonClick(16));
 		for (int i = 0; i < 10; i++)
 		{
 			int lWorld = i;
@@ -170,6 +171,7 @@ public static partial class Scenes
 			lFlag.AddComponent<SimpleAnimImage>().mSprArray = new Sprite[] { Art("flag_0"), Art("flag_1") };
 			lUI[6 + i] = lIcon;
 		}
+		lUI[17] = AchievementsPanelObj(lRoot);
 		lUI[18] = LevelInfoObj("LevelInfoPanel", lRoot, "LevelHeading", out GameObject lInfoBody);
 		Btn("StartTimedButton", lInfoBody, "MAP_Timer", () => lMap.OnButtonClick(19));
 		Btn("StartButton", lInfoBody, "MAP_NoTimer", () => lMap.OnButtonClick(20));
