@@ -106,7 +106,8 @@ public static partial class Scenes
 
 	/// <summary>
 	/// The village (MapMenu's button 1): Cutscenes plays the story dialog of the level reached
-	/// (DialogTextDisplay types it into the VillageStoryPanel), then opens the level info dialog.
+	/// (DialogTextDisplay types it into the VillageStoryPanel), then opens the level info dialog. Its
+	/// buildings (VillageButton) are TowerRepairManager's, which loads TowerRepairInfo.
 	/// </summary>
 	static void BuildVillage()
 	{
@@ -114,6 +115,15 @@ public static partial class Scenes
 		GameObject lCanvas = Add<Canvas>("Canvas").gameObject;
 		Image lBack = Add<Image>("Village", lCanvas);
 		lBack.sprite = Art("village");
+		TowerRepairManager lRepair = Add<TowerRepairManager>("TowerRepairManager");
+		lRepair.mVillageBuildings = new GameObject[3];
+		for (int i = 0; i < lRepair.mVillageBuildings.Length; i++)
+		{
+			Image lBuilding = Add<Image>("Building" + (i + 1), lBack.gameObject);
+			lBuilding.sprite = Art("building_" + (i + 1));
+			lBuilding.gameObject.AddComponent<VillageButton>();
+			lRepair.mVillageBuildings[i] = lBuilding.gameObject;
+		}
 		GameObject lPanel = Panel("StoryPanel", lCanvas, false);
 		lPanel.AddComponent<VillageStoryPanel>();
 		GameObject lDialog = Panel("Dialog", lPanel);
