@@ -475,7 +475,8 @@ public class TowerSceneManager : MonoBehaviour
             
             GameObject aDialog = mUIObjs[4];
             aDialog.GetComponent<FadeCanvasGroupPanel>().Fade(true, 0.2f, 0.2f);
-            int aHighestCompletedLevel = SaveGameManager.GetSaveData().mPlayerStats.mCountLevelsCompleted;
+            // The stats keep the index of the highest level won: the chooser lists that level too.
+            int aHighestCompletedLevel = SaveGameManager.GetSaveData().mPlayerStats.mCountLevelsCompleted + 1;
 
 			// hack for trial version
 			string profile = PlrProfileManager.GetCurrentProfile();
