@@ -141,7 +141,7 @@ public class TowerGenerator : MonoBehaviour
     {
         bool infoSet = ReadFile();
         int idx = (pStories);
-        if ( infoSet && idx != mTowerOfGod.mAllTowers.Count + 2 )
+        if ( infoSet && idx != mTowerOfGod.mAllTowers.Count + 3 )
         {
             infoSet = false;
         }
