@@ -29,13 +29,15 @@ public static partial class Scenes
 
 	/// <summary>
 	/// Runs the boot until its persistent objects have loaded the game data, then loads the current
-	/// player's save and switches to pScene, the way the game does it for an editor test play.
+	/// player's save, if there is a current player, and switches to pScene, the way the game does it
+	/// for an editor test play.
 	/// </summary>
 	public static void OpenAfterBoot(string pScene)
 	{
 		while (!GameManagerIc.IsInstantiated() || GameManagerIc.GetGameState() < GameManagerIc.GameState.Logo)
 			Headless.Step();
-		GameEventManagerIc.EnqueueEvent("LoadGame", "");
+		if (!string.IsNullOrEmpty(PlrProfileManager.GetCurrentProfile()))
+			GameEventManagerIc.EnqueueEvent("LoadGame", "");
 		GameEventManagerIc.EnqueueEvent("EnqueueSceneSwitch", pScene);
 	}
 
