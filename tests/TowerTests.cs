@@ -141,4 +141,37 @@ public class TowerTests
 		Assert.False(GameManagerIc.GetPlayStats().mPlrSaveData.mPlayerStats.mWholeTowerScroll);
 		Assert.False(SaveGameManager.GetSaveData().mPlayerStats.mWholeTowerScroll);
 	}
+
+	[Fact]
+	public void TheLevelChooserListsTheLevelJustWon()
+	{
+		OpenTower(4, 3);
+		HeadlessConsole.Execute("click LevelsButton");
+		Transform lLevels = Headless.Find("Levels").transform;
+		Assert.Equal(4, lLevels.childCount);
+		Assert.Equal("3", lLevels.GetChild(3).GetComponent<UILevelChooserButton>().mTextLvlNo.text);
+	}
+
+	[Fact]
+	public void TheTowerLayoutIsReadBackAtTheNextStart()
+	{
+		string lLayout = System.IO.Path.Combine(World.New(), "TowerStructure.json");
+		Headless.LoadScene(0);
+		Assert.True(World.RunUntil(() => World.InScene("MainMenu"), 20f));
+		System.DateTime lWritten = new System.DateTime(2000, 1, 1);
+		System.IO.File.SetLastWriteTimeUtc(lLayout, lWritten);
+		World.New(System.IO.Path.GetDirectoryName(lLayout));
+		Headless.LoadScene(0);
+		Assert.True(World.RunUntil(() => World.InScene("MainMenu"), 20f));
+		Assert.Equal(lWritten, System.IO.File.GetLastWriteTimeUtc(lLayout));
+	}
+
+	[Fact]
+	public void TheStartRefusesAnySceneButTheEditorAndTheMap()
+	{
+		World.New();
+		System.Console.SetIn(new System.IO.StringReader("quit\n"));
+		Program.Main(new[] { "Game" });
+		Assert.Equal("SCENE is GameEditor or Map, not Game" + System.Environment.NewLine, World.Output.ToString());
+	}
 }
