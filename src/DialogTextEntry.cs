@@ -50,7 +50,7 @@ public class DialogTextEntry : MonoBehaviour, Fadeable
 	private int mMaxChars = -1;
 	/// <summary>
 	/// Index of the OK button that was disabled on press; -1 means none. It is enabled again when
-	/// the fade-out ends, so the dialog can be reused.
+	/// the fade-out ends, so the dialog can be reused, or at once when the text was empty.
 	/// </summary>
 	private int mPressedButton = -1;
 	#endregion
@@ -154,11 +154,13 @@ public class DialogTextEntry : MonoBehaviour, Fadeable
 			{
 				InputField lInputField = mUIObjects[(int)UIIDs.TextEntry].GetComponent<UnityEngine.UI.InputField>();
 				// The delegates run before the fade. With empty text the dialog stays open and the
-				// OK button stays disabled.
+				// OK button is enabled again.
 				mTextEntryDelegates(lInputField.text);
 				// Fade out.
 				if (!string.IsNullOrEmpty(lInputField.text))
 					Fade(false, 0.2f, 0.1f);
+				else
+					mUIObjects[mPressedButton].GetComponent<Button>().interactable = true;
 			}
 			else
 			{
