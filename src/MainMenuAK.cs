@@ -256,6 +256,8 @@ public class MainMenuAK : MonoBehaviour {
 
         if (pButtonID == 5)	// Achievements Dialog
         {
+            // Loads the save so the gallery shows the current profile's trophies.
+            GameManagerIc.LoadSaveGame();
             mUIElements[12].GetComponent<PanelAchievements>().Fade(true, 0.3f, 0.2f);
             StartCoroutine(ToggleParticleSystem(false, mUIElements[19]));
             return;
@@ -370,6 +372,12 @@ public class MainMenuAK : MonoBehaviour {
         if (DifficultyChosen())        
         {            
             ButtonShowToggle(false);
+            // Endless starts the game at once with its own conditions; the tower would set the saved ones.
+            if (pButtonID == 2)
+            {
+                BeginGame(pButtonID);
+                return;
+            }
             StartCoroutine(EnqueueSceneSwitchDelayed("Tower", 1.3f));
             // shows panel fade to black instantly, then fades it back in.
             PlayerPrefs.SetInt("FadeInFromBlack", 1);

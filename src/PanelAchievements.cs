@@ -56,6 +56,7 @@ public class PanelAchievements : MonoBehaviour
 			else
 			{
 				button.interactable = false;
+				image.overrideSprite = null;
 			}
 
 			// Old listeners are removed first, because Init runs on every fade-in and would
