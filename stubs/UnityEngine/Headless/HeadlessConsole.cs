@@ -167,9 +167,10 @@ namespace UnityEngine
 			string lText = lParts.Length > 1 ? lParts[1] : "";
 			if (lObj.GetComponent<UI.InputFieldBase>() is UI.InputFieldBase lField) lField.HeadlessType(lText);
 			else if (lObj.GetComponent<UI.Dropdown>() is UI.Dropdown lDrop && lDrop.options.FindIndex(o => o.text == lText) is int lIx && lIx >= 0) lDrop.value = lIx; // picks the option with that text
+			else if (lObj.GetComponent<UI.Slider>() is UI.Slider lSlider && float.TryParse(lText, NumberStyles.Float, CultureInfo.InvariantCulture, out float lValue)) lSlider.value = lValue; // as a drag to that value: clamped, the listeners told
 			else
 			{
-				Headless.Out.WriteLine("? no input field or option " + lParts[0]);
+				Headless.Out.WriteLine("? no input field, option or slider value " + lParts[0]);
 				return;
 			}
 			Headless.Step();
