@@ -1,0 +1,78 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class MainMenuTests
+{
+	/// <summary>Starts the game again on the same data folder, up to the menu taking clicks.</summary>
+	static void Restart()
+	{
+		World.New(System.Environment.GetEnvironmentVariable("GAME_DATA_DIR"));
+		Headless.LoadScene(0);
+		Assert.True(World.RunUntil(() => World.Ready("MainMenu/PlayButton"), 20f));
+	}
+
+	static void Input(params string[] pLines)
+	{
+		foreach (string lLine in pLines)
+			HeadlessConsole.Execute(lLine);
+	}
+
+	[Fact]
+	public void OptionsChosenInThePanelAreSavedAndShownAgainAfterARestart()
+	{
+		World.NewPlayer();
+		PlrProfileManager.SavePlrProfiles();
+		Restart();
+		Input("click OptionsButton", "wait 1", "click ExpertToggle", "click TimeToggle", "click HighToggle", "type MusicSlider 0.3", "click OptionsPanel/Dialog/DoneButton");
+
+		Restart();
+		Input("click OptionsButton", "wait 1");
+		string lScreen = World.Show();
+		foreach (string lShown in new[] { "ExpertToggle: [toggle on]", "TimeToggle: [toggle on]", "HighToggle: [toggle on]", "MusicSlider: [slider 0.3]" })
+			Assert.Contains(lShown, lScreen);
+		Input("click OptionsPanel/Dialog/DoneButton");
+		PlrGameSettingsManager.PlayerGameSettingsData lSettings = PlrGameSettingsManager.GetPlrSettingsData();
+		Assert.Equal((1, 1, 1), (lSettings.mDifficultyLevel, lSettings.mEndingMode, lSettings.mGraphicsQuality));
+	}
+
+	[Fact]
+	public void ProfilesAreNamedAddedChosenAndRemovedButNeverTheLast()
+	{
+		World.New();
+		Headless.LoadScene(0);
+		Assert.True(World.RunUntil(() => World.Ready("OkOnly/OkButton"), 20f));
+		Input("click OkButton", "type NameInput Alice", "click OkButton", "wait 1");
+		Assert.Equal("Alice", PlrProfileManager.GetCurrentProfile());
+
+		Input("click ProfileButton", "wait 1", "click AddButton", "wait 1", "type NameInput Bob", "click OkCancel/OkButton", "wait 1");
+		Assert.Equal(new[] { "Alice", "Bob" }, PlrProfileManager.GetPlayers());
+		Assert.Equal("Bob", PlrProfileManager.GetCurrentProfile());
+		Input("click PlayerName(Clone)#1", "click RemoveButton", "wait 1");
+		Assert.Equal(2, PlrProfileManager.GetPlayers().Length);
+		Input("click YesButton", "wait 1");
+		Assert.Equal(new[] { "Bob" }, PlrProfileManager.GetPlayers());
+		Assert.Equal("Добро пожаловать, Bob!", World.TextOf("WelcomeText"));
+
+		Input("click DialogInfo(Clone)/Dialog/OkButton", "wait 1", "click RemoveButton", "wait 1", "click YesButton", "wait 1");
+		Assert.Equal(new[] { "Bob" }, PlrProfileManager.GetPlayers());
+		Assert.Equal("Bob — единственный игрок, его нельзя удалить.", World.TextOf("DialogInfo(Clone)/Dialog/Instruction"));
+	}
+
+	[Fact]
+	public void TheGalleryShowsTheTrophiesOfTheCurrentPlayer()
+	{
+		World.NewPlayer((ref PlayerSaveDataIc s) => s.mPlayerStats.mTrophies = new List<bool> { true, false, false, true });
+		PlrProfileManager.AddPlrProfile("Bob");
+		PlrProfileManager.SavePlrProfiles();
+		Restart();
+		Input("click AchievementsButton", "wait 1");
+		string lScreen = World.Show();
+		Assert.Contains("TheJourneyBegins: image ach_TheJourneyBegins | [button]", lScreen);
+		Assert.Contains("BlastFinger: [button, disabled]", lScreen);
+		Assert.Contains("SevenInOne: image ach_SevenInOne | [button]", lScreen);
+
+		Input("click AchievementsPanel/Dialog/BackButton", "wait 1", "click ProfileButton", "wait 1", "click PlayerName(Clone)#2", "click ProfilePanel/Dialog/DoneButton", "wait 1", "click AchievementsButton", "wait 1");
+		Assert.Contains("TheJourneyBegins: [button, disabled]", World.Show());
+	}
+}
