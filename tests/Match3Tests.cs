@@ -160,4 +160,27 @@ public class Match3Tests
 		}
 		Assert.Equal(30f, Stats.mPlrSaveData.mPlayerStats.mLevelStats[0].mBestPlayTime);
 	}
+
+	// The runes of the small board get the ids of pRows (rows 5-7, columns 7-11).
+	static void Relay(int[,] pRows)
+	{
+		for (int r = 0; r < 3; r++)
+			for (int c = 0; c < 5; c++)
+			{
+				Rune lRune = Grid[5 + r, 7 + c].mRune;
+				lRune.mRuneData.mRuneID = pRows[r, c];
+				lRune.SetSprites(RuneSpawner.GetRuneSpriteArray(pRows[r, c]), null, null);
+			}
+	}
+
+	[Fact]
+	public void ALineOfFourMakesASpecialRuneFromTheShippedLevelData()
+	{
+		Play(25, (7, 7));
+		// dragging (6,9) up onto (5,9) lines up A A A A on row 5
+		Relay(new int[,] { { A, A, B, A, C }, { B, C, A, B, A }, { C, B, C, A, B } });
+		Drag(6, 9, 5, 9);
+		Assert.Equal(4, Stats.mSwipeMatchCount);
+		Assert.Contains("sprite rune_3", World.Show());
+	}
 }
