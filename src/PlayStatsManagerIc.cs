@@ -137,7 +137,6 @@ public class PlayStatsManagerIc : MonoBehaviour
 			PlayStatsIc aPlayStats = GameManagerIc.GetPlayStats();
 			
 			aPlayStats.mSwipeMatchCount = aMatchResult.mMatchCount;
-			aPlayStats.mMoves++;
 			aPlayStats.mPlrSaveData.mPlayerStats.mCountSwipeMatches++;
 
 			int aMatchedRuneId = HelpersGame.GetMatchedRuneID( aMatchResult );

@@ -113,6 +113,8 @@ public class RuneSwapAndMatch : MonoBehaviour
                             GameEventManagerIc.EnqueueEvent("MatchMadeOnSwipe", mMatchResults[0]);
                         if (mMatchResults[1].mMatchSuccess)
                             GameEventManagerIc.EnqueueEvent("MatchMadeOnSwipe", mMatchResults[1]);
+                        // One swap is one move, even when it lines up runes on both sides.
+                        GameManagerIc.GetPlayStats().mMoves++;
 
 						mState = State.Matching;
 						// A short delay before clearing, giving the matched state one brief beat

@@ -183,4 +183,16 @@ public class Match3Tests
 		Assert.Equal(4, Stats.mSwipeMatchCount);
 		Assert.Contains("sprite rune_3", World.Show());
 	}
+
+	[Fact]
+	public void ASwapThatLinesUpBothSidesCostsOneMove()
+	{
+		Play(25, (7, 7));
+		// dragging (6,9) up onto (5,9) lines up A A A on row 5 and B B B on row 6
+		Relay(new int[,] { { A, A, B, C, B }, { B, B, A, C, A }, { C, C, B, A, C } });
+		Drag(6, 9, 5, 9);
+		Assert.True(Stats.mRunesMatchedCount[A] >= 3 && Stats.mRunesMatchedCount[B] >= 3);
+		Assert.Equal(1, Stats.mMoves);
+		Assert.Contains("LoseValue: text \"24\"", World.Show());
+	}
 }
