@@ -244,10 +244,6 @@ public class RuneEffectsHandler : MonoBehaviour
                 lRuneEffect.mIDRunesToRemove = (int)((lData.mLoseVals[1] - lPlayStats.mPlayTimer + 1 * 7.5f) / 15);
             }
 
-            // This assignment overrides the move- or time-based count just above, so the fireworks
-            // always spawn 20 times.
-            lRuneEffect.mIDRunesToRemove = 20;
-
             mEffects.Add(lRuneEffect);
            
         }

@@ -195,4 +195,13 @@ public class Match3Tests
 		Assert.Equal(1, Stats.mMoves);
 		Assert.Contains("LoseValue: text \"24\"", World.Show());
 	}
+
+	[Fact]
+	public void TheEndFireworksCountTheMovesLeft()
+	{
+		Play(6, (5, 7), (5, 8), (5, 9));
+		Drag(6, 8, 5, 8);
+		Assert.True(World.RunUntil(() => World.TextOf("LoseLabel") == "ФЕЙЕРВЕРКИ", 5f));
+		Assert.Equal("4", World.TextOf("LoseValue"));
+	}
 }
