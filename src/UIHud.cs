@@ -108,15 +108,14 @@ public class UIHud : MonoBehaviour
             {
                 UpdateMoves();
             }
-
-            UpdateScore();
         }
 
         if (isAboveGameplay)
         {            
-            // PlayHandler orders EndGameEmerge before GamePlay, so goal counters and the star bar
-            // refresh during play and after it.
+            // PlayHandler orders EndGameEmerge before GamePlay, so goal counters, the score and the
+            // star bar refresh during play and after it (the end fireworks still score).
             UpdateMaterials();
+            UpdateScore();
             // Uses the star fraction from the stats (mStars), not the UpdateStarProgressBar method
             // with its own threshold counting.
             UpdateStarProgressBar2();
@@ -457,14 +456,13 @@ public class UIHud : MonoBehaviour
 
         if (mScoreShowing < mScoreCur)
         {
-            // The text shows the value from before the step, so it runs one frame behind.
-            mScoreText.text = mScoreShowing.ToString();
             mScoreShowing += mDScore;
 
             // For steps under 2 (small gaps or high frame rates) the display snaps to the target,
-            // so it can never stall at a step of 0.
-            if (Mathf.Abs(mDScore) < 2)
+            // so it can never stall at a step of 0; a step past the target also ends on it.
+            if (Mathf.Abs(mDScore) < 2 || mScoreShowing > mScoreCur)
                 mScoreShowing = mScoreCur;
+            mScoreText.text = mScoreShowing.ToString();
         }
     }
 
