@@ -176,17 +176,15 @@ public class UIWinDialogSimple : MonoBehaviour, Fadeable
         else if (mState == State.ScoreAnim)
         {
             mStateChangeTimer -= Time.deltaTime;
+            // Runs before the timer is reset, so on the frame the timer expires the label shows
+            // the exact final score.
+            UpdateScore(Time.deltaTime);
             if (mStateChangeTimer <= 0.0f)
             {
-                // Short hold so that, after the timer reaches zero, UpdateScore has a frame with a
-                // non-positive timer to write the exact final score before Idle.
                 mStateChangeTimer = 0.105f;
                 mState = State.WaitStateChange;
                 mNextState = State.Idle;
             }
-            // Runs after the timer check, so on the frame the timer expires the label snaps to
-            // mCurScore instead of adding one more step.
-            UpdateScore(Time.deltaTime);
         }
         
         // Background animation
