@@ -317,8 +317,8 @@ public class TutorialScript : MonoBehaviour
 
     /// <summary>
     /// RuneAnimInFinished is consumed here and never queued. While the start help is unfinished it
-    /// shows the touch-blocking panel. Otherwise it returns having done nothing, because only the
-    /// final else queues events.
+    /// shows the touch-blocking panel and the make-a-match prompt. Otherwise it returns having done
+    /// nothing, because only the final else queues events.
     /// </summary>
     private void EnqueueEvent(GameEventIc pEvent)
     {
@@ -326,8 +326,9 @@ public class TutorialScript : MonoBehaviour
         {
             if (mPlayStats.mPlrSaveData.mStartHelpFinished == false && mPlayStats.mPlrSaveData.mHelpIsSkipped == false)
             {
-                // Show the panel that prevent touch
+                // Show the panel that prevent touch, and the make-a-match prompt with its hint arrow
                 mHelpAnimPanel.SetActive(true);
+                StartShowingMakeMatchTut();
                 return;
             }
         }
@@ -380,6 +381,9 @@ public class TutorialScript : MonoBehaviour
                     var msg = mInGameHelpPanel.GetComponent<TutorialInGamePanel>();
                     msg.Fade(false, 0.1f, 0f);
                     mPlayStats.mPlrSaveData.mFirstMatchMade = true;
+                    // The first match ends the start help; the rune, winning and tile helps follow.
+                    mHelpAnimPanel.SetActive(false);
+                    mPlayStats.mPlrSaveData.mStartHelpFinished = true;
                     SaveGameManager.SetSaveData(mPlayStats.mPlrSaveData);
                     SaveGameManager.Save();
                 }

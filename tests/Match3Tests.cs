@@ -204,4 +204,16 @@ public class Match3Tests
 		Assert.True(World.RunUntil(() => World.TextOf("LoseLabel") == "ФЕЙЕРВЕРКИ", 5f));
 		Assert.Equal("4", World.TextOf("LoseValue"));
 	}
+
+	[Fact]
+	public void TheFirstLevelHelpShowsTheMakeAMatchPromptAndEndsWithTheFirstMatch()
+	{
+		Play(25, (7, 7));
+		Assert.True(World.RunUntil(() => World.TextOf("MakeMatchPanels/Title") == "Соберите ряд", 3f));
+		Assert.Contains("HintArrow: sprite", World.Show());
+		Drag(6, 8, 5, 8);
+		Assert.True(World.RunUntil(() => SaveGameManager.GetSaveData().mStartHelpFinished, 20f));
+		Assert.True(World.RunUntil(() => World.TextOf("WinningCondHelpPanel/Title") == "Очистите все плитки", 10f));
+		Assert.DoesNotContain("Соберите ряд", World.Show());
+	}
 }
