@@ -81,6 +81,13 @@ public class UIHud : MonoBehaviour
 
     void Update()
     {
+        // Once the game has left play the HUD reads no more stats: entering the tower reloads the
+        // save, and with it the goal counts, while this scene still runs its last frame.
+        if (GameManagerIc.GetGameState() != GameManagerIc.GameState.GamePlay)
+        {
+            return;
+        }
+
         bool isInGamePlay = false;
         bool isAboveGameplay = false;
 
