@@ -151,7 +151,8 @@ public static partial class Scenes
 		lUI[0] = Label("LoseLabel", lHudObj).gameObject;
 		lUI[1] = Label("LoseValue", lHudObj).gameObject;
 		lUI[6] = Label("Score", lHudObj).gameObject;
-		lUI[7] = Add<Image>("StarBar", lHudObj).gameObject;
+		lUI[7] = Obj("StarBar", lHudObj);
+		lUI[7].AddComponent<Image>().sprite = Art("star_bar");
 		for (int i = 0; i < 4; i++)
 		{
 			lUI[19 + i] = Panel("Goal" + i, lHudObj);
