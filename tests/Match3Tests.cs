@@ -153,4 +153,60 @@ public class Match3Tests
 		}
 		Assert.Equal(30f, Stats.mPlrSaveData.mPlayerStats.mLevelStats[0].mBestPlayTime);
 	}
+
+	// The runes of the small board get the ids of pRows (rows 5-7, columns 7-11).
+	static void Relay(int[,] pRows)
+	{
+		for (int r = 0; r < 3; r++)
+			for (int c = 0; c < 5; c++)
+			{
+				Rune lRune = Grid[5 + r, 7 + c].mRune;
+				lRune.mRuneData.mRuneID = pRows[r, c];
+				lRune.SetSprites(RuneSpawner.GetRuneSpriteArray(pRows[r, c]), null, null);
+			}
+	}
+
+	[Fact]
+	public void ALineOfFourMakesASpecialRuneFromTheShippedLevelData()
+	{
+		Play(25, (7, 7));
+		// dragging (6,9) up onto (5,9) lines up A A A A on row 5
+		Relay(new int[,] { { A, A, B, A, C }, { B, C, A, B, A }, { C, B, C, A, B } });
+		Drag(6, 9, 5, 9);
+		Assert.Equal(4, Stats.mSwipeMatchCount);
+		Assert.Contains("sprite rune_3", World.Show());
+	}
+
+	[Fact]
+	public void ASwapThatLinesUpBothSidesCostsOneMove()
+	{
+		Play(25, (7, 7));
+		// dragging (6,9) up onto (5,9) lines up A A A on row 5 and B B B on row 6
+		Relay(new int[,] { { A, A, B, C, B }, { B, B, A, C, A }, { C, C, B, A, C } });
+		Drag(6, 9, 5, 9);
+		Assert.True(Stats.mRunesMatchedCount[A] >= 3 && Stats.mRunesMatchedCount[B] >= 3);
+		Assert.Equal(1, Stats.mMoves);
+		Assert.Contains("LoseValue: text \"24\"", World.Show());
+	}
+
+	[Fact]
+	public void TheEndFireworksCountTheMovesLeft()
+	{
+		Play(6, (5, 7), (5, 8), (5, 9));
+		Drag(6, 8, 5, 8);
+		Assert.True(World.RunUntil(() => World.TextOf("LoseLabel") == "ФЕЙЕРВЕРКИ", 5f));
+		Assert.Equal("4", World.TextOf("LoseValue"));
+	}
+
+	[Fact]
+	public void TheFirstLevelHelpShowsTheMakeAMatchPromptAndEndsWithTheFirstMatch()
+	{
+		Play(25, (7, 7));
+		Assert.True(World.RunUntil(() => World.TextOf("MakeMatchPanels/Title") == "Соберите ряд", 3f));
+		Assert.Contains("HintArrow: sprite", World.Show());
+		Drag(6, 8, 5, 8);
+		Assert.True(World.RunUntil(() => SaveGameManager.GetSaveData().mStartHelpFinished, 20f));
+		Assert.True(World.RunUntil(() => World.TextOf("WinningCondHelpPanel/Title") == "Очистите все плитки", 10f));
+		Assert.DoesNotContain("Соберите ряд", World.Show());
+	}
 }
