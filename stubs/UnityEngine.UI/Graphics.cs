@@ -20,7 +20,9 @@ namespace UnityEngine.UI
 		public Sprite overrideSprite { get => mOverrideSprite != null ? mOverrideSprite : sprite; set => mOverrideSprite = value; }
 		public float fillAmount { get => mFillAmount; set => mFillAmount = Mathf.Clamp01(value); }
 
-		internal override string ScreenInfo() => overrideSprite != null ? "image " + overrideSprite.name : null;
+		// a part-filled image shows its fill
+		internal override string ScreenInfo() => overrideSprite == null ? null : "image " + overrideSprite.name +
+			(mFillAmount < 1f ? " fill " + mFillAmount.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) : "");
 	}
 
 	public class Text : Graphic
