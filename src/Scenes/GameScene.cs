@@ -138,6 +138,14 @@ public static partial class Scenes
 		return lParts;
 	}
 
+	// the HUD's star progress: an image whose fill the HUD sets
+	static GameObject StarBar(GameObject pHud)
+	{
+		Image lBar = Add<Image>("StarBar", pHud);
+		lBar.sprite = Art("star_bar");
+		return lBar.gameObject;
+	}
+
 	/// <summary>
 	/// UIHud.UIObjs: [0] limit caption, [1] moves/time left, [2]-[5] goal counts, [6] score, [7] star bar,
 	/// [12] pause menu, [14] options, [15]-[18] goal icons, [19]-[22] goal slots, [26]-[29] their check marks,
@@ -151,8 +159,7 @@ public static partial class Scenes
 		lUI[0] = Label("LoseLabel", lHudObj).gameObject;
 		lUI[1] = Label("LoseValue", lHudObj).gameObject;
 		lUI[6] = Label("Score", lHudObj).gameObject;
-		lUI[7] = Obj("StarBar", lHudObj);
-		lUI[7].AddComponent<Image>().sprite = Art("star_bar");
+		lUI[7] = StarBar(lHudObj);
 		for (int i = 0; i < 4; i++)
 		{
 			lUI[19 + i] = Panel("Goal" + i, lHudObj);

@@ -32,7 +32,7 @@ public static partial class Scenes
 		lHudCtrl.UIObjs[0] = Label("LoseLabel", lHud).gameObject;
 		lHudCtrl.UIObjs[1] = Label("LoseValue", lHud).gameObject;
 		lHudCtrl.UIObjs[2] = Label("Score", lHud).gameObject;
-		lHudCtrl.UIObjs[3] = Add<Image>("StarBar", lHud).gameObject;
+		lHudCtrl.UIObjs[3] = StarBar(lHud);
 		Btn("PauseButton", lHud, null, () => lHudCtrl.OnButtonPress(4));
 		lHudCtrl.PosStart = new Vector2(0f, 150f);
 		lHudCtrl.PosEnd = Vector2.zero;
