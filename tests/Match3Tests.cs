@@ -29,16 +29,16 @@ public class Match3Tests
 
 	static bool BoardPlays() => World.InScene("Game") && BoardManager.GetBoardState() == BoardManager.State.Playing;
 
-	// Once the runes have dropped in, they are given the pattern's ids and sprites.
-	static void Lay()
+	// Once the runes have dropped in, those of the small board get the ids and sprites of pRows.
+	static void Lay(int[,] pRows)
 	{
 		Assert.True(World.RunUntil(BoardPlays, 10f));
 		for (int r = 0; r < 3; r++)
 			for (int c = 0; c < 5; c++)
 			{
 				Rune lRune = Grid[5 + r, 7 + c].mRune;
-				lRune.mRuneData.mRuneID = Pattern[r, c];
-				lRune.SetSprites(RuneSpawner.GetRuneSpriteArray(Pattern[r, c]), null, null);
+				lRune.mRuneData.mRuneID = pRows[r, c];
+				lRune.SetSprites(RuneSpawner.GetRuneSpriteArray(pRows[r, c]), null, null);
 			}
 	}
 
@@ -49,7 +49,7 @@ public class Match3Tests
 		SmallLevel(pMoves, pCovered);
 		GameManagerIc.SetLoseCondition(GameLoseCondition.MOVES);
 		Scenes.OpenAfterBoot("Game");
-		Lay();
+		Lay(Pattern);
 	}
 
 	// The player drags the rune of one square onto another.
@@ -116,7 +116,7 @@ public class Match3Tests
 		HeadlessConsole.Execute("click PlayButton");
 		Assert.True(World.RunUntil(() => World.Ready("TowerMenu/PlayButton"), 10f));
 		HeadlessConsole.Execute("click TowerMenu/PlayButton");
-		Lay();
+		Lay(Pattern);
 		Drag(6, 8, 5, 8);
 		Assert.True(World.RunUntil(() => World.Ready("WinDialog/Window/ContinueButton"), 15f));
 		Headless.Advance(1f);
@@ -132,7 +132,7 @@ public class Match3Tests
 		World.NewPlayer((ref PlayerSaveDataIc s) => s.mCurLevel = 0);
 		SmallLevel(25, (5, 7), (5, 11), (6, 7), (6, 11), (7, 7), (7, 11));
 		World.PlayFromTower();
-		Lay();
+		Lay(Pattern);
 		HeadlessConsole.Execute("click PauseButton");
 		Assert.True(World.RunUntil(() => World.Ready("QuitButton"), 3f));
 		HeadlessConsole.Execute("click QuitButton");
@@ -154,24 +154,12 @@ public class Match3Tests
 		Assert.Equal(30f, Stats.mPlrSaveData.mPlayerStats.mLevelStats[0].mBestPlayTime);
 	}
 
-	// The runes of the small board get the ids of pRows (rows 5-7, columns 7-11).
-	static void Relay(int[,] pRows)
-	{
-		for (int r = 0; r < 3; r++)
-			for (int c = 0; c < 5; c++)
-			{
-				Rune lRune = Grid[5 + r, 7 + c].mRune;
-				lRune.mRuneData.mRuneID = pRows[r, c];
-				lRune.SetSprites(RuneSpawner.GetRuneSpriteArray(pRows[r, c]), null, null);
-			}
-	}
-
 	[Fact]
 	public void ALineOfFourMakesASpecialRuneFromTheShippedLevelData()
 	{
 		Play(25, (7, 7));
 		// dragging (6,9) up onto (5,9) lines up A A A A on row 5
-		Relay(new int[,] { { A, A, B, A, C }, { B, C, A, B, A }, { C, B, C, A, B } });
+		Lay(new int[,] { { A, A, B, A, C }, { B, C, A, B, A }, { C, B, C, A, B } });
 		Drag(6, 9, 5, 9);
 		Assert.Equal(4, Stats.mSwipeMatchCount);
 		Assert.Contains("sprite rune_3", World.Show());
@@ -182,7 +170,7 @@ public class Match3Tests
 	{
 		Play(25, (7, 7));
 		// dragging (6,9) up onto (5,9) lines up A A A on row 5 and B B B on row 6
-		Relay(new int[,] { { A, A, B, C, B }, { B, B, A, C, A }, { C, C, B, A, C } });
+		Lay(new int[,] { { A, A, B, C, B }, { B, B, A, C, A }, { C, C, B, A, C } });
 		Drag(6, 9, 5, 9);
 		Assert.True(Stats.mRunesMatchedCount[A] >= 3 && Stats.mRunesMatchedCount[B] >= 3);
 		Assert.Equal(1, Stats.mMoves);
@@ -201,12 +189,20 @@ public class Match3Tests
 	[Fact]
 	public void TheFirstLevelHelpShowsTheMakeAMatchPromptAndEndsWithTheFirstMatch()
 	{
-		Play(25, (7, 7));
-		Assert.True(World.RunUntil(() => World.TextOf("MakeMatchPanels/Title") == "Соберите ряд", 3f));
-		Assert.Contains("HintArrow: sprite", World.Show());
-		Drag(6, 8, 5, 8);
+		World.NewPlayer();
+		GameManagerIc.SetLoseCondition(GameLoseCondition.MOVES);
+		Scenes.OpenAfterBoot("Game");
+		Assert.True(World.RunUntil(() => World.TextOf("MakeMatchPanels/Title") == "Соберите ряд", 10f));
+		// the player drags the rune under the hint arrow the way it points (down: toward row 0)
+		Transform lArrow = Headless.Find("HintArrow").transform;
+		(int lDy, int lDx) = lArrow.GetComponent<SpriteRenderer>().sprite.name switch
+		{ "hint_left" => (0, -1), "hint_right" => (0, 1), "hint_down" => (-1, 0), _ => (1, 0) };
+		Square lFrom = System.Linq.Enumerable.First(Object.FindObjectsOfType<Square>(), q => q.transform.position == lArrow.position);
+		string[] lAt = lFrom.name.Split('_');
+		Drag(int.Parse(lAt[1]), int.Parse(lAt[2]), int.Parse(lAt[1]) + lDy, int.Parse(lAt[2]) + lDx);
 		Assert.True(World.RunUntil(() => SaveGameManager.GetSaveData().mStartHelpFinished, 20f));
-		Assert.True(World.RunUntil(() => World.TextOf("WinningCondHelpPanel/Title") == "Очистите все плитки", 10f));
+		// a rune help, when a rune on the board needs one, comes first
+		Assert.True(World.RunUntil(() => World.TextOf("WinningCondHelpPanel/Title") == "Очистите все плитки", 30f));
 		Assert.DoesNotContain("Соберите ряд", World.Show());
 	}
 }
