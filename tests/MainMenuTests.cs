@@ -4,14 +4,6 @@ using Xunit;
 
 public class MainMenuTests
 {
-	/// <summary>Starts the game again on the same data folder, up to the menu taking clicks.</summary>
-	static void Restart()
-	{
-		World.New(System.Environment.GetEnvironmentVariable("GAME_DATA_DIR"));
-		Headless.LoadScene(0);
-		Assert.True(World.RunUntil(() => World.Ready("MainMenu/PlayButton"), 20f));
-	}
-
 	static void Input(params string[] pLines)
 	{
 		foreach (string lLine in pLines)
@@ -23,10 +15,10 @@ public class MainMenuTests
 	{
 		World.NewPlayer();
 		PlrProfileManager.SavePlrProfiles();
-		Restart();
+		World.Restart();
 		Input("click OptionsButton", "wait 1", "click ExpertToggle", "click TimeToggle", "click HighToggle", "type MusicSlider 0.3", "click OptionsPanel/Dialog/DoneButton");
 
-		Restart();
+		World.Restart();
 		Input("click OptionsButton", "wait 1");
 		string lScreen = World.Show();
 		foreach (string lShown in new[] { "ExpertToggle: [toggle on]", "TimeToggle: [toggle on]", "HighToggle: [toggle on]", "MusicSlider: [slider 0.3]" })
@@ -65,7 +57,7 @@ public class MainMenuTests
 		World.NewPlayer((ref PlayerSaveDataIc s) => s.mPlayerStats.mTrophies = new List<bool> { true, false, false, true });
 		PlrProfileManager.AddPlrProfile("Bob");
 		PlrProfileManager.SavePlrProfiles();
-		Restart();
+		World.Restart();
 		Input("click AchievementsButton", "wait 1");
 		string lScreen = World.Show();
 		Assert.Contains("TheJourneyBegins: image ach_TheJourneyBegins | [button]", lScreen);

@@ -107,11 +107,7 @@ public class Match3Tests
 	{
 		World.NewPlayer((ref PlayerSaveDataIc s) => s.mCurLevel = 0);
 		PlrProfileManager.SavePlrProfiles();
-		string lData = System.Environment.GetEnvironmentVariable("GAME_DATA_DIR");
-
-		World.New(lData);
-		Headless.LoadScene(0);
-		Assert.True(World.RunUntil(() => World.Ready("MainMenu/PlayButton"), 20f));
+		World.Restart();
 		SmallLevel(25, (5, 7), (5, 8), (5, 9));
 		HeadlessConsole.Execute("click PlayButton");
 		Assert.True(World.RunUntil(() => World.Ready("TowerMenu/PlayButton"), 10f));

@@ -151,9 +151,7 @@ public class TowerTests
 		Assert.True(World.RunUntil(() => World.InScene("MainMenu"), 20f));
 		System.DateTime lWritten = new System.DateTime(2000, 1, 1);
 		System.IO.File.SetLastWriteTimeUtc(lLayout, lWritten);
-		World.New(System.IO.Path.GetDirectoryName(lLayout));
-		Headless.LoadScene(0);
-		Assert.True(World.RunUntil(() => World.InScene("MainMenu"), 20f));
+		World.Restart();
 		Assert.Equal(lWritten, System.IO.File.GetLastWriteTimeUtc(lLayout));
 	}
 

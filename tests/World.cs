@@ -51,6 +51,14 @@ static class World
 		PlrProfileManager.SetCurrentProfile("Ann");
 	}
 
+	/// <summary>Starts the game again on the same data folder, up to the menu taking clicks.</summary>
+	public static void Restart()
+	{
+		New(Environment.GetEnvironmentVariable("GAME_DATA_DIR"));
+		Headless.LoadScene(0);
+		Assert.True(RunUntil(() => Ready("MainMenu/PlayButton"), 20f));
+	}
+
 	/// <summary>Opens the tower and presses its Play button once it takes clicks.</summary>
 	public static void PlayFromTower()
 	{

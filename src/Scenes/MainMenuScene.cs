@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public static partial class Scenes
@@ -97,25 +96,15 @@ public static partial class Scenes
 			lChallenge.gameObject,
 			Btn("DoneButton", lDialog, "OPT_Done", () => lOptions.OnButtonPressed(4)).gameObject,
 			lDialog, lEnding.gameObject,
-			TglOn("CasualToggle", lChallenge, "OPT_Casual", pOn => lOptions.OnToggleDifficulty(0)).gameObject,
+			Tgl("CasualToggle", lChallenge.gameObject, "OPT_Casual", pOn => lOptions.OnToggleDifficulty(0), lChallenge, true).gameObject,
 			Tgl("ExpertToggle", lChallenge.gameObject, "OPT_Expert", pOn => lOptions.OnToggleDifficulty(1), lChallenge).gameObject,
 			Tgl("EndlessToggle", lEnding.gameObject, "OPT_Endless", pOn => lOptions.OnToggleGameEndingMode(2), lEnding).gameObject,
-			TglOn("MovesToggle", lEnding, "OPT_Moves", pOn => lOptions.OnToggleGameEndingMode(0)).gameObject,
+			Tgl("MovesToggle", lEnding.gameObject, "OPT_Moves", pOn => lOptions.OnToggleGameEndingMode(0), lEnding, true).gameObject,
 			Tgl("TimeToggle", lEnding.gameObject, "OPT_Time", pOn => lOptions.OnToggleGameEndingMode(1), lEnding).gameObject,
-			TglOn("FastToggle", lGraphics, "OPT_Fast", pOn => lOptions.OnToggleGraphics(0)).gameObject,
+			Tgl("FastToggle", lGraphics.gameObject, "OPT_Fast", pOn => lOptions.OnToggleGraphics(0), lGraphics, true).gameObject,
 			Tgl("HighToggle", lGraphics.gameObject, "OPT_High", pOn => lOptions.OnToggleGraphics(1), lGraphics).gameObject,
 			lLanguage.gameObject };
 		return lOptions.gameObject;
-	}
-
-	// the toggle of pGroup that the scene keeps on, as a scene file keeps one on in each group: the group's
-	// Start then finds one on and calls no handler, so the saved settings stay as they are until shown
-	static Toggle TglOn(string pName, ToggleGroup pGroup, string pTerm, UnityAction<bool> pOnChange)
-	{
-		Toggle lToggle = Tgl(pName, pGroup.gameObject, pTerm, null, pGroup);
-		lToggle.isOn = true;
-		lToggle.onValueChanged.AddListener(pOnChange);
-		return lToggle;
 	}
 
 	static GameObject AchievementsPanelObj(GameObject pParent)

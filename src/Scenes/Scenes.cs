@@ -115,10 +115,13 @@ public static partial class Scenes
 		return lButton;
 	}
 
-	static Toggle Tgl(string pName, GameObject pParent, string pTerm, UnityAction<bool> pOnChange, ToggleGroup pGroup = null)
+	// pOn: the toggle the scene keeps on, as a scene file keeps one on in each group; it is set before the
+	// handler is added, so the group's Start finds one on and calls no handler, and saved settings stay
+	static Toggle Tgl(string pName, GameObject pParent, string pTerm, UnityAction<bool> pOnChange, ToggleGroup pGroup = null, bool pOn = false)
 	{
 		Toggle lToggle = Panel(pName, pParent).AddComponent<Toggle>();
 		lToggle.group = pGroup;
+		lToggle.isOn = pOn;
 		if (pOnChange != null)
 			lToggle.onValueChanged.AddListener(pOnChange);
 		if (pTerm != null)

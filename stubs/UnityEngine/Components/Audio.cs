@@ -5,9 +5,8 @@ namespace UnityEngine
 {
 	public class AudioClip : Object
 	{
-		internal float mLength = 1f;
-
-		public float length => mLength;
+		// every clip is a blank placeholder of 1 s
+		public float length => 1f;
 	}
 
 	// Plays in unscaled time, like real audio.
