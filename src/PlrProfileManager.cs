@@ -65,9 +65,9 @@ public class PlrProfileManager : MonoBehaviour
             {
                 string json = r.ReadToEnd();
 
-                // On failure the previous in-memory list, empty at startup, is kept and nothing is
-                // written.
-                mPlrProfiles = JsonUtility.FromJson<PlayerProfiles>(json);
+                // On failure, or for an empty file (which parses to null), the previous in-memory
+                // list, empty at startup, is kept and nothing is written.
+                mPlrProfiles = JsonUtility.FromJson<PlayerProfiles>(json) ?? mPlrProfiles;
             }
         }
         catch (System.Exception e)

@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -27,5 +28,19 @@ public class BootTests
 		Headless.Step(2);
 		Assert.Equal(new[] { "Ann" }, PlrProfileManager.GetPlayers());
 		Assert.Equal("Ann", PlrProfileManager.GetCurrentProfile());
+	}
+
+	[Fact]
+	public void AnEmptyProfileFileStartsAsAFirstStart()
+	{
+		string lData = World.New();
+		File.WriteAllText(Path.Combine(lData, "PlayerPrefs.json"), "");
+		Headless.LoadScene(0);
+		Assert.True(World.RunUntil(() => World.InScene("MainMenu"), 20f));
+		Headless.Advance(1f);
+		HeadlessConsole.Execute("type NameInput Ann");
+		HeadlessConsole.Execute("click OkButton");
+		Headless.Step(2);
+		Assert.Equal("Добро пожаловать, Ann!", World.TextOf("WelcomeText"));
 	}
 }
