@@ -54,7 +54,16 @@ public class GameEventManagerIc : MonoBehaviour
             GameEventIc lEvent = mEvents[i];
             if (mEventHandlers.ContainsKey(lEvent.mEventType) == true)
             {
-                mEventHandlers[lEvent.mEventType](lEvent);
+                // A handler that throws is logged, so the rest of the queue is still dispatched and
+                // recycled and later events are not held back.
+                try
+                {
+                    mEventHandlers[lEvent.mEventType](lEvent);
+                }
+                catch (System.Exception e)
+                {
+                    GenLog.LogError("{0}.DispatchEvents(): {1}: {2}: Stacktrace:\n{3}", GetType().FullName, lEvent.mEventType, e.Message, e.StackTrace);
+                }
             }
             // Cleared before pooling so a recycled event holds no stale payload.
             lEvent.mEventData = null;

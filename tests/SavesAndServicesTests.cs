@@ -1,0 +1,23 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class SavesAndServicesTests
+{
+	[Fact]
+	public void AHandlerThatThrowsHoldsBackNoOtherEvent()
+	{
+		World.New();
+		World.BootAnn();
+		int lCount = 0;
+		GameEventManagerIc.AddHandler("Throws", e => throw new System.InvalidOperationException("test"));
+		GameEventManagerIc.AddHandler("Counts", e => lCount++);
+		GameEventManagerIc.EnqueueEvent("Throws");
+		GameEventManagerIc.EnqueueEvent("Counts");
+		Headless.Step(1);
+		GameEventManagerIc.EnqueueEvent("Counts");
+		Headless.Step(2);
+		Assert.Equal(2, lCount);
+	}
+
+}
