@@ -198,11 +198,11 @@ public struct PlayerStatsToSave
     public PlayerStatsToSave Clone()
     {
         // Capacity comes from the trophy count, which only presizes the lists; both lists are
-        // filled by AddRange below.
-        PlayerStatsToSave lRet = new PlayerStatsToSave(mTrophies.Count);
+        // filled by AddRange below. A list missing from an older file (null) stays empty.
+        PlayerStatsToSave lRet = new PlayerStatsToSave(mTrophies?.Count ?? 0);
 
-        lRet.mTrophies.AddRange(mTrophies.ToArray());
-        lRet.mLevelStats.AddRange(mLevelStats.ToArray());
+        if (mTrophies != null) lRet.mTrophies.AddRange(mTrophies.ToArray());
+        if (mLevelStats != null) lRet.mLevelStats.AddRange(mLevelStats.ToArray());
 
         lRet.mCountSwipeMatches = mCountSwipeMatches;
         lRet.mCountAutoMatches = mCountAutoMatches;

@@ -79,7 +79,7 @@ public struct PlayerSaveDataIc
 	public bool mSliderHelpCheck;
 	/// <summary>
 	/// Arrays and lists must be created in the constructor; a struct made with default has them
-	/// null and Clone would throw.
+	/// null, and Clone then gives the constructor's lists.
 	/// </summary>
 	public bool[] mHOGHelpCheck;
 
@@ -193,7 +193,8 @@ public struct PlayerSaveDataIc
 	public PlayerSaveDataIc Clone()
 	{
 		// Starts from a fresh struct so its lists are new, then overwrites each field; the lists
-		// are emptied and refilled so their lengths follow the source.
+		// are emptied and refilled so their lengths follow the source. A list missing from an
+		// older file (null) keeps the fresh struct's entries.
 		PlayerSaveDataIc clone = new PlayerSaveDataIc( mPlayerName);
 
 		//Currwent Level
@@ -206,10 +207,13 @@ public struct PlayerSaveDataIc
 		clone.mCurLossCondition	= mCurLossCondition;
 
 		//Current resources
-		clone.mResources.Clear();
+		if( mResources != null )
+		{
+			clone.mResources.Clear();
 
-		//add all entries for all current resource types
-		clone.mResources.AddRange( mResources );
+			//add all entries for all current resource types
+			clone.mResources.AddRange( mResources );
+		}
 
 		clone.mShowStartCutScene	= mShowStartCutScene;
 		clone.mShowEndCutScene		= mShowEndCutScene;
@@ -218,12 +222,18 @@ public struct PlayerSaveDataIc
 		clone.mPlayerHasChosenLossCond = mPlayerHasChosenLossCond;
 
 		//Dialog Help
-		clone.mRuneHelp.Clear();
-		clone.mRuneHelp.AddRange( mRuneHelp );
+		if( mRuneHelp != null )
+		{
+			clone.mRuneHelp.Clear();
+			clone.mRuneHelp.AddRange( mRuneHelp );
+		}
 
 		//tutorial Help
-		clone.mTutorialSteps.Clear();
-		clone.mTutorialSteps.AddRange ( mTutorialSteps);
+		if( mTutorialSteps != null )
+		{
+			clone.mTutorialSteps.Clear();
+			clone.mTutorialSteps.AddRange ( mTutorialSteps);
+		}
 
 		//Member Variables
 		clone.mRuneModifiersHelp		= mRuneModifiersHelp;
@@ -235,9 +245,7 @@ public struct PlayerSaveDataIc
 		clone.mMemoryHelpCheck			= mMemoryHelpCheck;
 		clone.mJigsawHelpCheck			= mJigsawHelpCheck;
 		clone.mSliderHelpCheck			= mSliderHelpCheck;
-		// This copies the array reference, so the clone and the source share one mHOGHelpCheck
-		// array.
-		clone.mHOGHelpCheck				= mHOGHelpCheck;
+		clone.mHOGHelpCheck				= (bool[])mHOGHelpCheck?.Clone();
 
 		//Loss Condition counters
 		clone.mWinningCondFlipSquaresCount	= mWinningCondFlipSquaresCount;
@@ -245,8 +253,11 @@ public struct PlayerSaveDataIc
 		clone.mWinningCondDropRunesCount		= mWinningCondDropRunesCount;
 
 		//Lobby No Lvl clear variables memo
-		clone.mBuildingsRepairLevel.Clear();
-		clone.mBuildingsRepairLevel.AddRange( mBuildingsRepairLevel );
+		if( mBuildingsRepairLevel != null )
+		{
+			clone.mBuildingsRepairLevel.Clear();
+			clone.mBuildingsRepairLevel.AddRange( mBuildingsRepairLevel );
+		}
 		clone.mSliderPuzzleIx		= mSliderPuzzleIx;
 		clone.mJigsawPuzzleIx		= mJigsawPuzzleIx;
 
@@ -403,9 +414,7 @@ public class SaveGameManager : MonoBehaviour {
 		}
 		catch( Exception err )
 		{
-			// Arguments are shifted, so the message slot gets the stack trace and the class name
-			// slot gets the message.
-			GenLog.LogError( "{0}._SetSaveData(): pSaveData.Clone() Error: {1}", err.Message, err.StackTrace );
+			GenLog.LogError( "{0}._SetSaveData(): pSaveData.Clone() Error: {1}: Stacktrace:\n{2}", GetType().FullName, err.Message, err.StackTrace );
 		}
 	}
 

@@ -20,4 +20,20 @@ public class SavesAndServicesTests
 		Assert.Equal(2, lCount);
 	}
 
+	[Fact]
+	public void AnOlderSaveWithoutSomeListsKeepsTheLossConditionChoice()
+	{
+		World.New();
+		World.BootAnn();
+		PlrProfileManager.SavePlrProfiles();
+		File.WriteAllText(PlrProfileManager.GetPlrProfile("Ann").mSaveFileName, "{\"mPlayerName\": \"Ann\", \"mCurLevel\": 0}");
+		World.Restart();
+		HeadlessConsole.Execute("click PlayButton");
+		Headless.Advance(1f);
+		HeadlessConsole.Execute("click DifficultySelect/OkButton");
+		Headless.Advance(1f);
+		HeadlessConsole.Execute("click EndModeSelect/OkButton");
+		Headless.Step(2);
+		Assert.True(SaveGameManager.GetSaveData().mPlayerHasChosenLossCond);
+	}
 }
