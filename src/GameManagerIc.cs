@@ -257,11 +257,11 @@ public class GameManagerIc : MonoBehaviour
 			lSaveData.mHOGHelpCheck = new bool[3];
 		}
 
-		// Tops up to at least 20 entries, but always appends 20 more, so a list of 5 grows to 25.
+		// Tops up to 20 entries, so a list of 5 gets 15 more.
 		if (lSaveData.mTutorialSteps.Count < 20)
 		{
 			lSaveData.mTutorialSteps.Capacity = 20;
-			for (int i = 0; i < 20; ++i)
+			for (int i = lSaveData.mTutorialSteps.Count; i < 20; ++i)
 			{
 				lSaveData.mTutorialSteps.Add(false);
 			}
@@ -277,7 +277,7 @@ public class GameManagerIc : MonoBehaviour
 		}
 		catch(System.Exception lExp)
 		{
-			GenLog.LogError("{0}.LoadSaveGame(): Playstats Error: {1}", lExp.Message, lExp.StackTrace);
+			GenLog.LogError("{0}.LoadSaveGame(): Playstats Error: {1}: Stacktrace:\n{2}", GetType().FullName, lExp.Message, lExp.StackTrace);
 		}
 
 		//Update the current level
