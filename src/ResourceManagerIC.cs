@@ -108,8 +108,8 @@ public class ResourceManagerIc: MonoBehaviour
 	{
 		// Create the paths structure.  A dictionary of sorted lists.
 		Dictionary<string, SortedList<string, string>> paths = null;
-		// "Paths" shares mResources with the per-group sprite caches, so a group named "Paths"
-		// would collide with it.
+		// "Paths" shares mResources with the per-group sprite caches; a group named "Paths" leaves
+		// its sprites uncached.
 		if( mResources.ContainsKey( "Paths" ) )
 		{
 			// use existing list
@@ -318,10 +318,10 @@ public class ResourceManagerIc: MonoBehaviour
 		// see if this sprite has already been loaded in this particular group
 		if( mResources.ContainsKey( pGroup ) )
 		{
-			// Each group key holds one kind of cache; after a group is cached by int id, this cast
-			// throws InvalidCastException.
-			Dictionary<string,Sprite> sprites = (Dictionary<string,Sprite>) mResources[ pGroup ];
-			if( sprites.ContainsKey( pPath ) )
+			// Each group key holds one kind of cache (or, for "Paths", the path index); another kind
+			// gives null here and the sprite is loaded.
+			Dictionary<string,Sprite> sprites = mResources[ pGroup ] as Dictionary<string,Sprite>;
+			if( null != sprites && sprites.ContainsKey( pPath ) )
 			{
 				// found - return it
 				return sprites[ pPath ];
@@ -349,10 +349,9 @@ public class ResourceManagerIc: MonoBehaviour
 		// see if this sprite has already been loaded in this particular group
 		if( mResources.ContainsKey( pGroup ) )
 		{
-			// Throws InvalidCastException if this group was first cached by name or as arrays; one
-			// group must use one lookup style.
-			Dictionary<int, Sprite> sprites = (Dictionary<int, Sprite>)mResources[ pGroup ];
-			if( sprites.ContainsKey( pIx ) )
+			// Null if this group was first cached by name or as arrays; the sprite is then loaded.
+			Dictionary<int, Sprite> sprites = mResources[ pGroup ] as Dictionary<int, Sprite>;
+			if( null != sprites && sprites.ContainsKey( pIx ) )
 			{
 				return sprites[ pIx ];
 			}
@@ -381,9 +380,9 @@ public class ResourceManagerIc: MonoBehaviour
 		if( mResources.ContainsKey( pGroup ) )
 		{
 			// Sprite arrays and single sprites share the group key, so mixing the two for one
-			// group makes this cast fail.
-			Dictionary<string, Sprite[]> sprites = (Dictionary<string, Sprite[]>)mResources[ pGroup ];
-			if( sprites.ContainsKey( pPath ) )
+			// group gives null here and the array is loaded.
+			Dictionary<string, Sprite[]> sprites = mResources[ pGroup ] as Dictionary<string, Sprite[]>;
+			if( null != sprites && sprites.ContainsKey( pPath ) )
 			{
 				// found - return it
 				return sprites[ pPath ];
@@ -410,8 +409,8 @@ public class ResourceManagerIc: MonoBehaviour
 		// see if this sprite array has already been loaded in this particular group
 		if( mResources.ContainsKey( pGroup ) )
 		{
-			Dictionary<int, Sprite[]> sprites = (Dictionary<int, Sprite[]>)mResources[ pGroup ];
-			if( sprites.ContainsKey( pIx ) )
+			Dictionary<int, Sprite[]> sprites = mResources[ pGroup ] as Dictionary<int, Sprite[]>;
+			if( null != sprites && sprites.ContainsKey( pIx ) )
 			{
 				// found - return it
 				return sprites[ pIx ];
@@ -478,7 +477,7 @@ public class ResourceManagerIc: MonoBehaviour
 			if( mResources.ContainsKey( pGroup ) )
 			{
 				// found list, get it
-				sprites = (Dictionary<string,Sprite>)mResources[ pGroup ];
+				sprites = mResources[ pGroup ] as Dictionary<string,Sprite>;
 			}
 			else
 			{
@@ -486,11 +485,13 @@ public class ResourceManagerIc: MonoBehaviour
 				sprites = new Dictionary<string, Sprite>();
 			}
 
-			// add the sprite
-			sprites[ pPath ] = sprite;
-
-			// put the sprites back into resource group
-			mResources[ pGroup ] = sprites;
+			// add the sprite, unless the key holds another kind of cache or the path index
+			if( null != sprites )
+			{
+				sprites[ pPath ] = sprite;
+				// put the sprites back into resource group
+				mResources[ pGroup ] = sprites;
+			}
 		}
 
 		return sprite;
@@ -521,7 +522,7 @@ public class ResourceManagerIc: MonoBehaviour
 			if( mResources.ContainsKey( pGroup ) )
 			{
 				// found list, get it
-				sprites = (Dictionary<string,Sprite[]>)mResources[ pGroup ];
+				sprites = mResources[ pGroup ] as Dictionary<string,Sprite[]>;
 			}
 			else
 			{
@@ -529,11 +530,13 @@ public class ResourceManagerIc: MonoBehaviour
 				sprites = new Dictionary<string, Sprite[]>();
 			}
 
-			// add the sprite array
-			sprites[ pPath ] = sprite;
-
-			// put the sprites back into resource group
-			mResources[ pGroup ] = sprites;
+			// add the sprite array, unless the key holds another kind of cache or the path index
+			if( null != sprites )
+			{
+				sprites[ pPath ] = sprite;
+				// put the sprites back into resource group
+				mResources[ pGroup ] = sprites;
+			}
 		}
 
 		return sprite;
@@ -564,7 +567,7 @@ public class ResourceManagerIc: MonoBehaviour
 			if( mResources.ContainsKey( pGroup ) )
 			{
 				// found list, get it
-				sprites = (Dictionary<int,Sprite>)mResources[ pGroup ];
+				sprites = mResources[ pGroup ] as Dictionary<int,Sprite>;
 			}
 			else
 			{
@@ -572,11 +575,13 @@ public class ResourceManagerIc: MonoBehaviour
 				sprites = new Dictionary<int, Sprite>();
 			}
 
-			// add the sprite
-			sprites[ pIx ] = sprite;
-
-			// put the sprites back into resource group
-			mResources[ pGroup ] = sprites;
+			// add the sprite, unless the key holds another kind of cache or the path index
+			if( null != sprites )
+			{
+				sprites[ pIx ] = sprite;
+				// put the sprites back into resource group
+				mResources[ pGroup ] = sprites;
+			}
 		}
 
 		return sprite;
@@ -607,7 +612,7 @@ public class ResourceManagerIc: MonoBehaviour
 			if( mResources.ContainsKey( pGroup ) )
 			{
 				// found list, get it
-				sprites = (Dictionary<int,Sprite[]>)mResources[ pGroup ];
+				sprites = mResources[ pGroup ] as Dictionary<int,Sprite[]>;
 			}
 			else
 			{
@@ -615,11 +620,13 @@ public class ResourceManagerIc: MonoBehaviour
 				sprites = new Dictionary<int, Sprite[]>();
 			}
 
-			// add the sprite array
-			sprites[ pIx ] = sprite;
-
-			// put the sprites back into resource group
-			mResources[ pGroup ] = sprites;
+			// add the sprite array, unless the key holds another kind of cache or the path index
+			if( null != sprites )
+			{
+				sprites[ pIx ] = sprite;
+				// put the sprites back into resource group
+				mResources[ pGroup ] = sprites;
+			}
 		}
 
 		return sprite;
