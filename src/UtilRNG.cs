@@ -56,6 +56,7 @@ public class RNGMersenneTwister
             // init_key must not be empty, because it is indexed before any length check.
             mt[i] = (mt[i] ^ ((mt[i - 1] ^ (mt[i - 1] >> 30)) * 1664525UL))
                 + init_key[j] + (ulong)j; /* non linear */
+            mt[i] &= 0xffffffffUL; /* for WORDSIZE > 32 machines */
             i++; j++;
             // The index wraps to 1, not 0, because each step reads mt[i - 1]; mt[0] takes the last
             // word so that chain carries on.
@@ -67,6 +68,7 @@ public class RNGMersenneTwister
         {
             mt[i] = (mt[i] ^ ((mt[i - 1] ^ (mt[i - 1] >> 30)) * 1566083941UL))
                 - (ulong)i; /* non linear */
+            mt[i] &= 0xffffffffUL; /* for WORDSIZE > 32 machines */
             i++;
             if (i >= N) { mt[0] = mt[N - 1]; i = 1; }
         }
@@ -572,14 +574,14 @@ public class UtilRNG : MonoBehaviour
     //Resolution of precision == U32_Max
     public static double RandD1()
     {
-        // For an input below 2^32 this lands in [0, 1] with both ends included.
-        return Rand() * (1.0 / uint.MaxValue);
+        // The low 32 bits of the draw land in [0, 1] with both ends included.
+        return (uint)Rand() * (1.0 / uint.MaxValue);
     }
 
     //Resolution of precision == U32_Max + 1
     public static double RandD2()
     {
-        // Dividing by 2^32 puts an input below 2^32 in [0, 1), never reaching 1.
-        return Rand() * (1.0 / 4294967296.0);
+        // Dividing by 2^32 puts the low 32 bits of the draw in [0, 1), never reaching 1.
+        return (uint)Rand() * (1.0 / 4294967296.0);
     }
 }
