@@ -66,8 +66,8 @@ public class MathHelper
         List<Vector3> lPtsOnArc = new List<Vector3>();
         float lCurAngle = anglePt1;
         // Both ends are included, so pNumPts + 1 points are returned, with the angle rising from
-        // pPt1's angle. pNumPts must be at least 1.
-        float lIncAngle = angle / (float)pNumPts;
+        // pPt1's angle (falling around the mirrored centre). pNumPts must be at least 1.
+        float lIncAngle = (pCircleDir < 1 ? angle : -angle) / (float)pNumPts;
         int lPtCount = 0;
         while (lPtCount <= pNumPts)
         {
