@@ -167,6 +167,11 @@ public class PlrAchievementsManager : MonoBehaviour
         PlayStatsIc lGameStats = GameManagerIc.GetPlayStats();
         int levelNo = GameManagerIc.GetCurrentLevel();
         
+        // Older save data has a shorter list; it is padded with false up to this index.
+        while (lGameStats.mPlrSaveData.mPlayerStats.mTrophies.Count <= achID)
+        {
+            lGameStats.mPlrSaveData.mPlayerStats.mTrophies.Add(false);
+        }
         lGameStats.mPlrSaveData.mPlayerStats.mTrophies[achID] = true;        // Update the achievement flags
         // Pads the per-level list with default entries so levelNo can be used as an index. For
         // example, with 2 entries and levelNo 4, three entries are added to reach 5.
