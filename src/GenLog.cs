@@ -80,7 +80,7 @@ public class GenLog : MonoBehaviour
             OutputStream.Close();
         }
         mStartTime = System.DateTime.Now;
-        mLogFilePath = LogFile + string.Format("_{0}_{1}.txt", mStartTime.Year, mStartTime.Day);
+        mLogFilePath = LogFile + string.Format("_{0}_{1}_{2}.txt", mStartTime.Year, mStartTime.Month, mStartTime.Day);
         OutputStream = new StreamWriter(mLogFilePath, true);
     }
 
@@ -204,6 +204,9 @@ public class GenLog : MonoBehaviour
         }   
         else {
             mMsgBuf.AddLast(Message);
+            if (mMsgBuf.Count > mMsgBufSize) {
+                mMsgBuf.RemoveFirst();
+            }
             Debug.LogWarning(Message);
         }   
     }
@@ -218,6 +221,9 @@ public class GenLog : MonoBehaviour
         }   
         else {
             mMsgBuf.AddLast(_vMessage);
+            if (mMsgBuf.Count > mMsgBufSize) {
+                mMsgBuf.RemoveFirst();
+            }
             Debug.LogWarning(_vMessage);
         }   
     }
@@ -231,6 +237,9 @@ public class GenLog : MonoBehaviour
         }   
         else {
             mMsgBuf.AddLast(Message);
+            if (mMsgBuf.Count > mMsgBufSize) {
+                mMsgBuf.RemoveFirst();
+            }
             Debug.LogError(Message);
         }   
     }
@@ -244,6 +253,9 @@ public class GenLog : MonoBehaviour
         }   
         else {
             mMsgBuf.AddLast(_vMessage);
+            if (mMsgBuf.Count > mMsgBufSize) {
+                mMsgBuf.RemoveFirst();
+            }
             Debug.LogError(_vMessage);
         }   
     }
