@@ -615,8 +615,6 @@ public class RuneEffectsHandler : MonoBehaviour
                 }
                 else
                 {
-                    lStop = true;
-
                     HelpersGame.ApplyFlipEffect(lSquare, 3, true, true, false);
                 }
             }
@@ -707,8 +705,6 @@ public class RuneEffectsHandler : MonoBehaviour
                 }
                 else
                 {
-                    lStop = true;
-
                     HelpersGame.ApplyFlipEffect(lSquare, 0, true, true, false);
                 }
             }
