@@ -310,6 +310,7 @@ public class RuneSpawner : MonoBehaviour {
 
                 float lStateTime = 0.0f;
                 float lDelayTime = 0.0f;
+                float lLongestTime = 0.0f;
                 int lDimI = mRuneGrid.GetLength(0);
                 for (int lI = 0; lI < lDimI; lI++) {
                     for (int lJ = 0; lJ < mRuneGrid.GetLength(1); lJ++) {
@@ -324,13 +325,13 @@ public class RuneSpawner : MonoBehaviour {
                             lStateTime = mStateTimer + 0.05f * (lDimI - lI);
                             lDelayTime = 0.0f;
                             lRune.Move(lRune.mRuneData.mPosTarget, lStateTime, lDelayTime);
+                            lLongestTime = Mathf.Max(lLongestTime, lStateTime + lDelayTime);
                         }
                     }
                 }
 
-                // This keeps the time of the last rune moved, not the largest one. Runes are
-                // visited bottom-last, so the value is the shortest duration.
-                mStateTimer = lStateTime + lDelayTime;
+                // Play starts once the longest fall (the top row's) has landed.
+                mStateTimer = lLongestTime;
             }
         } else {
             if (mState == State.AnimatingRuneFall) {

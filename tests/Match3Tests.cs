@@ -60,6 +60,17 @@ public class Match3Tests
 	}
 
 	[Fact]
+	public void PlayBeginsOnceEveryRuneHasDroppedOntoItsSquare()
+	{
+		World.NewPlayer();
+		SmallLevel(25, (7, 7));
+		Scenes.OpenAfterBoot("Game");
+		Assert.True(World.RunUntil(BoardPlays, 10f));
+		for (int r = 5; r <= 7; r++)
+			Assert.True(Grid[r, 7].mRune.transform.position == Grid[r, 7].transform.position);
+	}
+
+	[Fact]
 	public void ASwapThatLinesUpNothingIsUndoneAndCostsNoRune()
 	{
 		Play(25, (7, 7));
