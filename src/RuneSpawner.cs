@@ -495,7 +495,7 @@ public class RuneSpawner : MonoBehaviour {
             }
 
             // The table is filled from its last slot downward and from the last rune to the first.
-            // Rounded percentages that add up to more than 100 push lFillIx below zero and throw.
+            // Rounded percentages that add up to more than 100 stop at the first slot.
             int lFillIx = mRuneToSpawnOnPercentage.Count - 1;
             for (int i = lLevelData.mAllowedNormalRunePercentages.Length - 1; i >= 0; i--) {
                 if (HelpersGame.IsSpawnableNormally(lLevelData.mAllowedNormalRunes[i])) {
@@ -506,7 +506,7 @@ public class RuneSpawner : MonoBehaviour {
                         // Percentages are rounded to the nearest whole slot, so 12.5 becomes 13
                         // slots and 12.4 becomes 12.
                         int lCount = (int) (lPercent + 0.5f);
-                        for (int j = 0; j < lCount; j++) {
+                        for (int j = 0; j < lCount && lFillIx >= 0; j++) {
                             mRuneToSpawnOnPercentage[lFillIx] = lLevelData.mAllowedNormalRunes[i];
                             lFillIx--;
                         }

@@ -71,6 +71,19 @@ public class Match3Tests
 	}
 
 	[Fact]
+	public void SpawnPercentagesThatRoundUpPastAHundredStillFillTheBoard()
+	{
+		World.NewPlayer();
+		SmallLevel(25, (7, 7));
+		// 50.5 % and 49.5 % of the first two runes take 51 and 50 of the hundred slots
+		float[] lPercents = LevelDataMananger.GetLevelData("ToG1", 0, 0).mAllowedNormalRunePercentages;
+		(lPercents[0], lPercents[1]) = (50.5f, 49.5f);
+		Scenes.OpenAfterBoot("Game");
+		Assert.True(World.RunUntil(BoardPlays, 10f));
+		Assert.DoesNotContain("[exception]", World.Output.ToString());
+	}
+
+	[Fact]
 	public void ASwapThatLinesUpNothingIsUndoneAndCostsNoRune()
 	{
 		Play(25, (7, 7));
