@@ -12,6 +12,10 @@ public class RunePowerShuffle : MonoBehaviour
 
     private bool mIsFadingOut = false;
     private float mFadeTimer = 0.0f;
+    /// <summary>
+    /// Alpha the last Fade takes the base to: 1 once faded in, 0 before and after.
+    /// </summary>
+    private float mBaseAlpha = 0.0f;
     private SpriteRenderer mSpriteRenderer;
     enum MouseState : int
     {
@@ -177,6 +181,8 @@ public class RunePowerShuffle : MonoBehaviour
         if (pDelay <= 0.0001f)
         {
             LeanTween.cancel(uiobj);
+            // The cancel also stops a fade of the base still running, which goes on from here.
+            LeanTween.alpha(uiobj, mBaseAlpha, 0.1f);
         }
 
         LeanTween.scale(uiobj, new Vector3(pScale, pScale, 1.0f), pTimer).setDelay(pDelay).setEase(LeanTweenType.easeOutBack);
@@ -184,6 +190,7 @@ public class RunePowerShuffle : MonoBehaviour
 
     public void Fade(bool pFadeIn, float pTimer, float pDelay)
     {
+        mBaseAlpha = pFadeIn ? 1.0f : 0.0f;
         if (pFadeIn)
         {
             gameObject.SetActive(true);

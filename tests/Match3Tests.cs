@@ -84,6 +84,22 @@ public class Match3Tests
 	}
 
 	[Fact]
+	public void ThePowerButtonsFadeInFullyWhenTheMousePassesOverThemAsTheyAppear()
+	{
+		World.NewPlayer();
+		Scenes.OpenAfterBoot("Game");
+		Assert.True(World.RunUntil(() => World.InScene("Game"), 10f));
+		// the mouse rests on the trident; as the board starts it moves over the shuffle and away
+		HeadlessConsole.Execute("move 800 150");
+		Assert.True(World.RunUntil(BoardPlays, 10f));
+		HeadlessConsole.Execute("move 800 -150");
+		HeadlessConsole.Execute("move 0 0");
+		Headless.Advance(1f);
+		Assert.Equal(1f, Headless.Find("SpritePowerTridentBase").GetComponent<SpriteRenderer>().color.a);
+		Assert.Equal(1f, Headless.Find("SpritePowerShuffleBase").GetComponent<SpriteRenderer>().color.a);
+	}
+
+	[Fact]
 	public void ASwapThatLinesUpNothingIsUndoneAndCostsNoRune()
 	{
 		Play(25, (7, 7));
