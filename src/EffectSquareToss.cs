@@ -71,10 +71,9 @@ public class EffectSquareToss : MonoBehaviour, IPoolable {
 		mRenderer.sprite = pSpr;
 		if(pTopSpr != null) {
 			mTopRenderer.sprite = pTopSpr;
+			mTopRenderer.enabled = true;
 			mTopSpriteToo = true;
 		} else {
-			// Without a top sprite the top renderer is disabled and never re-enabled here, so a
-			// later spawn with a top sprite stays hidden.
 			mTopRenderer.enabled = false;
 		}
 		if(pReverse) {
@@ -114,8 +113,10 @@ public class EffectSquareToss : MonoBehaviour, IPoolable {
 			mFadeTimer -= Time.deltaTime;
 			if(mFadeTimer <= 0.0f) {
 				Fade(false, 0.2f);
-                // Despawn 0.21 s after a 0.2 s fade so the alpha tween finishes first.
+                // Despawn 0.21 s after a 0.2 s fade so the alpha tween finishes first; Finished
+                // keeps the fading-out state from queuing a second one.
                 LeanPool.Despawn(this.gameObject, 0.21f);
+                mState = State.Finished;
             }
 		}
 		else if(mState == State.FadingOut) {

@@ -23,6 +23,12 @@ public GameObject ObjCircularRune;
     ParticleSystem mPsys1;
     ParticleSystem mPsys2;
     ParticleSystem mPsys3;
+    /// <summary>
+    /// Emission rates of the smoke and random-rune systems as first found; the end of each use sets
+    /// them to zero, and each spawn puts them back.
+    /// </summary>
+    ParticleSystem.MinMaxCurve mRate1;
+    ParticleSystem.MinMaxCurve mRate2;
 
     private void Init()
     {
@@ -39,12 +45,20 @@ public GameObject ObjCircularRune;
         if (mPsys1 == null)
         {
             mPsys1 = ObjSmoke.GetComponent<ParticleSystem>();
+            if (mPsys1 != null)
+            {
+                mRate1 = mPsys1.emission.rateOverTime;
+            }
         }
 
 
         if (mPsys2 == null)
         {
             mPsys2 = ObjRandomRune.GetComponent<ParticleSystem>();
+            if (mPsys2 != null)
+            {
+                mRate2 = mPsys2.emission.rateOverTime;
+            }
         }
 
         if (mPsys3 == null)
@@ -197,11 +211,15 @@ public GameObject ObjCircularRune;
         Init();
         if (mPsys1 != null)
         {
+            var em = mPsys1.emission;
+            em.rateOverTime = mRate1;
             mPsys1.Play();
         }
 
         if (mPsys2 != null)
         {
+            var em = mPsys2.emission;
+            em.rateOverTime = mRate2;
             mPsys2.Play();
         }
 
