@@ -49,10 +49,12 @@ public class SpriteAnimSimpleIc : MonoBehaviour{
                 {
                     mCurIx = 0;
                 }
-                else if (AnimMode == SpriteAnimModeIc.PingPong || AnimMode == SpriteAnimModeIc.ReversePingPong)
+                else if (AnimMode == SpriteAnimModeIc.PingPong || AnimMode == SpriteAnimModeIc.ReversePingPong ||
+                         AnimMode == SpriteAnimModeIc.ReverseOnce)
                 {
                     // PingPong turns at the end by stepping back to the second last frame so the
-                    // last one is not shown twice; with 4 frames the order is 0,1,2,3,2,1,0,1.
+                    // last one is not shown twice; with 4 frames the order is 0,1,2,3,2,1,0,1. A
+                    // ReversePingPong finished while stepping forward turns here too.
                     mCurIx = mSprArray.Length - 2;
                     mCurIxIncr = -1;
                 }
@@ -69,7 +71,8 @@ public class SpriteAnimSimpleIc : MonoBehaviour{
             }
             else if (mCurIx < 0){ // hit the begining, reverse mode.
   
-                if(AnimMode == SpriteAnimModeIc.PingPong || AnimMode == SpriteAnimModeIc.ReversePingPong){
+                // A PingPong finished while stepping backward turns here too.
+                if(AnimMode == SpriteAnimModeIc.PingPong || AnimMode == SpriteAnimModeIc.ReversePingPong || AnimMode == SpriteAnimModeIc.Once){
                     mCurIx = 1;
                     mCurIxIncr = 1;
                 }else if(AnimMode == SpriteAnimModeIc.ReverseLoop){
