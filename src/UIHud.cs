@@ -255,9 +255,11 @@ public class UIHud : MonoBehaviour
             uiCG.alpha = 0f;
         }
 
-        // 26–27 are the check marks for slots 0 and 1. They are hidden until a goal is met.
-        for (int idx = 26; idx < 28; ++idx)
+        // 26–29 are the check marks for slots 0 to 3. They are hidden until a goal is met.
+        for (int idx = 26; idx <= 29; ++idx)
         {
+            if (UIObjs[idx] == null)
+                continue;
             CanvasGroup cg = UIObjs[idx].GetComponent<CanvasGroup>();
             cg.alpha = 0f;
         }
