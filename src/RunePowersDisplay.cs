@@ -62,6 +62,7 @@ public class RunePowersDisplay : MonoBehaviour
         if (pFadeIn)
         {
             gameObject.SetActive(true);
+            mIsFadingOut = false;
 
             mUIObjects[0].transform.localScale = Vector3.one;
 

@@ -104,6 +104,7 @@ public class UILoseDialog : MonoBehaviour
         {
             AudioManager.PlaySfx("sfx_level_stats_fadein");
             gameObject.SetActive(true);
+            mIsFadingOut = false;
             LeanTween.alphaCanvas(gameObject.GetComponent<CanvasGroup>(), 1f, pTimer).setDelay(pDelay);
 
             RectTransform rect = mUIObjects[1].GetComponent<RectTransform>();
