@@ -132,12 +132,13 @@ public class UIWindialogPanelDoor : MonoBehaviour
  
             for ( int aI = 0; aI < pNumShakes; ++aI ) 
             {
-                // Offsets are only positive on both axes, and the lock stays at the last offset
-                // when the loop ends.
+                // Offsets are only positive on both axes; the lock goes back to its place when the
+                // loop ends.
                 Vector2 vibrato = new Vector2( Random.Range( 0, aMagnitude ), Random.Range( 0, aMagnitude ) );
                 aRect.anchoredPosition = aOldPos + vibrato;
                 yield return aShakePause;
             }
+            aRect.anchoredPosition = aOldPos;
             
             yield return aBigWait;
             
