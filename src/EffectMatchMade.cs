@@ -44,6 +44,7 @@ public class EffectMatchMade : MonoBehaviour, IPoolable {
 			Init();
 		}
 		mRenderer.sprite = pSpr;
+		mRotation = 1.0f;
 		// Mirrors the flight: spin direction and horizontal velocity both flip, so calling this
 		// twice with true flips x back.
 		if(pReverse) {
