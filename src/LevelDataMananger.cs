@@ -53,7 +53,7 @@ public class LevelDataMananger : MonoBehaviour
         lData.mPercentChanceOfSpawningModifedRunes = 4.0f;
         lData.mMaxModifiedRunesInPlay = 7;
         lData.mAllowedSpecialRunes = new int[2]{1, 2};
-		lData.mAllowedNormalRunes = new int[7]{11, 14, 17, 20, 32, 32, 25};
+		lData.mAllowedNormalRunes = new int[7]{11, 14, 17, 20, 33, 32, 25};
 		// -1 leaves a rune type uncapped; only the last rune is limited.
 		lData.mAllowedNormalMaxCount = new int[7]{-1, -1, -1, -1, -1, -1, 6};
 		lData.mAllowedNormalRunePercentages = new float[7]{-1, -1, -1, -1, -1, -1, 4};
@@ -160,6 +160,8 @@ public class LevelDataMananger : MonoBehaviour
 
 		try
 		{
+			// Parsed first, so a text that fails to parse leaves the stored set as it was.
+			LevelsData lNewLevels = JsonUtility.FromJson<LevelsData>(lRenderDesc.text);
 			LevelsData lLevels = new LevelsData();
 			if (mLevelDataDic.TryGetValue(pFilePath, out lLevels) == true)
 			{
@@ -167,9 +169,7 @@ public class LevelDataMananger : MonoBehaviour
 			}
 
             // Reloading the same path replaces the stored set.
-            lLevels = JsonUtility.FromJson<LevelsData>(lRenderDesc.text);
-
-            mLevelDataDic[pFilePath] = lLevels;
+            mLevelDataDic[pFilePath] = lNewLevels;
 		}
 		catch (System.Exception lExp)
 		{
