@@ -128,6 +128,7 @@ public class Match3Tests
 		Assert.Equal(SquareType.COVERED, Grid[7, 11].mType);
 		Assert.Equal(3, Stats.mOneStarActionsDone);
 		Assert.Contains("Count: text \"1\"", World.Show());
+		Assert.True(World.RunUntil(() => World.TextOf("HUD/Score") == Stats.mScore.ToString(), 3f));
 	}
 
 	[Fact]
