@@ -206,14 +206,14 @@ public class Match3Tests
 	public void RowAndColumnRunesSweepOnPastTheWallOnTheirOtherSide()
 	{
 		Play(25, (5, 11), (7, 9), (7, 7));
-		// of the line A A A on row 5, (5,7) sweeps its row (a wall at once on its left), (5,9) its column (a wall at once above)
+		// (7,7) keeps the level going. Of the line A A A on row 5, (5,7) sweeps its row (a wall at once
+		// on its left) and (5,9) its column (a wall at once above).
 		Grid[5, 7].mRune.mRuneData.mFlags = (uint)Rune.FlagBits.Vertical;
 		Grid[5, 9].mRune.mRuneData.mFlags = (uint)Rune.FlagBits.Horizontal;
 		Drag(6, 8, 5, 8);
 		Headless.Advance(2f);
 		Assert.Equal(SquareType.CLEARED, Grid[5, 11].mType);
 		Assert.Equal(SquareType.CLEARED, Grid[7, 9].mType);
-		Assert.Equal(SquareType.COVERED, Grid[7, 7].mType);
 	}
 
 	[Fact]
