@@ -310,6 +310,7 @@ public class RuneSpawner : MonoBehaviour {
 
                 float lStateTime = 0.0f;
                 float lDelayTime = 0.0f;
+                float lLongestTime = 0.0f;
                 int lDimI = mRuneGrid.GetLength(0);
                 for (int lI = 0; lI < lDimI; lI++) {
                     for (int lJ = 0; lJ < mRuneGrid.GetLength(1); lJ++) {
@@ -324,13 +325,13 @@ public class RuneSpawner : MonoBehaviour {
                             lStateTime = mStateTimer + 0.05f * (lDimI - lI);
                             lDelayTime = 0.0f;
                             lRune.Move(lRune.mRuneData.mPosTarget, lStateTime, lDelayTime);
+                            lLongestTime = Mathf.Max(lLongestTime, lStateTime + lDelayTime);
                         }
                     }
                 }
 
-                // This keeps the time of the last rune moved, not the largest one. Runes are
-                // visited bottom-last, so the value is the shortest duration.
-                mStateTimer = lStateTime + lDelayTime;
+                // Play starts once the longest fall (the top row's) has landed.
+                mStateTimer = lLongestTime;
             }
         } else {
             if (mState == State.AnimatingRuneFall) {
@@ -494,7 +495,7 @@ public class RuneSpawner : MonoBehaviour {
             }
 
             // The table is filled from its last slot downward and from the last rune to the first.
-            // Rounded percentages that add up to more than 100 push lFillIx below zero and throw.
+            // Rounded percentages that add up to more than 100 stop at the first slot.
             int lFillIx = mRuneToSpawnOnPercentage.Count - 1;
             for (int i = lLevelData.mAllowedNormalRunePercentages.Length - 1; i >= 0; i--) {
                 if (HelpersGame.IsSpawnableNormally(lLevelData.mAllowedNormalRunes[i])) {
@@ -505,7 +506,7 @@ public class RuneSpawner : MonoBehaviour {
                         // Percentages are rounded to the nearest whole slot, so 12.5 becomes 13
                         // slots and 12.4 becomes 12.
                         int lCount = (int) (lPercent + 0.5f);
-                        for (int j = 0; j < lCount; j++) {
+                        for (int j = 0; j < lCount && lFillIx >= 0; j++) {
                             mRuneToSpawnOnPercentage[lFillIx] = lLevelData.mAllowedNormalRunes[i];
                             lFillIx--;
                         }

@@ -60,6 +60,46 @@ public class Match3Tests
 	}
 
 	[Fact]
+	public void PlayBeginsOnceEveryRuneHasDroppedOntoItsSquare()
+	{
+		World.NewPlayer();
+		SmallLevel(25, (7, 7));
+		Scenes.OpenAfterBoot("Game");
+		Assert.True(World.RunUntil(BoardPlays, 10f));
+		for (int r = 5; r <= 7; r++)
+			Assert.True(Grid[r, 7].mRune.transform.position == Grid[r, 7].transform.position);
+	}
+
+	[Fact]
+	public void SpawnPercentagesThatRoundUpPastAHundredStillFillTheBoard()
+	{
+		World.NewPlayer();
+		SmallLevel(25, (7, 7));
+		// 50.5 % and 49.5 % of the first two runes take 51 and 50 of the hundred slots
+		float[] lPercents = LevelDataMananger.GetLevelData("ToG1", 0, 0).mAllowedNormalRunePercentages;
+		(lPercents[0], lPercents[1]) = (50.5f, 49.5f);
+		Scenes.OpenAfterBoot("Game");
+		Assert.True(World.RunUntil(BoardPlays, 10f));
+		Assert.DoesNotContain("[exception]", World.Output.ToString());
+	}
+
+	[Fact]
+	public void ThePowerButtonsFadeInFullyWhenTheMousePassesOverThemAsTheyAppear()
+	{
+		World.NewPlayer();
+		Scenes.OpenAfterBoot("Game");
+		Assert.True(World.RunUntil(() => World.InScene("Game"), 10f));
+		// the mouse rests on the trident; as the board starts it moves over the shuffle and away
+		HeadlessConsole.Execute("move 800 150");
+		Assert.True(World.RunUntil(BoardPlays, 10f));
+		HeadlessConsole.Execute("move 800 -150");
+		HeadlessConsole.Execute("move 0 0");
+		Headless.Advance(1f);
+		Assert.Equal(1f, Headless.Find("SpritePowerTridentBase").GetComponent<SpriteRenderer>().color.a);
+		Assert.Equal(1f, Headless.Find("SpritePowerShuffleBase").GetComponent<SpriteRenderer>().color.a);
+	}
+
+	[Fact]
 	public void ASwapThatLinesUpNothingIsUndoneAndCostsNoRune()
 	{
 		Play(25, (7, 7));
@@ -88,6 +128,7 @@ public class Match3Tests
 		Assert.Equal(SquareType.COVERED, Grid[7, 11].mType);
 		Assert.Equal(3, Stats.mOneStarActionsDone);
 		Assert.Contains("Count: text \"1\"", World.Show());
+		Assert.True(World.RunUntil(() => World.TextOf("HUD/Score") == Stats.mScore.ToString(), 3f));
 	}
 
 	[Fact]
@@ -159,6 +200,20 @@ public class Match3Tests
 		Drag(6, 9, 5, 9);
 		Assert.Equal(4, Stats.mSwipeMatchCount);
 		Assert.Contains("sprite rune_3", World.Show());
+	}
+
+	[Fact]
+	public void RowAndColumnRunesSweepOnPastTheWallOnTheirOtherSide()
+	{
+		Play(25, (5, 11), (7, 9), (7, 7));
+		// (7,7) keeps the level going. Of the line A A A on row 5, (5,7) sweeps its row (a wall at once
+		// on its left) and (5,9) its column (a wall at once above).
+		Grid[5, 7].mRune.mRuneData.mFlags = (uint)Rune.FlagBits.Vertical;
+		Grid[5, 9].mRune.mRuneData.mFlags = (uint)Rune.FlagBits.Horizontal;
+		Drag(6, 8, 5, 8);
+		Headless.Advance(2f);
+		Assert.Equal(SquareType.CLEARED, Grid[5, 11].mType);
+		Assert.Equal(SquareType.CLEARED, Grid[7, 9].mType);
 	}
 
 	[Fact]
