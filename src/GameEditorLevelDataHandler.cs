@@ -51,7 +51,8 @@ public class GameEditorLevelDataHandler : MonoBehaviour
     }
 
     /// <summary>
-    /// Empty input or a parse failure yields a default struct whose lists are null, not empty.
+    /// Empty input yields a default struct whose lists are null, not empty; a parse failure is
+    /// logged and thrown on to LoadLevelData, which reports it.
     /// </summary>
     private LevelDataList JsonToLevelDataList(string pJson)
     {
@@ -66,7 +67,7 @@ public class GameEditorLevelDataHandler : MonoBehaviour
             catch (Exception e)
             {
                 GenLog.LogError(string.Concat("GameEditorLevelDataHandler.JsonToLevelDataList(): Error : ", e.Message));
-                lLDL = new LevelDataList();
+                throw;
             }
         }
 
@@ -161,8 +162,7 @@ public class GameEditorLevelDataHandler : MonoBehaviour
 
         try
         {
-            // A parse error is caught inside JsonToLevelDataList and loads an empty set with null
-            // lists rather than reaching this catch.
+            // A parse error from JsonToLevelDataList lands here and leaves the loaded set as it was.
             mLevelData = _mInstance.JsonToLevelDataList(lTextAsset.text);
         }
         catch (Exception e)

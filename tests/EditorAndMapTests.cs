@@ -87,6 +87,17 @@ public class EditorAndMapTests : IDisposable
 		Assert.Empty(Directory.GetFiles("Assets/Resources"));
 	}
 
+	[Fact]
+	public void EditorRefusesAFileThatIsNotLevelData()
+	{
+		World.New();
+		Directory.CreateDirectory("Assets/Resources");
+		File.WriteAllText("Assets/Resources/Broken.json", "{\"mLevels0\": [");
+		OpenEditorWith("Broken");
+		Assert.Contains("Failed to convert data to level data [Broken]", World.TextOf("Instruction"));
+		Assert.Equal("No Data", World.TextOf("CurrentLevelText"));
+	}
+
 	// Ann has completed 12 levels and seen the intro.
 	static void OpenMapForAnn()
 	{
