@@ -228,8 +228,10 @@ public class LevelLoader : MonoBehaviour
         if (aNumLevels >= 0)
         {
             LevelData newLevelData = new LevelData();
+            // The toggle goes first: its change stores the shown level under the difficulty it
+            // was edited in and shows that level's difficulty 0.
+            TogglesDifficulty[0].isOn = true;
             mCurDifficulty = 0;
-            TogglesDifficulty[mCurDifficulty].isOn = true;
 
             GameEditorLevelDataHandler.AddUpdateLevelData(aNumLevels, mCurDifficulty, newLevelData);
 

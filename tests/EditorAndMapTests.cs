@@ -98,6 +98,17 @@ public class EditorAndMapTests : IDisposable
 		Assert.Equal("No Data", World.TextOf("CurrentLevelText"));
 	}
 
+	[Fact]
+	public void AddingALevelKeepsTheHardEditsUnderHard()
+	{
+		World.New();
+		OpenEditorWith("ToG1");
+		Do("click HardToggle", "type MovesInput 99", "click AddLevelButton", "type FileNameInput Added", "click SaveButton");
+		LevelDataMananger.LoadLevels("Added");
+		Assert.Equal(25f, LevelDataMananger.GetLevelData("Added", 0, 0).mLoseVals[0]);
+		Assert.Equal(99f, LevelDataMananger.GetLevelData("Added", 1, 0).mLoseVals[0]);
+	}
+
 	// Ann has completed 12 levels and seen the intro.
 	static void OpenMapForAnn()
 	{
