@@ -309,9 +309,15 @@ public class LevelDataSpawner : MonoBehaviour
 
     private void _SetBackground(LevelData pLevelData)
     {
-        // The background dropdown is emptied here, and only the border selection is restored. If
-        // no option text matches mBorderImgSet, the border selection is left unchanged.
-        this.LevelBGDropdown.ClearOptions();
+        // The background and the border are selected by their option text. If no option text
+        // matches, that selection is left unchanged.
+        for (int j = 0; j < LevelBGDropdown.options.Count; j++)
+        {
+            if (pLevelData.mBackGroundImg == LevelBGDropdown.options[j].text)
+            {
+                LevelBGDropdown.value = j;
+            }
+        }
 
         for (int j = 0; j < BorderDropdown.options.Count; j++)
         {

@@ -109,6 +109,15 @@ public class EditorAndMapTests : IDisposable
 		Assert.Equal(99f, LevelDataMananger.GetLevelData("Added", 1, 0).mLoseVals[0]);
 	}
 
+	[Fact]
+	public void EditorShowsTheBackgroundOfEachLevel()
+	{
+		World.New();
+		OpenEditorWith("ToG1");
+		Do("click NextLevelButton");
+		Assert.Contains("BackgroundDropdown: [dropdown \"bg_tower\"]", World.Show());
+	}
+
 	// Ann has completed 12 levels and seen the intro.
 	static void OpenMapForAnn()
 	{

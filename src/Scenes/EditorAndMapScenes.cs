@@ -49,7 +49,7 @@ public static partial class Scenes
 		lLoader.WinningConditionsDropdown = Choices("WinConditionDropdown", lRoot, "CLEAR_ALL_TILES", "MATCH_RUNES", "REACH_SCORE", "MAKE_RUNE_FALL", "NONE");
 		lLoader.LosingConditionsDropdown = Choices("LoseConditionDropdown", lRoot, "MOVES", "TIMED", "NONE");
 		lLoader.BorderDropdown = Choices("BorderDropdown", lRoot, "Bamboo");
-		lLoader.LevelBGDropdown = Choices("BackgroundDropdown", lRoot);
+		lLoader.LevelBGDropdown = Choices("BackgroundDropdown", lRoot, "bg_village", "bg_tower", "bg_forest", "bg_temple");
 		lLoader.LoseValueTextMoves = Add<InputField>("MovesInput", lRoot);
 		lLoader.LoseValueTextTime = Add<InputField>("TimeInput", lRoot);
 		lLoader.ModifiersPercentText = Add<InputField>("ModifierPercentInput", lRoot);
