@@ -319,19 +319,20 @@ public class LevelLoader : MonoBehaviour
     public void LoadNextLevel(int pJump)
     {
         var lMaxLevelCount = GameEditorLevelDataHandler.GetNumLevels();
-        // Runs only when the current level is not the last one.
-        if (mCurLevelNumber < lMaxLevelCount - 1)
+        // Runs when the current level is not the last one; a backward jump also runs from the
+        // last one when a level lies before it.
+        if (mCurLevelNumber < lMaxLevelCount - 1 || (pJump < 0 && mCurLevelNumber > 0))
         {
             int lTargetLevelNumber = mCurLevelNumber + pJump;
-            // Wraps past either end. With 5 levels: from 3, +2 gives 5, which wraps to 0. From 1,
-            // -3 gives -2, which wraps to 5+1-3 = 3.
+            // Wraps past either end, as often as the jump is longer than the set. With 5 levels:
+            // from 3, +2 gives 5, which wraps to 0. From 1, -3 gives -2, which wraps to 5-2 = 3.
             if (lTargetLevelNumber > lMaxLevelCount - 1)
             {
-                lTargetLevelNumber = mCurLevelNumber + pJump - lMaxLevelCount;
+                lTargetLevelNumber = (mCurLevelNumber + pJump) % lMaxLevelCount;
             }
             else if (lTargetLevelNumber < 0)
             {
-                lTargetLevelNumber = lMaxLevelCount + mCurLevelNumber + pJump;
+                lTargetLevelNumber = (lMaxLevelCount + (mCurLevelNumber + pJump) % lMaxLevelCount) % lMaxLevelCount;
             }
 
             // Fetch the current data and override level data

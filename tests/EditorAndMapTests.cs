@@ -118,6 +118,15 @@ public class EditorAndMapTests : IDisposable
 		Assert.Contains("BackgroundDropdown: [dropdown \"bg_tower\"]", World.Show());
 	}
 
+	[Fact]
+	public void JumpingFurtherThanTheSetWrapsAround()
+	{
+		World.New();
+		Open("GameEditor");
+		Do("click NewButton", "click OkButton", "wait 1", "click AddLevelButton", "click AddLevelButton", "click Forward5Button");
+		Assert.Equal("Level 1", World.TextOf("CurrentLevelText"));
+	}
+
 	// Ann has completed 12 levels and seen the intro.
 	static void OpenMapForAnn()
 	{
