@@ -119,8 +119,8 @@ public class GameEditorUIHandler : MonoBehaviour
 
 
     /// <summary>
-    /// Returns indices of every highlighted rune button; OnRuneButtonClick keeps at most one
-    /// highlighted.
+    /// Returns indices of every highlighted rune button, the runes the level may spawn; only the
+    /// last one clicked has its values in the fields.
     /// </summary>
     public int[] _GetRunesSelectedIx()
     {
