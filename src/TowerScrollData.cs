@@ -49,7 +49,7 @@ public class TowerScrollData : MonoBehaviour
 
 
 		int prevLevelIx = 0; //dummy Level Ix
-		for( int currLevelIx = 0; currLevelIx <= 99; currLevelIx++)
+		for( int currLevelIx = 0; currLevelIx <= 99; )
 		{
 			// Example: if the list is {4, 9}, levels 0-4 fill segment 0 in steps of 0.2 and levels
 			// 5-9 fill segment 1.
@@ -77,8 +77,7 @@ public class TowerScrollData : MonoBehaviour
 
 				mTowerScrollData.Add (tsdb);
 
-				// The inner loop moves the outer index, so the for increment skips one level at
-				// each segment boundary.
+				// The inner loop moves the outer index on, to the first level of the next segment.
 				currLevelIx++;
 				currRangeFill = nextRangeFill;
 				nextRangeFill = currRangeFill + currRangeStep;
@@ -119,8 +118,7 @@ public class TowerScrollData : MonoBehaviour
 	/// <param name="pTowerIx">P tower ix.</param>
 	public static int GetLevelFromTowerIx(int pTowerIx)
 	{
-		// Unlike the other getters this does not check _mInstance for null.
-		if( pTowerIx >= 0 && _mInstance.TowerScrollLevels != null && pTowerIx < _mInstance.TowerScrollLevels.Length)
+		if( pTowerIx >= 0 && _mInstance != null && _mInstance.TowerScrollLevels != null && pTowerIx < _mInstance.TowerScrollLevels.Length)
 		{
 			return _mInstance.TowerScrollLevels[ pTowerIx ];
 		}

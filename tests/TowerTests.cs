@@ -156,6 +156,13 @@ public class TowerTests
 	}
 
 	[Fact]
+	public void TheTowerOpensOnTheFloorOfTheSavedLevel()
+	{
+		OpenTower(5);
+		Assert.Equal(1, TowerGenerator.GetActiveTowerIndex());
+	}
+
+	[Fact]
 	public void TheStartRefusesAnySceneButTheEditorAndTheMap()
 	{
 		World.New();

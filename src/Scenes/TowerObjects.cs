@@ -8,9 +8,8 @@ public static partial class Scenes
 	/// </summary>
 	static void AddTowerObjects()
 	{
-		// 27 levels in 9 floors of 3. The Awake loop skips one level number at each segment
-		// boundary, so each last level lies one further on: list entries 0-2, 3-5, ... 24-26.
-		Add<TowerScrollData>("TowerScrollData").TowerScrollLevels = new int[] { 2, 6, 10, 14, 18, 22, 26, 30, 34 };
+		// 27 levels in 9 floors of 3: the last level of each floor.
+		Add<TowerScrollData>("TowerScrollData").TowerScrollLevels = new int[] { 2, 5, 8, 11, 14, 17, 20, 23, 26 };
 
 		TowerGenerator lTower = Add<TowerGenerator>("TowerGenerator");
 		GameObject lBase = Obj("TowerBase", lTower.gameObject);
