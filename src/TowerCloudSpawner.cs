@@ -49,7 +49,8 @@ public class TowerCloudSpawner : MonoBehaviour
         cloud.transform.position = this.transform.position + new Vector3(randX, 0, 0);
 
         float randScale = Random.Range(0.2f, 1.0f);
-        cloud.transform.localScale *= randScale;
+        // From the prefab's scale, so a cloud taken again from the pool does not shrink further.
+        cloud.transform.localScale = PrefabCloudSpawners[index].transform.localScale * randScale;
         
         // After scaling Move down so they dont intersect with the tower asset
         Bounds spriteBounds = cloud.GetComponent<SpriteRenderer>().sprite.bounds;

@@ -163,6 +163,19 @@ public class TowerTests
 	}
 
 	[Fact]
+	public void CloudsKeepTheirSizeWhenTheyComeBackFromThePool()
+	{
+		OpenTower(0);
+		Transform lClouds = Headless.Find("Clouds").transform;
+		for (int i = 0; i < 1800; i++)
+		{
+			Headless.Step();
+			for (int j = 0; j < lClouds.childCount; j++)
+				Assert.True(lClouds.GetChild(j).localScale.x >= 0.2f);
+		}
+	}
+
+	[Fact]
 	public void TheStartRefusesAnySceneButTheEditorAndTheMap()
 	{
 		World.New();
