@@ -31,8 +31,13 @@ public class VisibilityRenderer : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        // With no sprites, the camera and emission rate are not cached here. ActDeact still
-        // fetches the camera later.
+        if (mPsys != null)
+        {
+            // Cache the authored rate so AllowCloudRenders can restore it after zeroing it.
+            mEmissionRate = mPsys.emission.rateOverTime;
+        }
+
+        // With no sprites, the camera is not cached here. ActDeact still fetches it later.
         if (mAllRenders.Count <= 0)
         {
             return;
@@ -45,12 +50,6 @@ public class VisibilityRenderer : MonoBehaviour
         }
 
         mCamera = Camera.main;
-
-        if (mPsys != null)
-        {
-            // Cache the authored rate so AllowCloudRenders can restore it after zeroing it.
-            mEmissionRate = mPsys.emission.rateOverTime;
-        }
 
         ActDeact();
     }
@@ -172,7 +171,8 @@ public class VisibilityRenderer : MonoBehaviour
         //
         if (mPsys != null)
         {
-            if (mPsys.isPlaying != lAllow)
+            // Zeroing the emission leaves the system playing, so allowing always restores the rate.
+            if (lAllow || mPsys.isPlaying)
             {
                 if (lAllow)
                 {
