@@ -7,6 +7,6 @@ public class VillageButton : MonoBehaviour, IPointerEnterHandler {
   /// Fires when the pointer enters; the building's GameObject name is sent with the event.
   /// </summary>
   public void OnPointerEnter(PointerEventData eventData) {
-    GameEventManagerIc.EnqueueEvent("VillageBuildingMouseLeave", 0, gameObject.name);
+    GameEventManagerIc.EnqueueEvent("VillageBuildingMouseEnter", 0, gameObject.name);
   }
 }
