@@ -260,6 +260,8 @@ public class LevelButtonSpawner : MonoBehaviour
 		if (pFadeIn)
 		{
 			AudioManager.PlaySfx ("sfx_dialog_appears_whoosh");
+			// A fade-out still counting down must not turn the panel off again.
+			mIsFadingOut = false;
 			AllLevelsPanel.gameObject.SetActive (true);
 			LeanTween.alphaCanvas (AllLevelsPanel, 1.0f, pTimer).setDelay(pDelay);
 
