@@ -87,6 +87,46 @@ public class EditorAndMapTests : IDisposable
 		Assert.Empty(Directory.GetFiles("Assets/Resources"));
 	}
 
+	[Fact]
+	public void EditorRefusesAFileThatIsNotLevelData()
+	{
+		World.New();
+		Directory.CreateDirectory("Assets/Resources");
+		File.WriteAllText("Assets/Resources/Broken.json", "{\"mLevels0\": [");
+		OpenEditorWith("Broken");
+		Assert.Contains("Failed to convert data to level data [Broken]", World.TextOf("Instruction"));
+		Assert.Equal("No Data", World.TextOf("CurrentLevelText"));
+	}
+
+	[Fact]
+	public void AddingALevelKeepsTheHardEditsUnderHard()
+	{
+		World.New();
+		OpenEditorWith("ToG1");
+		Do("click HardToggle", "type MovesInput 99", "click AddLevelButton", "type FileNameInput Added", "click SaveButton");
+		LevelDataMananger.LoadLevels("Added");
+		Assert.Equal(25f, LevelDataMananger.GetLevelData("Added", 0, 0).mLoseVals[0]);
+		Assert.Equal(99f, LevelDataMananger.GetLevelData("Added", 1, 0).mLoseVals[0]);
+	}
+
+	[Fact]
+	public void EditorShowsTheBackgroundOfEachLevel()
+	{
+		World.New();
+		OpenEditorWith("ToG1");
+		Do("click NextLevelButton");
+		Assert.Contains("BackgroundDropdown: [dropdown \"bg_tower\"]", World.Show());
+	}
+
+	[Fact]
+	public void JumpingFurtherThanTheSetWrapsAround()
+	{
+		World.New();
+		Open("GameEditor");
+		Do("click NewButton", "click OkButton", "wait 1", "click AddLevelButton", "click AddLevelButton", "click Forward5Button");
+		Assert.Equal("Level 1", World.TextOf("CurrentLevelText"));
+	}
+
 	// Ann has completed 12 levels and seen the intro.
 	static void OpenMapForAnn()
 	{
