@@ -30,7 +30,7 @@ public class DialogYesNo :
 	private float mFadeTimer;
 	/// <summary>
 	/// Index of the button pressed, or -1 when none. It stays disabled until the fade-out finishes,
-	/// so a second click cannot fire the response twice.
+	/// and no press counts until then, so the response fires once.
 	/// </summary>
 	private int mPressedButton = -1;
 
@@ -91,8 +91,12 @@ public class DialogYesNo :
 		}
 		
 		// The button's OnClick passes 0 for OK and 1 for Cancel. Any other value matches neither
-		// branch and only plays the click.
+		// branch and only plays the click, as does a press while the dialog fades out.
 		UIIDs lID = (UIIDs)(pButtonID + (int)UIIDs.OKButton);
+
+		if( mIsFadingOut ){
+			return;
+		}
 
 		if( lID == UIIDs.OKButton ){
 			mPressedButton = (int)lID;

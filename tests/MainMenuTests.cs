@@ -52,6 +52,20 @@ public class MainMenuTests
 	}
 
 	[Fact]
+	public void APressWhileTheConfirmationFadesOutIsNoSecondAnswer()
+	{
+		World.NewPlayer();
+		PlrProfileManager.AddPlrProfile("Bob");
+		PlrProfileManager.AddPlrProfile("Cy");
+		PlrProfileManager.SavePlrProfiles();
+		World.Restart();
+		Input("click ProfileButton", "wait 1", "click RemoveButton", "wait 1", "click YesButton", "click NoButton", "wait 1");
+		Assert.Equal(2, PlrProfileManager.GetPlayers().Length);
+		Input("click DialogInfo(Clone)/Dialog/OkButton", "wait 1", "click RemoveButton", "wait 1", "click YesButton", "wait 1");
+		Assert.Single(PlrProfileManager.GetPlayers());
+	}
+
+	[Fact]
 	public void TheGalleryShowsTheTrophiesOfTheCurrentPlayer()
 	{
 		World.NewPlayer((ref PlayerSaveDataIc s) => s.mPlayerStats.mTrophies = new List<bool> { true, false, false, true });
