@@ -72,6 +72,7 @@ public class FadeCanvasGroupPanel :
 
 			// set fade timer
 			// this timer ensures that this panel will not fade in twice
+			mIsFadingOut = false;
 			mFadeTimer = pTimer + pDelay;
 		}else{
 			// Reads element 0 before the length and null checks below, so fade-out requires a

@@ -35,6 +35,7 @@ public class UIInGameMenu : MonoBehaviour, Fadeable
         if (pFadeIn)
         {
             gameObject.SetActive(true);
+            mIsFadingOut = false;
             LeanTween.alphaCanvas(gameObject.GetComponent<CanvasGroup>(), 1f, pTimer).setDelay(pDelay);
 
             RectTransform rect = mUIObjects[0].GetComponent<RectTransform>();
@@ -47,7 +48,7 @@ public class UIInGameMenu : MonoBehaviour, Fadeable
             LeanTween.alphaCanvas(gameObject.GetComponent<CanvasGroup>(), 0f, pTimer).setDelay(pDelay);
             LeanTween.scale(mUIObjects[0].GetComponent<RectTransform>(), new Vector3(0.5f, 0.5f, 1f), pTimer).setDelay(pDelay);
             mIsFadingOut = true;
-            // The wait includes the delay. A fade-in during this wait does not stop the pending
+            // The wait includes the delay. A fade-in during this wait stops the pending
             // deactivation.
             mFadeTimer = pTimer + pDelay;
         }

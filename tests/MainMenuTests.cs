@@ -66,6 +66,21 @@ public class MainMenuTests
 	}
 
 	[Fact]
+	public void APanelOpenedAgainWhileItFadesOutStaysOpen()
+	{
+		World.NewPlayer((ref PlayerSaveDataIc s) => s.mCurLevel = 0);
+		Scenes.OpenAfterBoot("Tower");
+		Assert.True(World.RunUntil(() => World.Ready("TowerMenu/PlayButton"), 20f));
+		Input("click LevelsButton", "wait 1", "click CloseButton", "click LevelsButton", "wait 1");
+		Assert.NotNull(Headless.Find("LevelChooseDialog"));
+
+		Input("click CloseButton", "wait 1", "click TowerMenu/PlayButton");
+		Assert.True(World.RunUntil(() => World.Ready("PauseButton"), 20f));
+		Input("click PauseButton", "wait 1.5", "click ResumeButton", "click PauseButton", "wait 1.5");
+		Assert.True(World.Ready("ResumeButton"));
+	}
+
+	[Fact]
 	public void TheGalleryShowsTheTrophiesOfTheCurrentPlayer()
 	{
 		World.NewPlayer((ref PlayerSaveDataIc s) => s.mPlayerStats.mTrophies = new List<bool> { true, false, false, true });
