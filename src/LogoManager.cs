@@ -91,7 +91,8 @@ public class LogoManager : MonoBehaviour
 			{
 				// The logo just shown is dropped from the list, so index 0 is always the one on
 				// screen or the next to show.
-				mLogoImages.RemoveAt( 0 );
+				if( mLogoImages.Count > 0 )
+					mLogoImages.RemoveAt( 0 );
 				mLogoTimer = 0.4f;
 		        // The fade to black takes 95% of the 0.4 second switch time, so the screen is dark
 		        // before the sprite is swapped in the Switching state.

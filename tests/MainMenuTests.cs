@@ -81,6 +81,16 @@ public class MainMenuTests
 	}
 
 	[Fact]
+	public void WithNoLogoNamedTheBootStillReachesTheMenu()
+	{
+		World.New();
+		UnityEngine.SceneManagement.SceneManager.activeSceneChanged += (pOld, pNew) =>
+			Object.FindObjectOfType<LogoManager>()?.mLogoImageName.Clear();
+		Headless.LoadScene(0);
+		Assert.True(World.RunUntil(() => World.InScene("MainMenu"), 20f));
+	}
+
+	[Fact]
 	public void TheGalleryShowsTheTrophiesOfTheCurrentPlayer()
 	{
 		World.NewPlayer((ref PlayerSaveDataIc s) => s.mPlayerStats.mTrophies = new List<bool> { true, false, false, true });
