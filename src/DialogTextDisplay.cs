@@ -86,12 +86,12 @@ public class DialogTextDisplay :
 		mUIObjects[3].GetComponent<Text>().text = "";
 		mUIObjects[5].GetComponent<Text>().text = "";
 
-		_FadeInfo(true, pTimer, 0.0f);
 		mTextDisplayedIx = 3;
 		// Lines with no image and no name use the wider text slot, element 5.
 		if( pDlgData.mSpeakerImg == null && string.IsNullOrEmpty(pDlgData.mSpeakerName) ){
 			mTextDisplayedIx = 5;
 		}
+		_FadeInfo(true, pTimer, 0.0f);
 		Text lDialogText = mUIObjects[mTextDisplayedIx].GetComponent<Text>();
 
 		// first get the translated text

@@ -109,6 +109,7 @@ public class CutsceneTests
 		World.Press(Vector3.zero);
 		Headless.Advance(0.3f);
 		Assert.Equal(LocalizationManager.GetTranslation("STORY_Elder"), World.TextOf("Canvas/StoryPanel/Dialog/SpeakerName"));
+		Assert.Equal(new Vector2(120f, 0f), Headless.Find("Canvas/StoryPanel/Dialog/SpeakerText").GetComponent<RectTransform>().anchoredPosition);
 		Assert.StartsWith(World.TextOf("Canvas/StoryPanel/Dialog/SpeakerText"), lLine2);
 		Assert.NotEqual(lLine2, World.TextOf("Canvas/StoryPanel/Dialog/SpeakerText"));
 		World.Press(Vector3.zero);
