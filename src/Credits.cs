@@ -29,6 +29,9 @@ public class Credits : MonoBehaviour
 
     private RectTransform mCreditsRectTransform;
 
+    // Set on the first exit, so the fade and the scene switch start once.
+    private bool mIsExiting;
+
     /// <summary>
     /// Start the animation and the background music for it.
     /// </summary>
@@ -64,8 +67,7 @@ public class Credits : MonoBehaviour
         // Check quit
         if (Input.GetMouseButton(0) || Input.GetKeyDown(KeyCode.Escape))
         {
-            // ExitTheCreditsScene has no guard, so holding the mouse button calls it every frame
-            // and starts a new coroutine each time.
+            // Holding the mouse button calls this every frame; only the first call exits.
             ExitTheCreditsScene();
         }
 
@@ -84,6 +86,9 @@ public class Credits : MonoBehaviour
 
     private void ExitTheCreditsScene()
     {
+		if (mIsExiting)
+			return;
+		mIsExiting = true;
 		FadeToBlackPanel.GetComponent<PanelFadeToBlack>().Fade(true, 0.3f, 0.2f);
 		bool	lGoToTower = false;
 		// The tower flag is read only when the game manager exists; otherwise the scene goes to
