@@ -59,8 +59,9 @@ public class OptionsPanel : MonoBehaviour
 	private float mSfxChangeTimer;
 	private bool mGameIsPlaying;
 
-	// Use this for initialization
-	private void Start()
+	// Use this for initialization; Awake runs before the first InitSliders, even when the panel
+	// is first shown while a game is running.
+	private void Awake()
 	{
 		mGameIsPlaying = false;
 		mPlrGameSettingsData = PlrGameSettingsManager.GetPlrSettingsData();
@@ -69,6 +70,7 @@ public class OptionsPanel : MonoBehaviour
 	private void InitSliders(bool pGameIsPlaying)
 	{
 		mGameIsPlaying = pGameIsPlaying;
+		mPlayCheckBoxSfx = false;
 
 		if (mPlrGameSettingsData == null)
 		{
@@ -100,7 +102,7 @@ public class OptionsPanel : MonoBehaviour
 		mTogglesGraphics[mPlrGameSettingsData.mGraphicsQuality].isOn = true;
 
 		// While a game is running, the live difficulty and lose condition are shown and locked, so
-		// a change can't touch the current game.
+		// a change can't touch the current game; otherwise they are unlocked.
 		if (pGameIsPlaying)
 		{
 			int ix = GameManagerIc.GetCurDifficulty();
@@ -116,6 +118,10 @@ public class OptionsPanel : MonoBehaviour
 		}
 		else
 		{
+			for (int i = 0; i < mTogglesDifficulty.Count; ++i)
+				mTogglesDifficulty[i].interactable = true;
+			for (int i = 0; i < mTogglesLevelLoseMode.Count; ++i)
+				mTogglesLevelLoseMode[i].interactable = true;
 			// If the save can't be loaded, the player settings are shown instead and the error is
 			// only logged.
 			try
