@@ -53,6 +53,7 @@ public class DialogInfo : MonoBehaviour, Fadeable
 		{
 			// Show the object.
 			gameObject.SetActive (true);
+			mIsFadingOut = false;
 
 			// Fade in the canvasgroup.
 			CanvasGroup lCanvGroup = gameObject.GetComponent<CanvasGroup> ();

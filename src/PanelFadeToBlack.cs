@@ -56,6 +56,7 @@ public class PanelFadeToBlack : MonoBehaviour
 		if (pFadeIn)
 		{
 			gameObject.SetActive(true);
+			mIsFadingOut = false;
 			CanvasGroup cg = gameObject.GetComponent<CanvasGroup>();
 			cg.interactable = true;
 			cg.blocksRaycasts = true;

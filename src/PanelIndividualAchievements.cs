@@ -102,6 +102,7 @@ public class PanelIndividualAchievements : MonoBehaviour, IPointerClickHandler
 
 			// mIsShowing is never cleared, and on fade-out the mIsFadingOut branch takes over.
 			mIsShowing = true;
+			mIsFadingOut = false;
 			mFadeTimer = pTimer + pDelay;
 		}
 		else

@@ -202,6 +202,7 @@ public class ProfilePanel : MonoBehaviour {
 		if (pFadeIn) {
 			AudioManager.PlaySfx ("sfx_dialog_appears_whoosh");
 			gameObject.SetActive(true);
+			mIsFadingOut = false;
 			LeanTween.alphaCanvas(gameObject.GetComponent<CanvasGroup>(),1, pTimer).setDelay (pDelay);
 
 			RectTransform xMainDialog = mUIObjects[(int)UIIDs.MainDialog].GetComponent < RectTransform > ();
