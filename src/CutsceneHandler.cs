@@ -33,7 +33,7 @@ public class CutsceneHandler : MonoBehaviour
     void Start ()
     {
         mTextFader = mTextMesh.GetComponent<FadeTmProText>();
-        mWalkerScript = mTextMesh.GetComponent<ManWalking>();
+        mWalkerScript = mWalker.GetComponent<ManWalking>();
 
         AddEventHandlers();
 

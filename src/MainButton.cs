@@ -83,8 +83,8 @@ public class MainButton : MonoBehaviour {
     #region Public Functions
     public void ShowShine(float pTimer, float pDelay = 0f)
     {
-        // A shine already running is not restarted; the flag clears once pTimer has elapsed in
-        // Update.
+        // A shine already running is not restarted; the flag clears once pDelay plus pTimer has
+        // elapsed in Update.
         if (mDoShine)
         {
             return;
@@ -101,9 +101,9 @@ public class MainButton : MonoBehaviour {
         {
             LeanTween.move(aRectTform, new Vector3(ShineEndPos.x, ShineEndPos.y, 0f), pTimer).setEase(LeanTweenType.easeInOutQuad).setDelay(pDelay);
         }
-        // The timer does not include pDelay, so a delayed shine can be re-triggered before its
-        // movement ends.
-        mShineTimer = pTimer;
+        // The timer includes pDelay, so a delayed shine is not re-triggered before its movement
+        // ends.
+        mShineTimer = pTimer + pDelay;
         mDoShine = true;
     }
 

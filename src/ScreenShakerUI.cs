@@ -121,7 +121,7 @@ public class ScreenShakerUI : MonoBehaviour {
       LeanTween.cancel(mUIObjs[i]);
       LeanTween.cancel(mUIObjRectTransforms[i]);
       LeanTween.move(mUIObjRectTransforms[i], new Vector3(pos.x, pos.y, 0), lTimer).setEase(LeanTweenType.easeInOutQuad);
-      LeanTween.rotate(mUIObjs[i], new Vector3(0, 0, 0.1f), lTimer).setEase(LeanTweenType.easeInOutQuad);
+      LeanTween.rotate(mUIObjs[i], new Vector3(0, 0, 0f), lTimer).setEase(LeanTweenType.easeInOutQuad);
     }
   }
 

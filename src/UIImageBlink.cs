@@ -27,9 +27,9 @@ public class UIImageBlink :
 	{
 		if( mIsFading ){
 			mTimer += Time.deltaTime;
-			// The weights are cos and 1 − cos, which range from 1/0 to −1/2, so the mix overshoots
-			// the second colour. For example, at t = CycleTime the result is 2·[1] − [0].
-			float lCosinus = Mathf.Cos(mTimer / CycleTime * Mathf.PI);
+			// The weights are (1 + cos) / 2 and its complement, which range from 1/0 to 0/1, so at
+			// t = CycleTime the result is [1] and at 2·CycleTime [0] again.
+			float lCosinus = (1.0f + Mathf.Cos(mTimer / CycleTime * Mathf.PI)) * 0.5f;
 			float lComplementer = 1.0f - lCosinus;
 			ImageToFade.color = FadeColors[0] * lCosinus + FadeColors[1] * lComplementer;
 		}

@@ -29,6 +29,7 @@ public static partial class Scenes
 				new CutsceneDataMain.CutsceneData { mTextID = "CUT_Intro_3" } } } };
 		CutsceneHandler lHandler = Add<CutsceneHandler>("CutsceneHandler");
 		lHandler.mTextMesh = lText;
+		lHandler.mWalker = lWalker.gameObject;
 		lHandler.mFader = lFader;
 		lHandler.gameObject.AddComponent<CutsceneInputHandler>();
 	}
