@@ -52,6 +52,45 @@ public class MainMenuTests
 	}
 
 	[Fact]
+	public void APressWhileTheConfirmationFadesOutIsNoSecondAnswer()
+	{
+		World.NewPlayer();
+		PlrProfileManager.AddPlrProfile("Bob");
+		PlrProfileManager.AddPlrProfile("Cy");
+		PlrProfileManager.SavePlrProfiles();
+		World.Restart();
+		Input("click ProfileButton", "wait 1", "click RemoveButton", "wait 1", "click YesButton", "click NoButton", "wait 1");
+		Assert.Equal(2, PlrProfileManager.GetPlayers().Length);
+		Input("click DialogInfo(Clone)/Dialog/OkButton", "wait 1", "click RemoveButton", "wait 1", "click YesButton", "wait 1");
+		Assert.Single(PlrProfileManager.GetPlayers());
+	}
+
+	[Fact]
+	public void APanelOpenedAgainWhileItFadesOutStaysOpen()
+	{
+		World.NewPlayer((ref PlayerSaveDataIc s) => s.mCurLevel = 0);
+		Scenes.OpenAfterBoot("Tower");
+		Assert.True(World.RunUntil(() => World.Ready("TowerMenu/PlayButton"), 20f));
+		Input("click LevelsButton", "wait 1", "click CloseButton", "click LevelsButton", "wait 1");
+		Assert.NotNull(Headless.Find("LevelChooseDialog"));
+
+		Input("click CloseButton", "wait 1", "click TowerMenu/PlayButton");
+		Assert.True(World.RunUntil(() => World.Ready("PauseButton"), 20f));
+		Input("click PauseButton", "wait 1.5", "click ResumeButton", "click PauseButton", "wait 1.5");
+		Assert.True(World.Ready("ResumeButton"));
+	}
+
+	[Fact]
+	public void WithNoLogoNamedTheBootStillReachesTheMenu()
+	{
+		World.New();
+		UnityEngine.SceneManagement.SceneManager.activeSceneChanged += (pOld, pNew) =>
+			Object.FindObjectOfType<LogoManager>()?.mLogoImageName.Clear();
+		Headless.LoadScene(0);
+		Assert.True(World.RunUntil(() => World.InScene("MainMenu"), 20f));
+	}
+
+	[Fact]
 	public void TheGalleryShowsTheTrophiesOfTheCurrentPlayer()
 	{
 		World.NewPlayer((ref PlayerSaveDataIc s) => s.mPlayerStats.mTrophies = new List<bool> { true, false, false, true });
