@@ -63,16 +63,15 @@ public class MiniGameManager: MonoBehaviour {
 
   public static void Pause(bool pPause) {
     if (pPause) {
-      // The current state is parked in mNextState so unpausing can restore it; pausing during
-      // Waiting overwrites the pending target, so the round resumes Waiting with no state to move
-      // on to.
-      mInstance.mNextState = mInstance.mState;
+      // The current state is parked in mPausedState so unpausing can restore it; a Waiting round
+      // keeps its pending target in mNextState.
+      mInstance.mPausedState = mInstance.mState;
       mInstance.mState = MiniGameState.Pause;
     }
     else {
-      // Unpausing without a prior pause restores whatever mNextState last held, not necessarily
+      // Unpausing without a prior pause restores whatever mPausedState last held, not necessarily
       // the state before.
-      mInstance.mState = mInstance.mNextState;
+      mInstance.mState = mInstance.mPausedState;
     }
   }
 
@@ -396,6 +395,7 @@ public class MiniGameManager: MonoBehaviour {
   MiniGameState mState;
 
   MiniGameState mNextState;
+  MiniGameState mPausedState;
   float mTimer;
 
   bool mFadeOutWhenEnd;

@@ -130,6 +130,20 @@ public class MiniGamesTests
 	}
 
 	[Fact]
+	public void APauseWhileTheWinDialogIsDueStillShowsIt()
+	{
+		Assert.True(Play(8));
+		HeadlessConsole.Execute("click PauseButton");
+		HeadlessConsole.Execute("click SkipButton");
+		// the board has left: the round waits a moment, then shows the win dialog
+		Assert.True(World.RunUntil(() => MiniGameManager.GetGameState() == MiniGameManager.MiniGameState.WinDisplay, 5f));
+		Assert.True(World.RunUntil(() => MiniGameManager.GetGameState() == MiniGameManager.MiniGameState.Waiting, 5f));
+		HeadlessConsole.Execute("click PauseButton");
+		HeadlessConsole.Execute("click ResumeButton");
+		Assert.True(WinDialogUp());
+	}
+
+	[Fact]
 	public void SkipInThePauseMenuWinsAndAnEditorTestReturnsToTheEditor()
 	{
 		World.New();
