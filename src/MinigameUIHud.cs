@@ -252,13 +252,13 @@ public class MinigameUIHud : MonoBehaviour
         }
         if (mScoreShowing < mScoreCur)
         {
-            mScoreText.text = mScoreShowing.ToString();
             mScoreShowing += mDScore;
             // Once steps fall below 2 points the display jumps to the target so it never stalls
-            // short of it.
-            if (Mathf.Abs (mDScore) < 2 ) {
+            // short of it; a step past the target also ends on it.
+            if (Mathf.Abs (mDScore) < 2 || mScoreShowing > mScoreCur) {
                 mScoreShowing = mScoreCur;
             }
+            mScoreText.text = mScoreShowing.ToString();
         }
     }
     

@@ -47,6 +47,7 @@ public class MiniGamesTests
 		Assert.True(Saved().mMemoryHelpCheck);
 
 		Assert.True(World.RunUntil(() => World.TextOf("WinDialog/Window/Score") == "130000", 8f));
+		Assert.Equal("130000", World.TextOf("HUD/Score"));
 		HeadlessConsole.Execute("click ContinueButton");
 		Assert.True(World.RunUntil(() => World.InScene("Tower"), 30f));
 	}
