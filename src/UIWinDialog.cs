@@ -115,10 +115,13 @@ public class UIWinDialog : MonoBehaviour, Fadeable
  
 	/// <summary>
 	/// Entry point for callers that supply the values; unlike OnEnable it leaves the wood, iron and
-	/// stone counts as they are.
+	/// stone counts as they are. A dialog shown again starts over from the fade-in with its counters
+	/// at 0.
 	/// </summary>
 	public void Show( int pStarsTotal, int pScoreTotal, float pFadeTime )
 	{
+		mState = State.FadingIn;
+		mShownScore = mShownWood = mShownIron = mShownStone = mShownGold = 0;
 		Fade( true, pFadeTime, 0.0f );
 		mFadeTimer += 0.1f;
  
