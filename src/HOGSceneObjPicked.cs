@@ -36,6 +36,11 @@ public class HOGSceneObjPicked : HOGSceneOBJI
         AddEventHandlers();
     }
 
+    void OnDestroy()
+    {
+        RemoveEventHandlers();
+    }
+
     // Update is called once per frame
     void Update()
     {
