@@ -196,7 +196,7 @@ public class HOGPlayHandler : MonoBehaviour
 		else if( pEvent.mEventType == "StartFadeOutGame" )
 		{
 			PlayStatsIc     lPlayStats       = GameManagerIc.GetPlayStats();
-			if (mHintUsed == false)
+			if (mHintUsed == false && lPlayStats != null)
 				lPlayStats.mPlrSaveData.mPlayerStats.mCountHOGCompletedWithoutHint++;
 			GameEventManagerIc.EnqueueEvent ( "SaveGame", "" );
 			mState = State.FadingStart;
