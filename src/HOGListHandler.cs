@@ -39,11 +39,11 @@ public class HOGListHandler : MonoBehaviour
 		if (pHOGSceneOBJs == null || pHOGSceneOBJs.Count <= 0)
 			return;
 
-		// The count is read once and child 0 is destroyed each time. Destroy is deferred to the
+		// The count is read once and each child is destroyed in turn. Destroy is deferred to the
 		// end of the frame, so the old entries remain children until then.
 		for( int pIx = mObjGrid.transform.childCount, cIx = 0; cIx < pIx; cIx++ )
 		{
-			Destroy(mObjGrid.transform.GetChild(0).gameObject);
+			Destroy(mObjGrid.transform.GetChild(cIx).gameObject);
 		}
 
 		for (int i = 0; i < pHOGSceneOBJs.Count; i++) 
