@@ -28,10 +28,10 @@ public class SliderBoardManager : MonoBehaviour
 
     //locator arrays to map the potential snapping locations for sliders
 
-    private float[] mTwoBlockHorizontalX = new float[] { -353.5f, -236.5f, -118.5f, -0.5f, 117.5f, 235.5f };
+    private float[] mTwoBlockHorizontalX = new float[] { -354.5f, -236.5f, -118.5f, -0.5f, 117.5f, 235.5f };
     /// <summary>
     /// The three-block values lie halfway between neighbouring two-block values (e.g. -295.5 is
-    /// halfway between -353.5 and -236.5), so a size 3 slider centres one cell further on.
+    /// halfway between -354.5 and -236.5), so a size 3 slider centres one cell further on.
     /// </summary>
     private float[] mThreeBlockHorizontalX = new float[] { -295.5f, -177.5f, -59.5f, 58.5f, 176.5f };
     private float[] mTwoBlockVerticalY = new float[] { -290.5f, -172.5f, -54.5f, 63.5f, 181.5f, 299.5f };

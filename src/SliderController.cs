@@ -435,7 +435,7 @@ public class SliderController : MonoBehaviour
         float tCheck = 999999f;
 
         float[] tPositionArray = SliderBoardManager.GetLocationArray("TwoBlockHorizontalX");
-        // Caps one drag step at just under half a cell: (-236.5 - -353.5) / 2 - 1 = 57.5, so a
+        // Caps one drag step at just under half a cell: (-236.5 - -354.5) / 2 - 1 = 58, so a
         // slider cannot jump past a neighbour in one frame.
         float tMaxDisp = ((tPositionArray[1] - tPositionArray[0]) / 2.0f - 1.0f);
 
