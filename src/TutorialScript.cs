@@ -597,10 +597,7 @@ public class TutorialScript : MonoBehaviour
                 }
             }
 
-            // Waiting one frame's duration instead of a single frame means the loop runs roughly
-            // every other frame. mDelayTimer is reduced by only one deltaTime per pass, so the
-            // real timeout is longer than the nominal one.
-            yield return new WaitForSeconds(Time.deltaTime);
+            yield return null;
         }
     }
 
