@@ -47,6 +47,7 @@ public class MiniGamesTests
 		Assert.True(Saved().mMemoryHelpCheck);
 
 		Assert.True(World.RunUntil(() => World.TextOf("WinDialog/Window/Score") == "130000", 8f));
+		Assert.Equal("130000", World.TextOf("HUD/Score"));
 		HeadlessConsole.Execute("click ContinueButton");
 		Assert.True(World.RunUntil(() => World.InScene("Tower"), 30f));
 	}
@@ -127,6 +128,20 @@ public class MiniGamesTests
 		Headless.Advance(0.5f);
 		Assert.True(Cards()[0].mIsFlipped);
 		Assert.True(GameManagerIc.GetPlayStats().mPlayTimer > lTime);
+	}
+
+	[Fact]
+	public void APauseWhileTheWinDialogIsDueStillShowsIt()
+	{
+		Assert.True(Play(8));
+		HeadlessConsole.Execute("click PauseButton");
+		HeadlessConsole.Execute("click SkipButton");
+		// the board has left: the round waits a moment, then shows the win dialog
+		Assert.True(World.RunUntil(() => MiniGameManager.GetGameState() == MiniGameManager.MiniGameState.WinDisplay, 5f));
+		Assert.True(World.RunUntil(() => MiniGameManager.GetGameState() == MiniGameManager.MiniGameState.Waiting, 5f));
+		HeadlessConsole.Execute("click PauseButton");
+		HeadlessConsole.Execute("click ResumeButton");
+		Assert.True(WinDialogUp());
 	}
 
 	[Fact]
