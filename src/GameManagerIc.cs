@@ -473,13 +473,11 @@ public class GameManagerIc : MonoBehaviour
 	public static GameLoseCondition GetLoseCondition()
 	{
 		// Falls back to TIMED when there is no instance.
-		GameLoseCondition lCond = GameLoseCondition.MOVES;
-		lCond = GameLoseCondition.TIMED;
 		if (_mInstance != null && _mInstance.mGameData != null)
 		{
 			return _mInstance.mGameData.mLoseCond;
 		}
-		return lCond;
+		return GameLoseCondition.TIMED;
 	}
 
 	public static void SetLoseCondition(GameLoseCondition pCond)
@@ -512,13 +510,11 @@ public class GameManagerIc : MonoBehaviour
 
 	public static GameWinningCondition GetWinCondition()
 	{
-		GameWinningCondition lCond = GameWinningCondition.NONE;
-		lCond = GameWinningCondition.NONE;
 		if (_mInstance != null && _mInstance.mGameData != null)
 		{
 			return _mInstance.mGameData.mWinCond;
 		}
-		return lCond;
+		return GameWinningCondition.NONE;
 	}
 
 	public static void SetWinCondition(GameWinningCondition pCond)
