@@ -142,8 +142,7 @@ public class PlrProfileManager : MonoBehaviour
         }
         // Default struct with both fields null, returned when the name is not found. Callers
         // should check mPlayerName for null.
-        PlayerProfileData lErrorProfile = new PlayerProfileData();
-        return lErrorProfile;
+        return new PlayerProfileData();
     }
     // -------------------------------------------------------------------
     private string[] GetPlayersI()
