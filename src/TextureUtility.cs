@@ -59,7 +59,7 @@ public static class TextureUtility
                 // edge at 1 is never sampled.
                 _point.x = Mathf.Clamp01(x / ((float)aTexture2D.width));
                 _point.y = Mathf.Clamp01(y / ((float)aTexture2D.height));
-                aPixels[(int)(y * aTexture2D.width + x)] = _source.GetPixelBilinear((float)_point.x, (float)_point.y);
+                aPixels[y * aTexture2D.width + x] = _source.GetPixelBilinear(_point.x, _point.y);
             }
         }
 
