@@ -674,7 +674,7 @@ public class PlayStatsManagerIc : MonoBehaviour
 		else
 			ld = MiniGameManager.GetLevelData();
 		
-		if( ld.mLoseCond == GameLoseCondition.NO_LEVELS_COMPLETED )
+		if( ld.mLoseCond == GameLoseCondition.MOVES )
 		{
 			// Counts a win with more than 5 moves left out of the first lose value.
 			if( ( (int)ld.mLoseVals[0] - aPlayStats.mMoves ) > 5 )
