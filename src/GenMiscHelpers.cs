@@ -6,8 +6,8 @@ using System.Security.Cryptography;
 public class GenMiscHelpers {
 
     public static string Md5(string originalKey) {
-        Byte[] byteHash = new UTF8Encoding().GetBytes(originalKey);
-        string hashString = BitConverter.ToString(new MD5CryptoServiceProvider().ComputeHash(byteHash));
+        Byte[] keyBytes = new UTF8Encoding().GetBytes(originalKey);
+        string hashString = BitConverter.ToString(new MD5CryptoServiceProvider().ComputeHash(keyBytes));
         hashString = hashString.Replace("-", string.Empty);
         return hashString;
     }
