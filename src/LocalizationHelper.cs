@@ -47,27 +47,27 @@ public class LocalizationHelper : MonoBehaviour
         }
             
 
-        string temp = LocalizationManager.GetTranslation(TextID);
+        string translation = LocalizationManager.GetTranslation(TextID);
         // Translations store line breaks as a backslash followed by n; this turns them into real
         // newlines.
-        temp = temp.Replace("\\n", "\n");
+        translation = translation.Replace("\\n", "\n");
 
-        string localizedText = temp;
+        string localizedText = translation;
 
         //Replace text string with the arguments provided
         if (Args == null || Args.Length == 0)
         {
-            localizedText = temp;
+            localizedText = translation;
         }
         else if (Args.Length == 1)
         {
             // Args fill the {0}, {1}... placeholders; a placeholder index past the end of Args
             // makes string.Format throw.
-            localizedText = string.Format(temp, Args[0]);
+            localizedText = string.Format(translation, Args[0]);
         }
         else if (Args.Length >= 2)
         {
-            localizedText = string.Format(temp, Args);
+            localizedText = string.Format(translation, Args);
         }
 
         if (mTxt != null)
