@@ -189,11 +189,11 @@ public class HelpersGame
                 if (BoardManager.FlipSquare(pSquare, pDir) == false)
                 {
                     pSquare.DoRecoil(pDir, 0.1f, 0.0f);// do Recoil...
-                    GameEventManagerIc.EnqueueEvent("ShowRecoilSparks",((Component)pSquare).transform.position, pDir);
+                    GameEventManagerIc.EnqueueEvent("ShowRecoilSparks",pSquare.transform.position, pDir);
                 }
                 break;
             case SquareType.INVINCIBLE:
-                GameEventManagerIc.EnqueueEvent("ShowRecoilSparks",((Component)pSquare).transform.position, pDir);
+                GameEventManagerIc.EnqueueEvent("ShowRecoilSparks",pSquare.transform.position, pDir);
                 break;
             default:
                 break;

@@ -88,7 +88,7 @@ public class HintMatch : MonoBehaviour
         mSpriteRenderer.sprite = HintSprites[lType];
         mGlowSpriteRenderer.sprite = HintSprites[lType];
 
-        gameObject.transform.localPosition = ((Component)pSrc.mSquare).gameObject.transform.localPosition;
+        gameObject.transform.localPosition = pSrc.mSquare.gameObject.transform.localPosition;
         // Starts at 4x and tweens to 1x over 2*pTimer; the pulse only takes over once that intro
         // has finished.
         gameObject.transform.localScale = new Vector3(4f, 4f, 1f);

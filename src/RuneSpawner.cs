@@ -1257,7 +1257,7 @@ public class RuneSpawner : MonoBehaviour {
                         lRune.mRuneData.mTimer = lAnimTimeFull + 0.001f;
 
                         go.transform.localPosition = lRune.mRuneData.mPosStarting;
-                        lRune.Fade(1.0f, lAnimTimeForClick, lDelayTime * (float) (lRandomHeight - i) / Mathf.Max(lRandomHeight, 1));
+                        lRune.Fade(1.0f, lAnimTimeForClick, lDelayTime * (lRandomHeight - i) / Mathf.Max(lRandomHeight, 1));
                         lRune.Move(lRune.mRuneData.mPosTarget, lAnimTimeFull, 0f);
                         PlaceRuneAt(lInfoSqSpawn.mY + i, lInfoSqSpawn.mX, lRune, true, lAnimTimeFull);
                     }

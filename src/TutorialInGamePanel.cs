@@ -13,7 +13,7 @@ public class TutorialInGamePanel : MonoBehaviour
     if (!this.mIsFadingOut)
       return;
     this.mFadeTimer -= Time.deltaTime;
-    if ((double) this.mFadeTimer > 0.0)
+    if (this.mFadeTimer > 0.0)
       return;
     this.mIsFadingOut = false;
     this.gameObject.SetActive(false);
@@ -30,7 +30,7 @@ public class TutorialInGamePanel : MonoBehaviour
       this.gameObject.SetActive(true);
       LeanTween.alphaCanvas(this.gameObject.GetComponent<CanvasGroup>(), 1f, pTimer).setDelay(pDelay);
       RectTransform component = this.gameObject.GetComponent<RectTransform>();
-      ((Transform) component).localScale = new Vector3(0.5f, 0.5f, 1f);
+      component.localScale = new Vector3(0.5f, 0.5f, 1f);
       LeanTween.scale(component, new Vector3(1f, 1f, 1f), pTimer * 0.95f).setDelay(pDelay).setEase(LeanTweenType.easeInBack);
       this.mIsFadingIn = true;
       this.mIsFadingOut = false;
@@ -78,7 +78,7 @@ public class TutorialInGamePanel : MonoBehaviour
     if (!this.SkipHelpToggle.isOn)
       return;
     this.SkipHelpToggle.interactable = false;
-    LeanTween.delayedCall(1.2f, (System.Action) (() => TutorialScript.RemoveHelp()));
+    LeanTween.delayedCall(1.2f, () => TutorialScript.RemoveHelp());
   }
 
   public void Close()

@@ -321,7 +321,7 @@ public class UIHud : MonoBehaviour
                 Image img = UIObjs[15 + idx].GetComponent<Image>();
                 img.sprite = RuneSpawner.GetRuneSpriteArray(runeToWin.Key)[0];
 
-                mRuneIdToUI[(int)runeToWin.Key] = 2 + idx;
+                mRuneIdToUI[runeToWin.Key] = 2 + idx;
 
                 idx++;
             }
@@ -456,7 +456,7 @@ public class UIHud : MonoBehaviour
             mScoreCur = p.mScore;
             // The step per frame is the gap times deltaTime, so at a steady frame rate the count
             // catches up in about 1 s. Example: gap 600 at 0.016 s gives 9 per frame.
-            mDScore = (int)(((float)(mScoreCur - mScoreShowing)) * Time.deltaTime / 1f);
+            mDScore = (int)((mScoreCur - mScoreShowing) * Time.deltaTime / 1f);
 
             RectTransform rect = mScoreText.rectTransform;
             LeanTween.scale(rect, new Vector3(1.2f, 1.2f, 1f), 0.1f).setEase(LeanTweenType.easeOutQuad);
@@ -491,7 +491,7 @@ public class UIHud : MonoBehaviour
         else
         {
             float plusFillAmountEvery = 5f;//1 full bar = 2 stars
-            float excess = (float)(p.mOneStarActionsDone - p.mOneStarActions);
+            float excess = p.mOneStarActionsDone - p.mOneStarActions;
 
             bool incrStar = false;
             int oldStarsAchieved = 0;
