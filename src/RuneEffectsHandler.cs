@@ -21,10 +21,10 @@ public class RuneEffectsHandler : MonoBehaviour
     }
 
     public float GenRuneClearInterval = 0.2f;
-    public float RowColRuneClearInterval = 0.15f / 1f;
-    public float BombInterval = 0.1f / 1f;
-    public float SpawnRowColDestroyersInterval = 0.2f / 1f;
-    public float BombDelayAfterExplosion = 0.25f / 1f;
+    public float RowColRuneClearInterval = 0.15f;
+    public float BombInterval = 0.1f;
+    public float SpawnRowColDestroyersInterval = 0.2f;
+    public float BombDelayAfterExplosion = 0.25f;
 
     int mEffectIDCounter = 0;
 
@@ -241,7 +241,7 @@ public class RuneEffectsHandler : MonoBehaviour
             {
                 // Remaining seconds, plus 7.5, divided by 15, truncated: 40 s left gives (40 +
                 // 7.5) / 15 = 3.
-                lRuneEffect.mIDRunesToRemove = (int)((lData.mLoseVals[1] - lPlayStats.mPlayTimer + 1 * 7.5f) / 15);
+                lRuneEffect.mIDRunesToRemove = (int)((lData.mLoseVals[1] - lPlayStats.mPlayTimer + 7.5f) / 15);
             }
 
             mEffects.Add(lRuneEffect);

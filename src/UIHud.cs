@@ -456,7 +456,7 @@ public class UIHud : MonoBehaviour
             mScoreCur = p.mScore;
             // The step per frame is the gap times deltaTime, so at a steady frame rate the count
             // catches up in about 1 s. Example: gap 600 at 0.016 s gives 9 per frame.
-            mDScore = (int)((mScoreCur - mScoreShowing) * Time.deltaTime / 1f);
+            mDScore = (int)((mScoreCur - mScoreShowing) * Time.deltaTime);
 
             RectTransform rect = mScoreText.rectTransform;
             LeanTween.scale(rect, new Vector3(1.2f, 1.2f, 1f), 0.1f).setEase(LeanTweenType.easeOutQuad);

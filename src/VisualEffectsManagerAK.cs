@@ -665,7 +665,7 @@ public class VisualEffectsManagerAk : MonoBehaviour
 			rowColDestroyer.SetTimer(duration, 0.01f);
 			// The direction integer maps straight onto PeffectRowColDestroyer.Direction, so the
 			// two orderings must match.
-			rowColDestroyer.DirectionSetter((PeffectRowColDestroyer.Direction)(0 + direction));
+			rowColDestroyer.DirectionSetter((PeffectRowColDestroyer.Direction)direction);
 			if (ignoredCollider != null)
 			{
 				Physics2D.IgnoreCollision(arrow.AddComponent<PolygonCollider2D>(), ignoredCollider);
