@@ -669,7 +669,7 @@ public class RuneSpawner : MonoBehaviour {
         return Random.Range(0, mRunePlacingIx.Count);
     }
 
-    private Rune CreateRune(int pID, uint pModifer) {
+    private Rune CreateRune(int pID, uint pModifier) {
         GameObject go = LeanPool.Spawn(RunePrefab, Vector3.zero, Quaternion.identity, gameObject.transform) as
             GameObject;
 
@@ -689,12 +689,12 @@ public class RuneSpawner : MonoBehaviour {
         }
 
         Sprite[] lRuneModifs = null;
-        if (pModifer > 0 && mSpritesRuneModif.ContainsKey(pModifer)) {
-            lRuneModifs = mSpritesRuneModif[pModifer];
+        if (pModifier > 0 && mSpritesRuneModif.ContainsKey(pModifier)) {
+            lRuneModifs = mSpritesRuneModif[pModifier];
         }
 
         lRune.mRuneData.mRuneID = pID;
-        lRune.SetModifiers(pModifer);
+        lRune.SetModifiers(pModifier);
         lRune.SetSprites(lRuneSprites, lRuneShinesNormal, lRuneModifs);
         return lRune;
     }
@@ -1150,7 +1150,7 @@ public class RuneSpawner : MonoBehaviour {
             }
         } while (lCanSpawn == false);
 
-        uint lModifer = 0;
+        uint lModifier = 0;
 
         if (pSpawnSpecial == true) // this is only about specially spawned runes
         {
@@ -1160,12 +1160,12 @@ public class RuneSpawner : MonoBehaviour {
             {
                 if (mCounterModified < mSpawnModifierMax && mAllowedSpawnableModifiers.Count > 0 &&
                     Random.Range(1.0f, 100.0f) >= (100.0f - mSpawnModifierPercent)) {
-                    lModifer = mAllowedSpawnableModifiers[Random.Range(0, mAllowedSpawnableModifiers.Count)];
+                    lModifier = mAllowedSpawnableModifiers[Random.Range(0, mAllowedSpawnableModifiers.Count)];
                 }
             }
         }
 
-        return new KeyValuePair<int, uint>(lRuneId, lModifer);
+        return new KeyValuePair<int, uint>(lRuneId, lModifier);
     }
 
     /// <summary>
@@ -1209,12 +1209,12 @@ public class RuneSpawner : MonoBehaviour {
                 float lGravity = lSize.y * 2 / (RuneFallTimer * RuneFallTimer);
                 // The offset starts each rune 32 units above the spawner and is the same for every
                 // rune in the column, so they fall as one stack.
-                Vector3 lSpawingOffset = lBoardGrid[lInfoSqSpawn.mY + lRandomHeight, lInfoSqSpawn.mX]
+                Vector3 lSpawningOffset = lBoardGrid[lInfoSqSpawn.mY + lRandomHeight, lInfoSqSpawn.mX]
                                              .gameObject.transform.localPosition -
                                          (lCurSquare.gameObject.transform.localPosition +
                                           new Vector3(0.0f, 32.0f, 0.0f));
                 // Try to pseudo-physcis
-                float lAnimTimeFull = (float) System.Math.Sqrt(2 * System.Math.Abs(lSpawingOffset.y) / lGravity);
+                float lAnimTimeFull = (float) System.Math.Sqrt(2 * System.Math.Abs(lSpawningOffset.y) / lGravity);
                 float lAnimTimeForClick = RuneSpawningFallTimer / 3;
                 // This is the time before the fade-in. The fade finishes just as the fall ends,
                 // and short falls fade in at once.
@@ -1243,7 +1243,7 @@ public class RuneSpawner : MonoBehaviour {
                     Vector3 lTargetPosition = lBoardGrid[lInfoSqSpawn.mY + i, lInfoSqSpawn.mX].gameObject
                         .transform.localPosition;
                     lRune.mRuneData.mPosTarget = lTargetPosition;
-                    lRune.mRuneData.mPosStarting = lTargetPosition - lSpawingOffset;
+                    lRune.mRuneData.mPosStarting = lTargetPosition - lSpawningOffset;
                     if (pImmediate) {
                         // Lets make pImmediate sets the rune to the immediate target position...
                         lRune.mRuneData.mPosStarting = lTargetPosition;
