@@ -169,25 +169,25 @@ public class RuneEffectsHandler : MonoBehaviour
             {
                 // Life change runs as its own effect: +1 for ShieldRed and -1 for Skull, passed to
                 // ModifyLifeCounterS.
-                RuneEffect lRuneEffect2 = new RuneEffect(mEffectIDCounter++, EffectType.AdjustLife, BombInterval, 0, 0, -1);
-                lRuneEffect2.mIDRunesToRemove = 1;
+                RuneEffect lLifeEffect = new RuneEffect(mEffectIDCounter++, EffectType.AdjustLife, BombInterval, 0, 0, -1);
+                lLifeEffect.mIDRunesToRemove = 1;
                 if(lRuneData.mRuneID == (int)Rune.PowerUpType.Skull)
                 {
-                    lRuneEffect2.mIDRunesToRemove = -1;
+                    lLifeEffect.mIDRunesToRemove = -1;
                 }
                 RuneSpawner.ToggleAutoRuneFall(false);
                 RuneSwapAndMatch.ToggleAutoMatch(false);
-                mEffects.Add(lRuneEffect2);
+                mEffects.Add(lLifeEffect);
             }
             
             // A confused rune also queues a neighbour flip, on top of any effect above; each
             // queued effect disables fall and match once and re-enables them once when it ends.
             if((lRuneData.mProps & (uint)Rune.PropBits.Confused) == (uint)Rune.PropBits.Confused)
             {
-                RuneEffect lRuneEffect3 = new RuneEffect(mEffectIDCounter++, EffectType.FlipObstructors, GenRuneClearInterval / 2f, lRuneData.mX, lRuneData.mY);
+                RuneEffect lFlipEffect = new RuneEffect(mEffectIDCounter++, EffectType.FlipObstructors, GenRuneClearInterval / 2f, lRuneData.mX, lRuneData.mY);
                 RuneSpawner.ToggleAutoRuneFall(false);
                 RuneSwapAndMatch.ToggleAutoMatch(false);
-                mEffects.Add(lRuneEffect3);
+                mEffects.Add(lFlipEffect);
             }
 
             // Returns before the pause toggles so a rune without a main effect does not disable

@@ -29,9 +29,9 @@ public class TutorialInGamePanel : MonoBehaviour
       LeanTween.cancel(this.gameObject);
       this.gameObject.SetActive(true);
       LeanTween.alphaCanvas(this.gameObject.GetComponent<CanvasGroup>(), 1f, pTimer).setDelay(pDelay);
-      RectTransform component = this.gameObject.GetComponent<RectTransform>();
-      component.localScale = new Vector3(0.5f, 0.5f, 1f);
-      LeanTween.scale(component, new Vector3(1f, 1f, 1f), pTimer * 0.95f).setDelay(pDelay).setEase(LeanTweenType.easeInBack);
+      RectTransform rect = this.gameObject.GetComponent<RectTransform>();
+      rect.localScale = new Vector3(0.5f, 0.5f, 1f);
+      LeanTween.scale(rect, new Vector3(1f, 1f, 1f), pTimer * 0.95f).setDelay(pDelay).setEase(LeanTweenType.easeInBack);
       this.mIsFadingIn = true;
       this.mIsFadingOut = false;
     }
@@ -55,18 +55,18 @@ public class TutorialInGamePanel : MonoBehaviour
 
   public void Setup(string pTitle, string pDescription)
   {
-    string translation1 = I2.Loc.LocalizationManager.GetTranslation(pTitle);
-    string translation2 = I2.Loc.LocalizationManager.GetTranslation(pDescription);
+    string titleTranslation = I2.Loc.LocalizationManager.GetTranslation(pTitle);
+    string descriptionTranslation = I2.Loc.LocalizationManager.GetTranslation(pDescription);
     // A null or empty translation falls back to the raw term so the balloon never shows blank
     // text.
-    if (string.IsNullOrEmpty(translation1))
+    if (string.IsNullOrEmpty(titleTranslation))
       this.TextTitle.text = pTitle;
     else
-      this.TextTitle.text = translation1;
-    if (string.IsNullOrEmpty(translation2))
+      this.TextTitle.text = titleTranslation;
+    if (string.IsNullOrEmpty(descriptionTranslation))
       this.TextDescription.text = pDescription;
     else
-      this.TextDescription.text = translation2;
+      this.TextDescription.text = descriptionTranslation;
   }
 
   public void SkipAllHelpToggle()

@@ -1315,9 +1315,9 @@ public class TutorialScript : MonoBehaviour
         mIndicatorGobj.transform.position = aPos;
         mIndicatorGobj.transform.localScale = new Vector3(3f, 3f, 1f);
 
-        var tt = pScale * 0.5f;
+        var targetScale = pScale * 0.5f;
         LeanTween.alpha(mIndicatorGobj, 1f, pTimer);
-        LeanTween.scale(mIndicatorGobj, new Vector3(tt, tt, 1f), pTimer);
+        LeanTween.scale(mIndicatorGobj, new Vector3(targetScale, targetScale, 1f), pTimer);
 
 
         LeanTween.alpha(GameObjGlow, 1f, pTimer);
@@ -1326,7 +1326,7 @@ public class TutorialScript : MonoBehaviour
         mShowingIndicatorTimer = mDelayTime;
         mFadeInIndicatorTimer = pTimer * 2;
 
-        mLocalScale = new Vector3(tt, tt, 1f);
+        mLocalScale = new Vector3(targetScale, targetScale, 1f);
     }
 
     /// <summary>
@@ -1386,9 +1386,9 @@ public class TutorialScript : MonoBehaviour
         mIndicatorGobj.transform.position = aPos;
         mIndicatorGobj.transform.localScale = new Vector3(3f, 3f, 1f);
 
-        var tt = pScale * 0.5f;
+        var targetScale = pScale * 0.5f;
         LeanTween.alpha(mIndicatorGobj, 1f, pTimer);
-        LeanTween.scale(mIndicatorGobj, new Vector3(tt, tt, 1f), pTimer);
+        LeanTween.scale(mIndicatorGobj, new Vector3(targetScale, targetScale, 1f), pTimer);
 
 
         LeanTween.alpha(GameObjGlow, 1f, pTimer);
@@ -1397,7 +1397,7 @@ public class TutorialScript : MonoBehaviour
         mShowingIndicatorTimer = mDelayTime;
         mFadeInIndicatorTimer = pTimer * 2;
 
-        mLocalScale = new Vector3(tt, tt, 1f);
+        mLocalScale = new Vector3(targetScale, targetScale, 1f);
 
         return aPos;
     }

@@ -30,8 +30,8 @@ public class UIHintButton :
 	void Start()
 	{
 		// Moves the particle system onto the button's pivot in world space.
-		Vector3 lLibgoPos = transform.TransformPoint(0, 0, 0);
-		ObjParticleSystem.transform.position = lLibgoPos;
+		Vector3 lPivotPos = transform.TransformPoint(0, 0, 0);
+		ObjParticleSystem.transform.position = lPivotPos;
 
 	}
 

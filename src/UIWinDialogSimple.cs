@@ -25,7 +25,7 @@ public class UIWinDialogSimple : MonoBehaviour, Fadeable
 
     // StateChg
     private float mStateChangeTimer;
-    private float mStateChangeTimer2;
+    private float mNextStateTimer;
 
     // Animation when showing the score/rainbow star icon
     private float mShownScore;
@@ -111,7 +111,7 @@ public class UIWinDialogSimple : MonoBehaviour, Fadeable
                 mState = mNextState;
                 // Moves the preloaded duration into the active timer for the next state. ScoreAnim
                 // counts it down, so it has to be set before that state runs.
-                mStateChangeTimer = mStateChangeTimer2;
+                mStateChangeTimer = mNextStateTimer;
             }
         }
         else if (mState == State.FadingIn)
@@ -329,7 +329,7 @@ public class UIWinDialogSimple : MonoBehaviour, Fadeable
         mIconTform = lScoreLabel.GetComponent<Transform>();
         // Loaded into mStateChangeTimer when the 0.1s wait ends, so ScoreAnim lasts about as long
         // as the counter animation.
-        mStateChangeTimer2 = mCounterTime;
+        mNextStateTimer = mCounterTime;
 
         if (AudioManager.IsInitialized())
         {
@@ -368,8 +368,8 @@ public class UIWinDialogSimple : MonoBehaviour, Fadeable
         }
 
         // Only reached for the continue button. Exit returns early without touching the tower.
-        var lNumber = TowerGenerator.UpdateAndScrollTower(true);
+        var lScrollTime = TowerGenerator.UpdateAndScrollTower(true);
         // Proceed to next level, it initializes the puzzle
-        GameEventManagerIc.EnqueueEvent("WinDialogContinueGame", lNumber);
+        GameEventManagerIc.EnqueueEvent("WinDialogContinueGame", lScrollTime);
     }
 }

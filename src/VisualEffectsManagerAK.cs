@@ -310,10 +310,10 @@ public class VisualEffectsManagerAk : MonoBehaviour
 			{
 				if ((runeData.mProps & 2u) == 2u)
 				{
-					Vector3 globalRunelockPos2;
+					Vector3 holyWaterLockPos;
 					// The toss effect runs only when no LOCK_HOLY_WATER square exists. Otherwise
 					// the rune flies into that square like a rune-lock filler.
-					if (!BoardManager.GetPosOfSquareType(SquareType.LOCK_HOLY_WATER, out globalRunelockPos2))
+					if (!BoardManager.GetPosOfSquareType(SquareType.LOCK_HOLY_WATER, out holyWaterLockPos))
 					{
 						GameObject squareTossObject = LeanPool.Spawn(this.PrefabSquareToss, runeData.mPosTarget, Quaternion.identity, base.transform);
 						squareTossObject.transform.position = runeData.mPosTarget;
@@ -333,7 +333,7 @@ public class VisualEffectsManagerAk : MonoBehaviour
 						holyWaterSpriteAnim.mSprArray = RuneSpawner.GetRuneSpriteArray(runeData.mRuneID);
 						holyWaterFiller.GetComponent<SpriteRenderer>().sprite = holyWaterSpriteAnim.mSprArray[0];
 						UnityEngine.Random.Range(0f, 0.1f);
-						holyWaterUnlock.BeginMovementS(globalRunelockPos2, 578f, 0.1f);
+						holyWaterUnlock.BeginMovementS(holyWaterLockPos, 578f, 0.1f);
 						RuneSpawner.ToggleAutoRuneFall(false);
 						RuneSwapAndMatch.ToggleAutoMatch(false);
 						LeanTween.delayedCall(0.25f, delegate
@@ -434,13 +434,13 @@ public class VisualEffectsManagerAk : MonoBehaviour
 				{
 					return;
 				}
-				Color runeColor2 = this.GetRuneColor(visualEffectColorDestroyer.mRuneId);
+				Color destroyerColor = this.GetRuneColor(visualEffectColorDestroyer.mRuneId);
 				float destroyerHue;
 				float destroyerSaturation;
 				float destroyerValue;
-				Color.RGBToHSV(runeColor2, out destroyerHue, out destroyerSaturation, out destroyerValue);
+				Color.RGBToHSV(destroyerColor, out destroyerHue, out destroyerSaturation, out destroyerValue);
 				destroyerValue = 0.5f;
-				if (runeColor2.b > runeColor2.g * 1.2f)
+				if (destroyerColor.b > destroyerColor.g * 1.2f)
 				{
 					destroyerValue = 0.9f;
 				}
