@@ -150,9 +150,9 @@ public class LevelDataMananger : MonoBehaviour
 	public void _LoadLevels(string pFilePath)
 	{
 		// The path is a Resources path without an extension.
-		TextAsset lRenderDesc = Resources.Load(pFilePath) as TextAsset;
+		TextAsset lLevelsText = Resources.Load(pFilePath) as TextAsset;
 		//File doesnt exist
-		if (lRenderDesc == null)
+		if (lLevelsText == null)
 		{
 			GenLog.LogError(string.Format("{0}: Failed to open [{1}]. File doesn't exist/path is wrong.", GetType().FullName, pFilePath));
 			return;
@@ -161,7 +161,7 @@ public class LevelDataMananger : MonoBehaviour
 		try
 		{
 			// Parsed first, so a text that fails to parse leaves the stored set as it was.
-			LevelsData lNewLevels = JsonUtility.FromJson<LevelsData>(lRenderDesc.text);
+			LevelsData lNewLevels = JsonUtility.FromJson<LevelsData>(lLevelsText.text);
 			LevelsData lLevels = new LevelsData();
 			if (mLevelDataDic.TryGetValue(pFilePath, out lLevels) == true)
 			{

@@ -530,8 +530,7 @@ public class RuneEffectsHandler : MonoBehaviour
     void UpdateClearRow(Square[,] pBoard, ref RuneEffect pRuneEffect, float pDt)
     {
 
-        // 2 means both directions. Note the naming: lGoLeft walks towards higher X and lGoRight
-        // towards lower X.
+        // 2 means both directions: lGoRight walks towards higher X and lGoLeft towards lower X.
         int lDir = 2;
         
         if(pRuneEffect.mPrivateData != null)
@@ -539,18 +538,18 @@ public class RuneEffectsHandler : MonoBehaviour
             lDir = (int)pRuneEffect.mPrivateData;
         }
 
-        bool lGoLeft = false;
+        bool lGoRight = false;
 
         if(lDir == 2 || lDir == 1)
         {
-            lGoLeft = true;
+            lGoRight = true;
         }
 
 
-        bool lGoRight = false;
+        bool lGoLeft = false;
         if(lDir == 2 || lDir == 0)
         {
-            lGoRight = true;
+            lGoLeft = true;
         }
 
         ///go in both directions independently so if you hit a wall you dont stop
@@ -568,7 +567,7 @@ public class RuneEffectsHandler : MonoBehaviour
 
             int lRuneX = pRuneEffect.mStartX + pRuneEffect.mI;
             // 19 is the board width; X ranges from 0 to 18.
-            if(lGoLeft && lRuneX < 19)
+            if(lGoRight && lRuneX < 19)
             {
                 Square lSquare = pBoard[pRuneEffect.mStartY, lRuneX];
 
@@ -596,7 +595,7 @@ public class RuneEffectsHandler : MonoBehaviour
             }
 
             int lRuneXLeft = pRuneEffect.mStartX - pRuneEffect.mI;
-            if (lGoRight && lRuneXLeft >= 0)
+            if (lGoLeft && lRuneXLeft >= 0)
             {
                 Square lSquare = pBoard[pRuneEffect.mStartY, lRuneXLeft];
 
@@ -845,7 +844,7 @@ public class RuneEffectsHandler : MonoBehaviour
                 return;
             }
 
-            bool lFirstIteration = false;
+            bool lCentreVisited = false;
 
             // Casts 24 rays, 15 degrees apart (PI/12), out to radius mI.
             for (int i = 0; i < 24; ++i)
@@ -859,12 +858,12 @@ public class RuneEffectsHandler : MonoBehaviour
 
                     // The centre cell (j = 0) is visited only on the first ray so it is not hit 24
                     // times.
-                    if (j == 0 && lFirstIteration)
+                    if (j == 0 && lCentreVisited)
                     {
                         continue;
                     }
 
-                    lFirstIteration = true;
+                    lCentreVisited = true;
 
                     float lXF = j * lCosAng + pRuneEffect.mStartX;
                     int lY = (int)Mathf.Round(j * lSinAng + pRuneEffect.mStartY);

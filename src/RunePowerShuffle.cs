@@ -257,9 +257,9 @@ public class RunePowerShuffle : MonoBehaviour
             // Spending the power empties the mana. Here the running fill tween on the mask is
             // cancelled before it shrinks.
             mManaFill = 0.0f;
-            GameObject colored = mUIObjects[(int)UIIDs.ImageMask];
-            LeanTween.cancel(colored);
-            LeanTween.scaleY(colored, mManaFill * 0.95f, 0.2f);
+            GameObject imageMask = mUIObjects[(int)UIIDs.ImageMask];
+            LeanTween.cancel(imageMask);
+            LeanTween.scaleY(imageMask, mManaFill * 0.95f, 0.2f);
             LeanTween.alpha(mUIObjects[(int)UIIDs.Shuffle], 1.0f, 0.2f);
             mPsysHover.Stop(true);
 

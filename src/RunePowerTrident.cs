@@ -255,8 +255,8 @@ public class RunePowerTrident : MonoBehaviour
             // Spending the power empties the mana and shows the gray icon. The colored one has
             // already faded out on click.
             mManaFill = 0.0f;
-            GameObject colored = mUIObjects[(int)UIIDs.ImageMask];
-            LeanTween.scaleY(colored, mManaFill * 0.95f, 0.2f);
+            GameObject imageMask = mUIObjects[(int)UIIDs.ImageMask];
+            LeanTween.scaleY(imageMask, mManaFill * 0.95f, 0.2f);
             LeanTween.alpha(mUIObjects[(int)UIIDs.TridentGray], 1.0f, 0.2f);
             mPsysHover.Stop(true);
 

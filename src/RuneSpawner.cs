@@ -884,21 +884,21 @@ public class RuneSpawner : MonoBehaviour {
             // Diagonal branches only look at columns 2 through lCols - 3, and the left side is
             // preferred, so only one branch is added per segment.
             if (lCol - 1 > 1) {
-                int lColAddPlus = lCol - 1;
-                Square lTestSq = pBoardGrid[lFallSqI, lColAddPlus];
-                if (pBoardGrid[lFallSqI - 1, lColAddPlus].mState != SquareState.SQUARE_OCCUPIED &&
+                int lColAddMinus = lCol - 1;
+                Square lTestSq = pBoardGrid[lFallSqI, lColAddMinus];
+                if (pBoardGrid[lFallSqI - 1, lColAddMinus].mState != SquareState.SQUARE_OCCUPIED &&
                     lTestSq.CanBeFilled() && lTestSq.CanBeFilledFromTop() == false) {
-                    mSquaresToTest.Add(new Vector2(lFallSqI, lColAddPlus));
+                    mSquaresToTest.Add(new Vector2(lFallSqI, lColAddMinus));
                     lDidDiagTest = true;
                 }
             }
 
             if (lDidDiagTest == false && lCol + 1 < lBoardCols - 2) {
-                int lColAddMinus = lCol + 1;
-                Square lTestSq = pBoardGrid[lFallSqI, lColAddMinus];
-                if (pBoardGrid[lFallSqI - 1, lColAddMinus].mState != SquareState.SQUARE_OCCUPIED &&
+                int lColAddPlus = lCol + 1;
+                Square lTestSq = pBoardGrid[lFallSqI, lColAddPlus];
+                if (pBoardGrid[lFallSqI - 1, lColAddPlus].mState != SquareState.SQUARE_OCCUPIED &&
                     lTestSq.CanBeFilled() && lTestSq.CanBeFilledFromTop() == false) {
-                    mSquaresToTest.Add(new Vector2(lFallSqI, lColAddMinus));
+                    mSquaresToTest.Add(new Vector2(lFallSqI, lColAddPlus));
                     lDidDiagTest = true;
                 }
             }
@@ -1192,24 +1192,24 @@ public class RuneSpawner : MonoBehaviour {
 
             if (lCurSquare.mState == default(SquareState) || lCurSquare.mState == SquareState.SQUARE_OUTGOING) {
                 lSpawnedRune = true;
-                int lRandomHeight = 0;
+                int lEmptyBelow = 0;
                 while (true) {
                     // This counts how many empty squares lie below the spawner. As in the fall
                     // walks, it relies on a non-fillable square before the board's edge.
-                    var lNextSq = lBoardGrid[lInfoSqSpawn.mY + 1 + lRandomHeight, lInfoSqSpawn.mX];
+                    var lNextSq = lBoardGrid[lInfoSqSpawn.mY + 1 + lEmptyBelow, lInfoSqSpawn.mX];
                     if (lNextSq.CanBeFilledFromTop() == false || (lNextSq.mState != default(SquareState) &&
                                                                   lNextSq.mState != SquareState.SQUARE_OUTGOING)) {
                         break;
                     }
 
-                    lRandomHeight++;
+                    lEmptyBelow++;
                 }
 
                 Vector2 lSize = BoardManager.GetSquareSize();
                 float lGravity = lSize.y * 2 / (RuneFallTimer * RuneFallTimer);
                 // The offset starts each rune 32 units above the spawner and is the same for every
                 // rune in the column, so they fall as one stack.
-                Vector3 lSpawningOffset = lBoardGrid[lInfoSqSpawn.mY + lRandomHeight, lInfoSqSpawn.mX]
+                Vector3 lSpawningOffset = lBoardGrid[lInfoSqSpawn.mY + lEmptyBelow, lInfoSqSpawn.mX]
                                              .gameObject.transform.localPosition -
                                          (lCurSquare.gameObject.transform.localPosition +
                                           new Vector3(0.0f, 32.0f, 0.0f));
@@ -1227,7 +1227,7 @@ public class RuneSpawner : MonoBehaviour {
                 bool lIsSquareRuneProducing = (lInfoSqSpawn.mSquare.IsFlagSet(4) == true);
                 // One rune is created per empty square, from the lowest square up to the spawner
                 // itself.
-                for (int i = lRandomHeight; i >= 0; i--) {
+                for (int i = lEmptyBelow; i >= 0; i--) {
                     KeyValuePair<int, uint> lIdPairSpawn = GetNextRuneID(!pImmediate /*pSpawnSpecial*/,
                         lIsSquareRuneProducing /*pCanSpawnHoly*/);
                     if (!mRunesCurSpawnCount.ContainsKey(lIdPairSpawn.Key)) {
@@ -1257,7 +1257,7 @@ public class RuneSpawner : MonoBehaviour {
                         lRune.mRuneData.mTimer = lAnimTimeFull + 0.001f;
 
                         go.transform.localPosition = lRune.mRuneData.mPosStarting;
-                        lRune.Fade(1.0f, lAnimTimeForClick, lDelayTime * (lRandomHeight - i) / Mathf.Max(lRandomHeight, 1));
+                        lRune.Fade(1.0f, lAnimTimeForClick, lDelayTime * (lEmptyBelow - i) / Mathf.Max(lEmptyBelow, 1));
                         lRune.Move(lRune.mRuneData.mPosTarget, lAnimTimeFull, 0f);
                         PlaceRuneAt(lInfoSqSpawn.mY + i, lInfoSqSpawn.mX, lRune, true, lAnimTimeFull);
                     }

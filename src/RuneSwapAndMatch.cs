@@ -99,8 +99,8 @@ public class RuneSwapAndMatch : MonoBehaviour
                     // Both OnSwapEnd calls must run. The |= on bools does not short-circuit, so
                     // the second rune is notified even when the first already asked to skip the
                     // swap-back.
-                    bool triggerUnSwap = mSwappingRuneSquares[0].mSquare.mRune.OnSwapEnd(mSwappingRuneSquares[1].mSquare.mRune.mRuneData.mRuneID);
-                    triggerUnSwap |= mSwappingRuneSquares[1].mSquare.mRune.OnSwapEnd(mSwappingRuneSquares[0].mSquare.mRune.mRuneData.mRuneID);
+                    bool keepSwap = mSwappingRuneSquares[0].mSquare.mRune.OnSwapEnd(mSwappingRuneSquares[1].mSquare.mRune.mRuneData.mRuneID);
+                    keepSwap |= mSwappingRuneSquares[1].mSquare.mRune.OnSwapEnd(mSwappingRuneSquares[0].mSquare.mRune.mRuneData.mRuneID);
 
 					// Runes are marked as matched before the events are queued, so listeners see
 					// them already flagged.
@@ -124,7 +124,7 @@ public class RuneSwapAndMatch : MonoBehaviour
 						HintMatch.HideMatch(0.05f);
 						return;
 					}
-                    else if (triggerUnSwap)
+                    else if (keepSwap)
                     {
                         // A rune that reports it handled the swap keeps the exchange even without
                         // a line. Matching still calls SwapMatchedRunes, while the ApplyMatch
