@@ -174,8 +174,7 @@ public class SpriteAnimSimpleIc : MonoBehaviour{
         }
 
         Color tColor = mSpriteRenderer.color;
-        Color tColor2 = new Color(tColor.r, tColor.g, tColor.b, pAlpha);
-        mSpriteRenderer.color = tColor2;
+        mSpriteRenderer.color = new Color(tColor.r, tColor.g, tColor.b, pAlpha);
     }
 
     public void AutoSetAlphaToZero(bool pSet){
