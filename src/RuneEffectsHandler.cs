@@ -21,10 +21,10 @@ public class RuneEffectsHandler : MonoBehaviour
     }
 
     public float GenRuneClearInterval = 0.2f;
-    public float RowColRuneClearInterval = 0.15f / 1f;
-    public float BombInterval = 0.1f / 1f;
-    public float SpawnRowColDestroyersInterval = 0.2f / 1f;
-    public float BombDelayAfterExplosion = 0.25f / 1f;
+    public float RowColRuneClearInterval = 0.15f;
+    public float BombInterval = 0.1f;
+    public float SpawnRowColDestroyersInterval = 0.2f;
+    public float BombDelayAfterExplosion = 0.25f;
 
     int mEffectIDCounter = 0;
 
@@ -169,25 +169,25 @@ public class RuneEffectsHandler : MonoBehaviour
             {
                 // Life change runs as its own effect: +1 for ShieldRed and -1 for Skull, passed to
                 // ModifyLifeCounterS.
-                RuneEffect lRuneEffect2 = new RuneEffect(mEffectIDCounter++, EffectType.AdjustLife, BombInterval, 0, 0, -1);
-                lRuneEffect2.mIDRunesToRemove = 1;
+                RuneEffect lLifeEffect = new RuneEffect(mEffectIDCounter++, EffectType.AdjustLife, BombInterval, 0, 0, -1);
+                lLifeEffect.mIDRunesToRemove = 1;
                 if(lRuneData.mRuneID == (int)Rune.PowerUpType.Skull)
                 {
-                    lRuneEffect2.mIDRunesToRemove = -1;
+                    lLifeEffect.mIDRunesToRemove = -1;
                 }
                 RuneSpawner.ToggleAutoRuneFall(false);
                 RuneSwapAndMatch.ToggleAutoMatch(false);
-                mEffects.Add(lRuneEffect2);
+                mEffects.Add(lLifeEffect);
             }
             
             // A confused rune also queues a neighbour flip, on top of any effect above; each
             // queued effect disables fall and match once and re-enables them once when it ends.
             if((lRuneData.mProps & (uint)Rune.PropBits.Confused) == (uint)Rune.PropBits.Confused)
             {
-                RuneEffect lRuneEffect3 = new RuneEffect(mEffectIDCounter++, EffectType.FlipObstructors, GenRuneClearInterval / 2f, lRuneData.mX, lRuneData.mY);
+                RuneEffect lFlipEffect = new RuneEffect(mEffectIDCounter++, EffectType.FlipObstructors, GenRuneClearInterval / 2f, lRuneData.mX, lRuneData.mY);
                 RuneSpawner.ToggleAutoRuneFall(false);
                 RuneSwapAndMatch.ToggleAutoMatch(false);
-                mEffects.Add(lRuneEffect3);
+                mEffects.Add(lFlipEffect);
             }
 
             // Returns before the pause toggles so a rune without a main effect does not disable
@@ -241,7 +241,7 @@ public class RuneEffectsHandler : MonoBehaviour
             {
                 // Remaining seconds, plus 7.5, divided by 15, truncated: 40 s left gives (40 +
                 // 7.5) / 15 = 3.
-                lRuneEffect.mIDRunesToRemove = (int)((lData.mLoseVals[1] - lPlayStats.mPlayTimer + 1 * 7.5f) / 15);
+                lRuneEffect.mIDRunesToRemove = (int)((lData.mLoseVals[1] - lPlayStats.mPlayTimer + 7.5f) / 15);
             }
 
             mEffects.Add(lRuneEffect);
@@ -530,8 +530,7 @@ public class RuneEffectsHandler : MonoBehaviour
     void UpdateClearRow(Square[,] pBoard, ref RuneEffect pRuneEffect, float pDt)
     {
 
-        // 2 means both directions. Note the naming: lGoLeft walks towards higher X and lGoRight
-        // towards lower X.
+        // 2 means both directions: lGoRight walks towards higher X and lGoLeft towards lower X.
         int lDir = 2;
         
         if(pRuneEffect.mPrivateData != null)
@@ -539,18 +538,18 @@ public class RuneEffectsHandler : MonoBehaviour
             lDir = (int)pRuneEffect.mPrivateData;
         }
 
-        bool lGoLeft = false;
+        bool lGoRight = false;
 
         if(lDir == 2 || lDir == 1)
         {
-            lGoLeft = true;
+            lGoRight = true;
         }
 
 
-        bool lGoRight = false;
+        bool lGoLeft = false;
         if(lDir == 2 || lDir == 0)
         {
-            lGoRight = true;
+            lGoLeft = true;
         }
 
         ///go in both directions independently so if you hit a wall you dont stop
@@ -568,7 +567,7 @@ public class RuneEffectsHandler : MonoBehaviour
 
             int lRuneX = pRuneEffect.mStartX + pRuneEffect.mI;
             // 19 is the board width; X ranges from 0 to 18.
-            if(lGoLeft && lRuneX < 19)
+            if(lGoRight && lRuneX < 19)
             {
                 Square lSquare = pBoard[pRuneEffect.mStartY, lRuneX];
 
@@ -596,7 +595,7 @@ public class RuneEffectsHandler : MonoBehaviour
             }
 
             int lRuneXLeft = pRuneEffect.mStartX - pRuneEffect.mI;
-            if (lGoRight && lRuneXLeft >= 0)
+            if (lGoLeft && lRuneXLeft >= 0)
             {
                 Square lSquare = pBoard[pRuneEffect.mStartY, lRuneXLeft];
 
@@ -845,7 +844,7 @@ public class RuneEffectsHandler : MonoBehaviour
                 return;
             }
 
-            bool lFirstIteration = false;
+            bool lCentreVisited = false;
 
             // Casts 24 rays, 15 degrees apart (PI/12), out to radius mI.
             for (int i = 0; i < 24; ++i)
@@ -859,12 +858,12 @@ public class RuneEffectsHandler : MonoBehaviour
 
                     // The centre cell (j = 0) is visited only on the first ray so it is not hit 24
                     // times.
-                    if (j == 0 && lFirstIteration)
+                    if (j == 0 && lCentreVisited)
                     {
                         continue;
                     }
 
-                    lFirstIteration = true;
+                    lCentreVisited = true;
 
                     float lXF = j * lCosAng + pRuneEffect.mStartX;
                     int lY = (int)Mathf.Round(j * lSinAng + pRuneEffect.mStartY);

@@ -669,7 +669,7 @@ public class RuneSpawner : MonoBehaviour {
         return Random.Range(0, mRunePlacingIx.Count);
     }
 
-    private Rune CreateRune(int pID, uint pModifer) {
+    private Rune CreateRune(int pID, uint pModifier) {
         GameObject go = LeanPool.Spawn(RunePrefab, Vector3.zero, Quaternion.identity, gameObject.transform) as
             GameObject;
 
@@ -689,12 +689,12 @@ public class RuneSpawner : MonoBehaviour {
         }
 
         Sprite[] lRuneModifs = null;
-        if (pModifer > 0 && mSpritesRuneModif.ContainsKey(pModifer)) {
-            lRuneModifs = mSpritesRuneModif[pModifer];
+        if (pModifier > 0 && mSpritesRuneModif.ContainsKey(pModifier)) {
+            lRuneModifs = mSpritesRuneModif[pModifier];
         }
 
         lRune.mRuneData.mRuneID = pID;
-        lRune.SetModifiers(pModifer);
+        lRune.SetModifiers(pModifier);
         lRune.SetSprites(lRuneSprites, lRuneShinesNormal, lRuneModifs);
         return lRune;
     }
@@ -884,21 +884,21 @@ public class RuneSpawner : MonoBehaviour {
             // Diagonal branches only look at columns 2 through lCols - 3, and the left side is
             // preferred, so only one branch is added per segment.
             if (lCol - 1 > 1) {
-                int lColAddPlus = lCol - 1;
-                Square lTestSq = pBoardGrid[lFallSqI, lColAddPlus];
-                if (pBoardGrid[lFallSqI - 1, lColAddPlus].mState != SquareState.SQUARE_OCCUPIED &&
+                int lColAddMinus = lCol - 1;
+                Square lTestSq = pBoardGrid[lFallSqI, lColAddMinus];
+                if (pBoardGrid[lFallSqI - 1, lColAddMinus].mState != SquareState.SQUARE_OCCUPIED &&
                     lTestSq.CanBeFilled() && lTestSq.CanBeFilledFromTop() == false) {
-                    mSquaresToTest.Add(new Vector2(lFallSqI, lColAddPlus));
+                    mSquaresToTest.Add(new Vector2(lFallSqI, lColAddMinus));
                     lDidDiagTest = true;
                 }
             }
 
             if (lDidDiagTest == false && lCol + 1 < lBoardCols - 2) {
-                int lColAddMinus = lCol + 1;
-                Square lTestSq = pBoardGrid[lFallSqI, lColAddMinus];
-                if (pBoardGrid[lFallSqI - 1, lColAddMinus].mState != SquareState.SQUARE_OCCUPIED &&
+                int lColAddPlus = lCol + 1;
+                Square lTestSq = pBoardGrid[lFallSqI, lColAddPlus];
+                if (pBoardGrid[lFallSqI - 1, lColAddPlus].mState != SquareState.SQUARE_OCCUPIED &&
                     lTestSq.CanBeFilled() && lTestSq.CanBeFilledFromTop() == false) {
-                    mSquaresToTest.Add(new Vector2(lFallSqI, lColAddMinus));
+                    mSquaresToTest.Add(new Vector2(lFallSqI, lColAddPlus));
                     lDidDiagTest = true;
                 }
             }
@@ -1150,7 +1150,7 @@ public class RuneSpawner : MonoBehaviour {
             }
         } while (lCanSpawn == false);
 
-        uint lModifer = 0;
+        uint lModifier = 0;
 
         if (pSpawnSpecial == true) // this is only about specially spawned runes
         {
@@ -1160,12 +1160,12 @@ public class RuneSpawner : MonoBehaviour {
             {
                 if (mCounterModified < mSpawnModifierMax && mAllowedSpawnableModifiers.Count > 0 &&
                     Random.Range(1.0f, 100.0f) >= (100.0f - mSpawnModifierPercent)) {
-                    lModifer = mAllowedSpawnableModifiers[Random.Range(0, mAllowedSpawnableModifiers.Count)];
+                    lModifier = mAllowedSpawnableModifiers[Random.Range(0, mAllowedSpawnableModifiers.Count)];
                 }
             }
         }
 
-        return new KeyValuePair<int, uint>(lRuneId, lModifer);
+        return new KeyValuePair<int, uint>(lRuneId, lModifier);
     }
 
     /// <summary>
@@ -1192,29 +1192,29 @@ public class RuneSpawner : MonoBehaviour {
 
             if (lCurSquare.mState == default(SquareState) || lCurSquare.mState == SquareState.SQUARE_OUTGOING) {
                 lSpawnedRune = true;
-                int lRandomHeight = 0;
+                int lEmptyBelow = 0;
                 while (true) {
                     // This counts how many empty squares lie below the spawner. As in the fall
                     // walks, it relies on a non-fillable square before the board's edge.
-                    var lNextSq = lBoardGrid[lInfoSqSpawn.mY + 1 + lRandomHeight, lInfoSqSpawn.mX];
+                    var lNextSq = lBoardGrid[lInfoSqSpawn.mY + 1 + lEmptyBelow, lInfoSqSpawn.mX];
                     if (lNextSq.CanBeFilledFromTop() == false || (lNextSq.mState != default(SquareState) &&
                                                                   lNextSq.mState != SquareState.SQUARE_OUTGOING)) {
                         break;
                     }
 
-                    lRandomHeight++;
+                    lEmptyBelow++;
                 }
 
                 Vector2 lSize = BoardManager.GetSquareSize();
                 float lGravity = lSize.y * 2 / (RuneFallTimer * RuneFallTimer);
                 // The offset starts each rune 32 units above the spawner and is the same for every
                 // rune in the column, so they fall as one stack.
-                Vector3 lSpawingOffset = lBoardGrid[lInfoSqSpawn.mY + lRandomHeight, lInfoSqSpawn.mX]
+                Vector3 lSpawningOffset = lBoardGrid[lInfoSqSpawn.mY + lEmptyBelow, lInfoSqSpawn.mX]
                                              .gameObject.transform.localPosition -
                                          (lCurSquare.gameObject.transform.localPosition +
                                           new Vector3(0.0f, 32.0f, 0.0f));
                 // Try to pseudo-physcis
-                float lAnimTimeFull = (float) System.Math.Sqrt(2 * System.Math.Abs(lSpawingOffset.y) / lGravity);
+                float lAnimTimeFull = (float) System.Math.Sqrt(2 * System.Math.Abs(lSpawningOffset.y) / lGravity);
                 float lAnimTimeForClick = RuneSpawningFallTimer / 3;
                 // This is the time before the fade-in. The fade finishes just as the fall ends,
                 // and short falls fade in at once.
@@ -1227,7 +1227,7 @@ public class RuneSpawner : MonoBehaviour {
                 bool lIsSquareRuneProducing = (lInfoSqSpawn.mSquare.IsFlagSet(4) == true);
                 // One rune is created per empty square, from the lowest square up to the spawner
                 // itself.
-                for (int i = lRandomHeight; i >= 0; i--) {
+                for (int i = lEmptyBelow; i >= 0; i--) {
                     KeyValuePair<int, uint> lIdPairSpawn = GetNextRuneID(!pImmediate /*pSpawnSpecial*/,
                         lIsSquareRuneProducing /*pCanSpawnHoly*/);
                     if (!mRunesCurSpawnCount.ContainsKey(lIdPairSpawn.Key)) {
@@ -1243,7 +1243,7 @@ public class RuneSpawner : MonoBehaviour {
                     Vector3 lTargetPosition = lBoardGrid[lInfoSqSpawn.mY + i, lInfoSqSpawn.mX].gameObject
                         .transform.localPosition;
                     lRune.mRuneData.mPosTarget = lTargetPosition;
-                    lRune.mRuneData.mPosStarting = lTargetPosition - lSpawingOffset;
+                    lRune.mRuneData.mPosStarting = lTargetPosition - lSpawningOffset;
                     if (pImmediate) {
                         // Lets make pImmediate sets the rune to the immediate target position...
                         lRune.mRuneData.mPosStarting = lTargetPosition;
@@ -1257,7 +1257,7 @@ public class RuneSpawner : MonoBehaviour {
                         lRune.mRuneData.mTimer = lAnimTimeFull + 0.001f;
 
                         go.transform.localPosition = lRune.mRuneData.mPosStarting;
-                        lRune.Fade(1.0f, lAnimTimeForClick, lDelayTime * (float) (lRandomHeight - i) / Mathf.Max(lRandomHeight, 1));
+                        lRune.Fade(1.0f, lAnimTimeForClick, lDelayTime * (lEmptyBelow - i) / Mathf.Max(lEmptyBelow, 1));
                         lRune.Move(lRune.mRuneData.mPosTarget, lAnimTimeFull, 0f);
                         PlaceRuneAt(lInfoSqSpawn.mY + i, lInfoSqSpawn.mX, lRune, true, lAnimTimeFull);
                     }
