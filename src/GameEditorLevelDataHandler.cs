@@ -179,7 +179,7 @@ public class GameEditorLevelDataHandler : MonoBehaviour
     /// <summary>
     /// Index may only replace an existing level or append one at the end; larger gaps are ignored.
     /// </summary>
-    public static void AddUpdateLevelData(int pLevelNo, int pDiffculty, LevelData pData)
+    public static void AddUpdateLevelData(int pLevelNo, int pDifficulty, LevelData pData)
     {
         if (pLevelNo < 0)
             return;
@@ -187,7 +187,7 @@ public class GameEditorLevelDataHandler : MonoBehaviour
         if (pData == null)
             return;
 
-        if (pDiffculty == 0)
+        if (pDifficulty == 0)
         {
             // our levelno excludes starting no, so just do a simple check to see if it can just add
             if (pLevelNo < mLevelData.mLevels0.Count)
@@ -200,7 +200,7 @@ public class GameEditorLevelDataHandler : MonoBehaviour
             if (pLevelNo == mLevelData.mLevels1.Count)
                 mLevelData.mLevels1.Add(pData.Clone());
         }
-        else if (pDiffculty == 1)
+        else if (pDifficulty == 1)
         {
             if (pLevelNo < mLevelData.mLevels1.Count)
                 mLevelData.mLevels1[pLevelNo] = pData;

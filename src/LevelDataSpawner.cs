@@ -302,9 +302,9 @@ public class LevelDataSpawner : MonoBehaviour
         aObj.GetComponent<Image>().overrideSprite = this.aRuneSprite;
     }
 
-    private void OnBackgroundvalueChanged(Sprite pBGSPrite)
+    private void OnBackgroundvalueChanged(Sprite pBGSprite)
     {
-        this.BackgroundImage.overrideSprite = pBGSPrite;
+        this.BackgroundImage.overrideSprite = pBGSprite;
     }
 
     private void _SetBackground(LevelData pLevelData)

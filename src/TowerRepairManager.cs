@@ -42,8 +42,8 @@ public class TowerRepairManager : MonoBehaviour {
   void LoadTowerRepairDataI(string pFilePath) {
     try {
       // The path is relative to a Resources folder and has no file extension.
-      var txtAssest = Resources.Load(pFilePath) as TextAsset;
-      mInfo = JsonUtility.FromJson<TowerRepairInfo>(txtAssest.text);      
+      var txtAsset = Resources.Load(pFilePath) as TextAsset;
+      mInfo = JsonUtility.FromJson<TowerRepairInfo>(txtAsset.text);      
     } catch (Exception e) {
       GenLog.LogError("{0}.LoadTowerRepairDataI(): {1}: Stacktrace:\n{2}", GetType().FullName, e.Message, e.StackTrace);
       mInfo = null;

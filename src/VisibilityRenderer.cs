@@ -17,7 +17,7 @@ public class VisibilityRenderer : MonoBehaviour
     //
     //--- Private ---------------------------------------
     //
-    private bool mVisibile = true;
+    private bool mVisible = true;
     private Camera mCamera = null;
     private float mDisplayCheckTimer = 0.0f;
     private bool mDisplayCheck = true;
@@ -82,16 +82,16 @@ public class VisibilityRenderer : MonoBehaviour
         lMaxHeight = mCamera.WorldToViewportPoint(new Vector2(transform.position.x, lMaxHeight)).y;
         lMinHeight = mCamera.WorldToViewportPoint(new Vector2(transform.position.x, lMinHeight)).y;
 
-        if (mVisibile == true)
+        if (mVisible == true)
         {
             // Viewport y runs from 0 at the bottom to 1 at the top. The span is hidden only when
             // both edges lie on the same side outside that range.
             if ((lMinHeight > 1.0f && lMaxHeight > 1.0f) || (lMinHeight < 0.0f && lMaxHeight < 0.0f))
             {
-                mVisibile = false;
+                mVisible = false;
             }
         }
-        if (mVisibile == false)
+        if (mVisible == false)
         {
             if (lMinHeight > 1.0f && lMaxHeight > 1.0f)
             {
@@ -101,24 +101,24 @@ public class VisibilityRenderer : MonoBehaviour
             }
             else
             {
-                mVisibile = true;
+                mVisible = true;
             }
         }
 
         foreach (SpriteRenderer lRenderer in mAllRenders)
         {
             // Renderers on inactive objects are left untouched.
-            if (lRenderer.enabled != mVisibile && lRenderer.gameObject.activeInHierarchy)
+            if (lRenderer.enabled != mVisible && lRenderer.gameObject.activeInHierarchy)
             {
-                lRenderer.enabled = mVisibile;
+                lRenderer.enabled = mVisible;
             }
         }
 
         if (mPsys != null)
         {
-            if (mPsys.isPlaying != mVisibile)
+            if (mPsys.isPlaying != mVisible)
             {
-                if (mVisibile)
+                if (mVisible)
                 {
                     mPsys.Play();
                 }
