@@ -212,14 +212,14 @@ public class LevelButtonSpawner : MonoBehaviour
 	{
 		// The target is worked out before the bounds check. It is used only when the move is
 		// allowed, so the first panel never scrolls further.
-		Vector3	lOldPos = new Vector3(transform.localPosition.x + aScrollLength,
+		Vector3	lNewPos = new Vector3(transform.localPosition.x + aScrollLength,
 									transform.localPosition.y, 
 									transform.localPosition.z);
 		if (aCurrentMainLevel - 1 >= 0)
 		{
 			AudioManager.PlaySfx ("ui_button_click_big");
 			aCurrentMainLevel = aCurrentMainLevel - 1;
-			LeanTween.moveLocal (gameObject, lOldPos, 0.3f).setEase(AnimationType);
+			LeanTween.moveLocal (gameObject, lNewPos, 0.3f).setEase(AnimationType);
 			// Update the text.
 			string lTheText = string.Format(LocalizationManager.GetTranslation("LvlDlg_Heading"), aCurrentMainLevel);
 			MainLevelText.text = string.Format("{0} ({1})", MainLevelNames[aCurrentMainLevel], lTheText);
@@ -232,7 +232,7 @@ public class LevelButtonSpawner : MonoBehaviour
 
 	public void OnScrollRight ()
 	{
-		Vector3 lOldPos = new Vector3(transform.localPosition.x - aScrollLength,
+		Vector3 lNewPos = new Vector3(transform.localPosition.x - aScrollLength,
 									transform.localPosition.y,
 									transform.localPosition.z);
 
@@ -242,7 +242,7 @@ public class LevelButtonSpawner : MonoBehaviour
 			AudioManager.PlaySfx ("ui_button_click_big");
 			aCurrentMainLevel = aCurrentMainLevel + 1;
 
-			LeanTween.moveLocal (gameObject, lOldPos, 0.3f).setEase(AnimationType);
+			LeanTween.moveLocal (gameObject, lNewPos, 0.3f).setEase(AnimationType);
 			// Update the text.
 			string lTheText = string.Format(LocalizationManager.GetTranslation("LvlDlg_Heading"), aCurrentMainLevel);
 			MainLevelText.text = string.Format("{0} ({1})", MainLevelNames[aCurrentMainLevel], lTheText);

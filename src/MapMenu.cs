@@ -195,15 +195,15 @@ public class MapMenu : MonoBehaviour
 			gameObject.SetActive (true);
 			// Fade-in moves mUIElements[4], but fade-out moves this object's own RectTransform.
 			RectTransform lRect = mUIElements [4].GetComponent<RectTransform> ();
-			Vector2 lPos3 = lRect.anchoredPosition;
-			LeanTween.move (lRect, new Vector3(mPosEnd.x, lPos3.y, 0f), pTimer).setEase(LeanTweenType.easeOutQuad).setDelay(pDelay);
+			Vector2 lPos = lRect.anchoredPosition;
+			LeanTween.move (lRect, new Vector3(mPosEnd.x, lPos.y, 0f), pTimer).setEase(LeanTweenType.easeOutQuad).setDelay(pDelay);
 			AudioManager.PlaySfx ("sfx_menu_bar_slides_in");
 		}
 		else 
 		{
 			RectTransform lRect = gameObject.GetComponent<RectTransform> ();
-			Vector2 lPos1 = lRect.anchoredPosition;
-			LeanTween.move (lRect, new Vector3(mPosStart.x, lPos1.y, 0f), pTimer).setEase(LeanTweenType.easeInQuad).setDelay(pDelay);
+			Vector2 lPos = lRect.anchoredPosition;
+			LeanTween.move (lRect, new Vector3(mPosStart.x, lPos.y, 0f), pTimer).setEase(LeanTweenType.easeInQuad).setDelay(pDelay);
 			AudioManager.PlaySfx ("sfx_menu_bar_slides_in");
 		}
 	}

@@ -246,10 +246,10 @@ public class TowerSceneManager : MonoBehaviour
     {
         // Buttons enter staggered by 0.05s each after a 0.3s base, so button 3 starts at 0.45s.
         float del = 0.3f + (0.05f * pIx);
-        GameObject testObje = pButton.mRectTransform.gameObject;
+        GameObject buttonObj = pButton.mRectTransform.gameObject;
         // Cancels any running hide or show tween on this object so two position tweens never fight
         // over anchoredPosition.
-        LeanTween.cancel(testObje);
+        LeanTween.cancel(buttonObj);
             
         // By default, the scale animation will tween from 0-1, so just
         // let it be.  
@@ -263,7 +263,7 @@ public class TowerSceneManager : MonoBehaviour
         pButton.mButton.interactable = false;
         // Slides up 100 units into the position it already holds; the hide leaves it 100 below, so
         // the stored position is assumed to be the resting one when this runs.
-        LeanTween.value(testObje, posY - 100.0f, posY, 0.3f).
+        LeanTween.value(buttonObj, posY - 100.0f, posY, 0.3f).
             setEase(LeanTweenType.easeOutBack).setDelay(del).
             setOnUpdate((float pVal)=>
             {
@@ -288,8 +288,8 @@ public class TowerSceneManager : MonoBehaviour
         // 0.05s later. With six buttons and pDelay 0.2, button 0 starts at 0.45s.
         float del = pDelay + (0.05f * (mButtons.Length - pIx - 1));
         float time = 0.3f;
-        GameObject testObje = pButton.mRectTransform.gameObject;
-		LeanTween.cancel(testObje);
+        GameObject buttonObj = pButton.mRectTransform.gameObject;
+		LeanTween.cancel(buttonObj);
 		
         // By default, the scale animation will tween from 0-1, so just
         // let it be.  
@@ -298,7 +298,7 @@ public class TowerSceneManager : MonoBehaviour
         Vector2 aPosAnchor = pButton.mRectTransform.anchoredPosition;
         float posY = aPosAnchor.y - 100.0f;
         // No completion handler re-enables the button; it stays non-interactable after hiding.
-        LeanTween.value(testObje, aPosAnchor.y, posY, time).
+        LeanTween.value(buttonObj, aPosAnchor.y, posY, time).
             setEase(LeanTweenType.easeInQuad).setDelay(del).
             setOnUpdate((float pVal)=>
             {

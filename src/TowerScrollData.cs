@@ -48,12 +48,12 @@ public class TowerScrollData : MonoBehaviour
 		DontDestroyOnLoad( this );
 
 
-		int prevLevelIx = 0; //dummy Level Ix
+		int towerIx = 0; //dummy Level Ix
 		for( int currLevelIx = 0; currLevelIx <= 99; )
 		{
 			// Example: if the list is {4, 9}, levels 0-4 fill segment 0 in steps of 0.2 and levels
 			// 5-9 fill segment 1.
-			int towerLevelIx = TowerScrollLevels[prevLevelIx];
+			int towerLevelIx = TowerScrollLevels[towerIx];
 
 			float currRangeFill = 0.0f;
 			// Levels from currLevelIx to towerLevelIx share the segment equally; a value not above
@@ -67,7 +67,7 @@ public class TowerScrollData : MonoBehaviour
 				TowerScrollDataBase tsdb;
 
 				//Range Ix
-				tsdb.mTowerLevelIx = prevLevelIx;
+				tsdb.mTowerLevelIx = towerIx;
 
 				//Range Fill Start
 				tsdb.mFillStart = currRangeFill;
@@ -83,10 +83,10 @@ public class TowerScrollData : MonoBehaviour
 				nextRangeFill = currRangeFill + currRangeStep;
 			}
 
-			prevLevelIx++; //The next Tower Level Ix
+			towerIx++; //The next Tower Level Ix
 
 			//quit - Error not found in Config -> Editor shound Check if all levels have a scroll value assigned
-			if( prevLevelIx > TowerScrollLevels.Length - 1)
+			if( towerIx > TowerScrollLevels.Length - 1)
 			{
 				// Stops after the last segment, so levels past the final entry get no data; the
 				// loop also caps at level 99.
