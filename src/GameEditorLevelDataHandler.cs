@@ -78,8 +78,7 @@ public class GameEditorLevelDataHandler : MonoBehaviour
     {
         try
         {
-            string lJson = JsonUtility.ToJson(pData, true);
-            return lJson;
+            return JsonUtility.ToJson(pData, true);
         }
         catch (Exception e)
         {

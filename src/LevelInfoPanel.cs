@@ -52,8 +52,7 @@ public class LevelInfoPanel : MonoBehaviour {
     } else if (loseCondition == GameLoseCondition.TIMED) {
       UIObjs[14].GetComponent<Text>().text = I2.Loc.LocalizationManager.GetTranslation("UI_Time_Left", true, 0, true, false, null, null);
       // The time limit in seconds is shown as mm:ss, e.g. 125 becomes "02:05".
-      string timerStr = string.Format("{0:00}:{1:00}", (int)lInfo.mLoseVals[1] / 60, (int)lInfo.mLoseVals[1] % 60);
-      UIObjs[18].GetComponent<Text>().text = timerStr;
+      UIObjs[18].GetComponent<Text>().text = string.Format("{0:00}:{1:00}", (int)lInfo.mLoseVals[1] / 60, (int)lInfo.mLoseVals[1] % 60);
     }
 
     // UIObjs 10..13 are four goal slots. Slot k uses text UIObjs[2+k] and image UIObjs[6+k], so at

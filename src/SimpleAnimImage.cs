@@ -149,8 +149,7 @@ public class SimpleAnimImage : MonoBehaviour{
         }
 
         Color tColor = mImage.color;
-        Color tColor2 = new Color(tColor.r, tColor.g, tColor.b, pAlpha);
-        mImage.color = tColor2;
+        mImage.color = new Color(tColor.r, tColor.g, tColor.b, pAlpha);
     }
 
     public void AutoSetAlphaToZero(bool pSet){

@@ -140,8 +140,7 @@ public class TowerGenerator : MonoBehaviour
     void Initialize( int pStories )
     {
         bool infoSet = ReadFile();
-        int idx = (pStories);
-        if ( infoSet && idx != mTowerOfGod.mAllTowers.Count + 3 )
+        if ( infoSet && pStories != mTowerOfGod.mAllTowers.Count + 3 )
         {
             infoSet = false;
         }
@@ -172,7 +171,7 @@ public class TowerGenerator : MonoBehaviour
         // Generated floors take indices 2 up to pStories - 2 and read saved entry j - 2. With
         // pStories = 10 that gives floors 2..8, the last part gets index 9, and there are 10 parts
         // in all.
-        for ( int j = i; j < idx - 1; ++j )
+        for ( int j = i; j < pStories - 1; ++j )
         {
             TowerStructure towerStructure = new TowerStructure( -1, -1, -1 );
             if ( !infoSet )

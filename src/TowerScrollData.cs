@@ -156,9 +156,7 @@ public class TowerScrollData : MonoBehaviour
 		}
 
 		//No data to return
-		TowerScrollDataBase tsdb = new TowerScrollDataBase(-1);
-
-		return tsdb;
+		return new TowerScrollDataBase(-1);
 	}
 
 
