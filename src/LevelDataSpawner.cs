@@ -179,7 +179,7 @@ public class LevelDataSpawner : MonoBehaviour
 
         // The tile ID is cast straight back to SquareType, mirroring SetSquareData, which stores
         // (int)mSquareType.
-        pSqProps.mSquareType = (SquareType)(0 + pSq.mTileID);
+        pSqProps.mSquareType = (SquareType)pSq.mTileID;
 
         // The letter codes map back to bits (D=2, B=1, H=4), matching SetSquareData. Only one
         // modifier survives a round trip, so a square with several bits set loses all but one.

@@ -76,7 +76,7 @@ public class LevelInfoPanel : MonoBehaviour {
         UIObjs[10 + idx].SetActive(true);
         UIObjs[2 + idx].GetComponent<Text>().text = runeIdToTarget.Value.ToString();
         UIObjs[6 + idx].GetComponent<Image>().sprite = RuneSpawner.GetRuneSpriteArray(runeIdToTarget.Key)[0];
-        mRuneIdToUI[(int)runeIdToTarget.Key] = 2 + idx;
+        mRuneIdToUI[runeIdToTarget.Key] = 2 + idx;
         idx++;
       }
     }
