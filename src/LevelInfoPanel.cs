@@ -19,7 +19,7 @@ public class LevelInfoPanel : MonoBehaviour {
   /// which InitInternal copies into the goal slots.
   /// </summary>
   void OnEnable() {
-    string headingText = I2.Loc.LocalizationManager.GetTranslation("LvlDlg_Heading", true, 0, true, false, null, null);
+    string headingText = I2.Loc.LocalizationManager.GetTranslation("LvlDlg_Heading");
     UIObjs[19].GetComponent<Text>().text = string.Format(headingText, GameManagerIc.GetCurrentLevel() + 1);
     _InitWinStats();
     InitInternal();
@@ -47,10 +47,10 @@ public class LevelInfoPanel : MonoBehaviour {
     GameWinningCondition winCondition = lInfo.mWinningCond;
 
     if (loseCondition == GameLoseCondition.MOVE_COUNT) {
-      UIObjs[14].GetComponent<Text>().text = I2.Loc.LocalizationManager.GetTranslation("UI_Moves", true, 0, true, false, null, null);
+      UIObjs[14].GetComponent<Text>().text = I2.Loc.LocalizationManager.GetTranslation("UI_Moves");
       UIObjs[18].GetComponent<Text>().text = ((int)lInfo.mLoseVals[0]).ToString();
     } else if (loseCondition == GameLoseCondition.TIMED) {
-      UIObjs[14].GetComponent<Text>().text = I2.Loc.LocalizationManager.GetTranslation("UI_Time_Left", true, 0, true, false, null, null);
+      UIObjs[14].GetComponent<Text>().text = I2.Loc.LocalizationManager.GetTranslation("UI_Time_Left");
       // The time limit in seconds is shown as mm:ss, e.g. 125 becomes "02:05".
       UIObjs[18].GetComponent<Text>().text = string.Format("{0:00}:{1:00}", (int)lInfo.mLoseVals[1] / 60, (int)lInfo.mLoseVals[1] % 60);
     }
@@ -121,7 +121,7 @@ public class LevelInfoPanel : MonoBehaviour {
     if (winCondition == GameWinningCondition.CLEAR_ALL_TILES) {
       mWinCondVal = tilesCount;
       mSquaresToFlip = tilesCount;
-      headingText.text = I2.Loc.LocalizationManager.GetTranslation("LvlDlg_ClearAllTiles", true, 0, true, false, null, null);
+      headingText.text = I2.Loc.LocalizationManager.GetTranslation("LvlDlg_ClearAllTiles");
       return;
     }
 
@@ -129,7 +129,7 @@ public class LevelInfoPanel : MonoBehaviour {
       // For REACH_SCORE, the first winning number holds the target score.
       mWinCondVal = lInfo.mWinningRuneNumber[0];
       mSquaresToFlip = tilesCount;
-      headingText.text = I2.Loc.LocalizationManager.GetTranslation("LvlDlg_MakeScore", true, 0, true, false, null, null);
+      headingText.text = I2.Loc.LocalizationManager.GetTranslation("LvlDlg_MakeScore");
       return;
     }
 
@@ -141,7 +141,7 @@ public class LevelInfoPanel : MonoBehaviour {
         mWinCondVal += winningNumbers[i];
         mRunesCountToWin[lInfo.mWinningRunes[i]] = winningNumbers[i];
       }
-      headingText.text = I2.Loc.LocalizationManager.GetTranslation("LvlDlg_MatchRunes", true, 0, true, false, null, null);
+      headingText.text = I2.Loc.LocalizationManager.GetTranslation("LvlDlg_MatchRunes");
       return;
     }
 
@@ -152,7 +152,7 @@ public class LevelInfoPanel : MonoBehaviour {
         mRunesCountToWin[lInfo.mWinningRunes[i]] = winningNumbers[i];
       }
 
-      headingText.text = I2.Loc.LocalizationManager.GetTranslation("LvlDlg_CollectObjects", true, 0, true, false, null, null);
+      headingText.text = I2.Loc.LocalizationManager.GetTranslation("LvlDlg_CollectObjects");
       return;
     }
   }
