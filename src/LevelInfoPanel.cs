@@ -19,7 +19,7 @@ public class LevelInfoPanel : MonoBehaviour {
   /// which InitInternal copies into the goal slots.
   /// </summary>
   void OnEnable() {
-    string headingText = I2.Loc.LocalizationManager.GetTranslation("LvlDlg_Heading", true, 0, true, false, null, null);
+    string headingText = I2.Loc.LocalizationManager.GetTranslation("LvlDlg_Heading");
     UIObjs[19].GetComponent<Text>().text = string.Format(headingText, GameManagerIc.GetCurrentLevel() + 1);
     _InitWinStats();
     InitInternal();
@@ -47,13 +47,12 @@ public class LevelInfoPanel : MonoBehaviour {
     GameWinningCondition winCondition = lInfo.mWinningCond;
 
     if (loseCondition == GameLoseCondition.MOVE_COUNT) {
-      UIObjs[14].GetComponent<Text>().text = I2.Loc.LocalizationManager.GetTranslation("UI_Moves", true, 0, true, false, null, null);
+      UIObjs[14].GetComponent<Text>().text = I2.Loc.LocalizationManager.GetTranslation("UI_Moves");
       UIObjs[18].GetComponent<Text>().text = ((int)lInfo.mLoseVals[0]).ToString();
     } else if (loseCondition == GameLoseCondition.TIMED) {
-      UIObjs[14].GetComponent<Text>().text = I2.Loc.LocalizationManager.GetTranslation("UI_Time_Left", true, 0, true, false, null, null);
+      UIObjs[14].GetComponent<Text>().text = I2.Loc.LocalizationManager.GetTranslation("UI_Time_Left");
       // The time limit in seconds is shown as mm:ss, e.g. 125 becomes "02:05".
-      string timerStr = string.Format("{0:00}:{1:00}", (int)lInfo.mLoseVals[1] / 60, (int)lInfo.mLoseVals[1] % 60);
-      UIObjs[18].GetComponent<Text>().text = timerStr;
+      UIObjs[18].GetComponent<Text>().text = string.Format("{0:00}:{1:00}", (int)lInfo.mLoseVals[1] / 60, (int)lInfo.mLoseVals[1] % 60);
     }
 
     // UIObjs 10..13 are four goal slots. Slot k uses text UIObjs[2+k] and image UIObjs[6+k], so at
@@ -77,7 +76,7 @@ public class LevelInfoPanel : MonoBehaviour {
         UIObjs[10 + idx].SetActive(true);
         UIObjs[2 + idx].GetComponent<Text>().text = runeIdToTarget.Value.ToString();
         UIObjs[6 + idx].GetComponent<Image>().sprite = RuneSpawner.GetRuneSpriteArray(runeIdToTarget.Key)[0];
-        mRuneIdToUI[(int)runeIdToTarget.Key] = 2 + idx;
+        mRuneIdToUI[runeIdToTarget.Key] = 2 + idx;
         idx++;
       }
     }
@@ -122,7 +121,7 @@ public class LevelInfoPanel : MonoBehaviour {
     if (winCondition == GameWinningCondition.CLEAR_ALL_TILES) {
       mWinCondVal = tilesCount;
       mSquaresToFlip = tilesCount;
-      headingText.text = I2.Loc.LocalizationManager.GetTranslation("LvlDlg_ClearAllTiles", true, 0, true, false, null, null);
+      headingText.text = I2.Loc.LocalizationManager.GetTranslation("LvlDlg_ClearAllTiles");
       return;
     }
 
@@ -130,7 +129,7 @@ public class LevelInfoPanel : MonoBehaviour {
       // For REACH_SCORE, the first winning number holds the target score.
       mWinCondVal = lInfo.mWinningRuneNumber[0];
       mSquaresToFlip = tilesCount;
-      headingText.text = I2.Loc.LocalizationManager.GetTranslation("LvlDlg_MakeScore", true, 0, true, false, null, null);
+      headingText.text = I2.Loc.LocalizationManager.GetTranslation("LvlDlg_MakeScore");
       return;
     }
 
@@ -142,7 +141,7 @@ public class LevelInfoPanel : MonoBehaviour {
         mWinCondVal += winningNumbers[i];
         mRunesCountToWin[lInfo.mWinningRunes[i]] = winningNumbers[i];
       }
-      headingText.text = I2.Loc.LocalizationManager.GetTranslation("LvlDlg_MatchRunes", true, 0, true, false, null, null);
+      headingText.text = I2.Loc.LocalizationManager.GetTranslation("LvlDlg_MatchRunes");
       return;
     }
 
@@ -153,7 +152,7 @@ public class LevelInfoPanel : MonoBehaviour {
         mRunesCountToWin[lInfo.mWinningRunes[i]] = winningNumbers[i];
       }
 
-      headingText.text = I2.Loc.LocalizationManager.GetTranslation("LvlDlg_CollectObjects", true, 0, true, false, null, null);
+      headingText.text = I2.Loc.LocalizationManager.GetTranslation("LvlDlg_CollectObjects");
       return;
     }
   }
