@@ -94,9 +94,8 @@ public class DialogInfo : MonoBehaviour, Fadeable
 		}
 
 		// Only ID 0 (close) is handled.
-		int				lButtonID = 0 + pButtonID;
 		// This is just the easy close-button.
-		if (lButtonID == 0)
+		if (pButtonID == 0)
 		{
 			Fade (false, 0.2f, 0.1f);
 		}

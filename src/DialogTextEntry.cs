@@ -143,7 +143,7 @@ public class DialogTextEntry : MonoBehaviour, Fadeable
 			GenLog.LogError("{0}.OnButtonPressed(): {1}", GetType().FullName, lExc.Message);
 		}
 
-		UIIDs lButtonID = (UIIDs)(0 + pButtonID);
+		UIIDs lButtonID = (UIIDs)pButtonID;
 		// This is just the easy close-button.
 		if (lButtonID == UIIDs.OKButton1 || lButtonID == UIIDs.OKButton2)
 		{

@@ -229,7 +229,7 @@ public class ProfilePanel : MonoBehaviour {
 		AudioManager.PlaySfx("ui_button_click_small");
 		// Any ID outside AddPlayer, RemovePlayer and Done falls through the switch and only plays
 		// the click sound.
-		UIIDs xBtnType = (UIIDs)(0 + pButtonID);
+		UIIDs xBtnType = (UIIDs)pButtonID;
 		switch (xBtnType) {
 		case UIIDs.AddPlayer:
 			bool xInstantiated = false;
