@@ -129,7 +129,7 @@ public class UIHandler : MonoBehaviour
             mFader.GetComponent<PanelFadeToBlack>().Fade(true, 0.3f, 0.3f);
             // set playerprefs fade in from black
             PlayerPrefs.SetInt("FadeInFromBlack", 1);
-            GameEventManagerIc.EnqueueEvent("StartFadeOutGame", (float)0.6f);
+            GameEventManagerIc.EnqueueEvent("StartFadeOutGame", 0.6f);
         }
         else if (pEvent.mEventType == "WinDialogContinueGame")
         {
@@ -137,7 +137,7 @@ public class UIHandler : MonoBehaviour
             mFader.GetComponent<PanelFadeToBlack>().Fade(true, 0.3f, 0.3f );
             // set playerprefs fade in from black
             PlayerPrefs.SetInt("FadeInFromBlack", 1);
-            GameEventManagerIc.EnqueueEvent("StartFadeOutGame", (float)0.6f);
+            GameEventManagerIc.EnqueueEvent("StartFadeOutGame", 0.6f);
 
         }
     }
@@ -148,6 +148,6 @@ public class UIHandler : MonoBehaviour
     public void OnButtonClicked()
     {
         AudioManager.PlaySfx("ui_button_click_big", -1, 0.0f);
-        GameEventManagerIc.EnqueueEvent("HOGObjectsAllFound", (float)1.2f);
+        GameEventManagerIc.EnqueueEvent("HOGObjectsAllFound", 1.2f);
     }
 }
