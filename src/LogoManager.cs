@@ -163,7 +163,7 @@ public class LogoManager : MonoBehaviour
 	/// </summary>
 	IEnumerator LoadImageFromStreaming1( string aPath )
 	{
-		WWW aRequest = new WWW( aPath ) as WWW;
+		WWW aRequest = new WWW( aPath );
         yield return aRequest;
 
         Texture2D aCurTexture = aRequest.texture;
@@ -184,7 +184,7 @@ public class LogoManager : MonoBehaviour
 	// If it happens than use these lines: to fix   1. after yield return aRequest;  2.yield return new WaitForSeconds(0.1f); 
 	IEnumerator LoadImageFromStreaming2( string aPath )
 	{
-		WWW aRequest = new WWW( aPath ) as WWW;
+		WWW aRequest = new WWW( aPath );
 		yield return aRequest;
 		
 		yield return new WaitForSeconds( 0.1f );
