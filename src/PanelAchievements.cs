@@ -32,11 +32,11 @@ public class PanelAchievements : MonoBehaviour
 	public void Init()
 	{
 		PlayStatsIc playStats = GameManagerIc.GetPlayStats();
-		List<PlrAchievementsManager.PlayerAchievementsData> pplrAchievements = PlrAchievementsManager.GetPlrAchievements();
+		List<PlrAchievementsManager.PlayerAchievementsData> plrAchievements = PlrAchievementsManager.GetPlrAchievements();
 
-		for (int i = 0; i < pplrAchievements.Count; ++i)
+		for (int i = 0; i < plrAchievements.Count; ++i)
 		{
-			PlrAchievementsManager.PlayerAchievementsData achievement = pplrAchievements[i];
+			PlrAchievementsManager.PlayerAchievementsData achievement = plrAchievements[i];
 			Button button = mAchievements[i].GetComponent<Button>();
 			Image image = mAchievements[i].GetComponent<Image>();
 			Sprite unlockedSprite = mUnlockedAchievementSprites[i];
@@ -63,7 +63,7 @@ public class PanelAchievements : MonoBehaviour
 			// otherwise stack up handlers.
 			button.onClick.RemoveAllListeners();
 			// name, text and img are new locals on each pass, so each button keeps its own values.
-			button.onClick.AddListener(delegate { OnClickAcheievemntButton(name, text, img); });
+			button.onClick.AddListener(delegate { OnClickAchievementButton(name, text, img); });
 		}
 	}
 
@@ -102,7 +102,7 @@ public class PanelAchievements : MonoBehaviour
 		}
 	}
 
-	private void OnClickAcheievemntButton(string pTextName, string pTextDesc, Sprite pImage)
+	private void OnClickAchievementButton(string pTextName, string pTextDesc, Sprite pImage)
 	{
 		AudioManager.PlaySfx("ui_button_click_big");
 
