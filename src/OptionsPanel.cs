@@ -175,12 +175,12 @@ public class OptionsPanel : MonoBehaviour
 		}
 	}
 
-	private void SwitchFullscreenMode(bool pIsFullSCreen)
+	private void SwitchFullscreenMode(bool pIsFullScreen)
 	{
-		if (pIsFullSCreen != Screen.fullScreen)
+		if (pIsFullScreen != Screen.fullScreen)
 		{
-			Screen.fullScreen = pIsFullSCreen;
-			if (pIsFullSCreen)
+			Screen.fullScreen = pIsFullScreen;
+			if (pIsFullScreen)
 			{
 				Screen.SetResolution(Screen.width, Screen.height, FullScreenMode.FullScreenWindow);
 			}
@@ -191,7 +191,7 @@ public class OptionsPanel : MonoBehaviour
 				Screen.SetResolution(1366, 768, FullScreenMode.Windowed);
 			}
 
-			mPlrGameSettingsData.mIsFullScreen = pIsFullSCreen;
+			mPlrGameSettingsData.mIsFullScreen = pIsFullScreen;
 		}
 	}
 
@@ -221,9 +221,9 @@ public class OptionsPanel : MonoBehaviour
 		}
 	}
 
-	public void OnToggleFullScreen(bool pIsFullSCreen)
+	public void OnToggleFullScreen(bool pIsFullScreen)
 	{
-		SwitchFullscreenMode(pIsFullSCreen);
+		SwitchFullscreenMode(pIsFullScreen);
 
 		if (mPlayCheckBoxSfx)
 			AudioManager.PlaySfx("ui_check_box_click");
