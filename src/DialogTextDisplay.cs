@@ -41,22 +41,22 @@ public class DialogTextDisplay :
 	{
 		if( pFadeIn ){
 			// Tweens run at 0.9 of the time, so they finish before the next step.
-			float pLocalTimer = pTimer * 0.9f;
+			float lLocalTimer = pTimer * 0.9f;
 
 			// fade background in
 			GameObject lContainer = mUIObjects[0];
 			CanvasGroup lCanvGrp = lContainer.GetComponent<CanvasGroup>();
 			lCanvGrp.alpha = 0.5f;
-			LeanTween.alphaCanvas(lCanvGrp, 1.0f, pLocalTimer).setDelay(pDelay);
+			LeanTween.alphaCanvas(lCanvGrp, 1.0f, lLocalTimer).setDelay(pDelay);
 
 			// scale it
 			RectTransform lContainerTransform = lContainer.GetComponent<RectTransform>();
 			lContainerTransform.localScale = new Vector3(0.95f, 0.9f, 1.0f);
-			LeanTween.scale(lContainerTransform, new Vector3(1.0f, 1.0f, 1.0f), pLocalTimer).setDelay(pDelay).setEase(LeanTweenType.easeOutQuad);
+			LeanTween.scale(lContainerTransform, new Vector3(1.0f, 1.0f, 1.0f), lLocalTimer).setDelay(pDelay).setEase(LeanTweenType.easeOutQuad);
 
 			if( mTextDisplayedIx > 0 ){
 				RectTransform lRectTransfText = mUIObjects[mTextDisplayedIx].GetComponent<RectTransform>();
-				LeanTween.alphaText(lRectTransfText, 1.0f, pLocalTimer).setDelay(pDelay);
+				LeanTween.alphaText(lRectTransfText, 1.0f, lLocalTimer).setDelay(pDelay);
 				if( mTextDisplayedIx == 3 ){
 					lRectTransfText.anchoredPosition = new Vector2(TextPosSmall.x, TextPosSmall.y);
 				}else if( mTextDisplayedIx == 5 ){

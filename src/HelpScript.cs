@@ -22,7 +22,7 @@ public class HelpScript : MonoBehaviour
     private bool mIsFadingOut = false;
     private float mFadeTimer = 0.0f;
 
-    private float pEachItemDuration = 6.0f;
+    private float mEachItemDuration = 6.0f;
 
     // Use this for initialization
     void Start()
@@ -136,14 +136,14 @@ public class HelpScript : MonoBehaviour
             FadeItem(aIndItem, true, 0.6f, 0.2f, LeanTweenType.linear);
 
             //Continue to do this repetitively until you reach last 
-            StartCoroutine(SpawnEachHelpItem(pEachItemDuration, pChildNumber + 1));
+            StartCoroutine(SpawnEachHelpItem(mEachItemDuration, pChildNumber + 1));
         }
         else
         {
             //turn on btn
             ContinueButton.interactable = true;
             // Loops forever. Only disabling the object stops these coroutines.
-            StartCoroutine(SpawnEachHelpItem(pEachItemDuration, 0));
+            StartCoroutine(SpawnEachHelpItem(mEachItemDuration, 0));
         }
     }
 
