@@ -182,8 +182,7 @@ public class JigsawBoardManager : MonoBehaviour
 
 	private float GetRotationDirection()
 	{
-		float rotate = 0;
-		return rotate;
+		return 0;
 	}
 
 	private void AddEventHandlers()

@@ -135,8 +135,6 @@ public class TextObjToFind : MonoBehaviour
         // down.
         aCentre.y = 0.0f;
         Vector3 aOrigin = transform.TransformPoint(Vector3.zero);
-        Vector3 aCentRot = aCentre;
-        Vector3 aBounds = aOrigin + aCentRot;
-        return aBounds;
+        return aOrigin + aCentre;
     }
 }
