@@ -211,7 +211,7 @@ public class MiniGameManager: MonoBehaviour {
     PlayStatsIc sPlayData = GameManagerIc.GetPlayStats();
 
     // Value 0 is the move-limit condition; a count equal to the limit already loses.
-    if ((int)mLoseCondition == 0) {
+    if (mLoseCondition == GameLoseCondition.MOVES) {
       if (sPlayData.mMoves >= mMaxMoves) {
         return true;
       }
@@ -298,7 +298,7 @@ public class MiniGameManager: MonoBehaviour {
   // -----------------------------------------
   void GameLost() {
     UILoseDialog losedialog = mLoseDialog.GetComponent<UILoseDialog>();
-    if ((int)mLoseCondition == 0) {
+    if (mLoseCondition == GameLoseCondition.MOVES) {
       losedialog.Setup("UI_OutOfMoves");
     }
     else if (mLoseCondition == GameLoseCondition.TIMED) {

@@ -269,7 +269,7 @@ public class MiniGamePlaystatsManager : MonoBehaviour
             lStats.mPlrSaveData.mPlayerStats.mCountLevelsCompleted = lCurLevel;
         }
 
-        lStats.mPlrSaveData.mResources[4] += lStats.mStarEssenceObtained;
+        lStats.mPlrSaveData.mResources[(int)GamePlayRes.ESSENCE] += lStats.mStarEssenceObtained;
 
         // Pads the per-level list with empty entries so the current level index is always valid
         // before reading it.
