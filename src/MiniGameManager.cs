@@ -242,18 +242,18 @@ public class MiniGameManager: MonoBehaviour {
   void MiniGameEventHandler(GameEventIc pEvent) {
     if (pEvent.mEventType == "FinishedRemoveBoard") {
       MinigameUIHud.FadeOut();
-      PlayStatsIc win = GameManagerIc.GetPlayStats();
+      PlayStatsIc lStats = GameManagerIc.GetPlayStats();
       // Win and loss both send SaveGame after the board leaves; a win waits 0.05 seconds, then
       // shows the stats dialog.
-      if (win.mLevelWon) {
+      if (lStats.mLevelWon) {
         mState = MiniGameState.Waiting;
         mNextState = MiniGameState.StatsDisplay;
         mTimer = 0.05f;
-        GameEventManagerIc.EnqueueEvent("SaveGame", win.mLevelWon);
+        GameEventManagerIc.EnqueueEvent("SaveGame", lStats.mLevelWon);
       }
       else {
         GameLost();
-        GameEventManagerIc.EnqueueEvent("SaveGame", win.mLevelWon);
+        GameEventManagerIc.EnqueueEvent("SaveGame", lStats.mLevelWon);
         mState = MiniGameState.WaitForStateChange;
       }
     }

@@ -316,21 +316,21 @@ public class MiniGamePlaystatsManager : MonoBehaviour
         if ( lLevel.mLoseCond == GameLoseCondition.NONE ||
             lLevel.mLoseCond == GameLoseCondition.MOVES )
         {
-            int lWins = (int)lLevel.mLoseVals[0];
-            int lLoss = lStats.mMoves;
+            int lMaxMoves = (int)lLevel.mLoseVals[0];
+            int lMovesUsed = lStats.mMoves;
             // Counts a win with more than five moves left, for example a limit of 30 and 24 moves
             // used gives 6 and counts.
-            if(lWins - lLoss > 5)
+            if(lMaxMoves - lMovesUsed > 5)
             {
                 lStats.mPlrSaveData.mPlayerStats.mCountGamesWith5MovesRemaining += 1;
             }
         }
         else if(lLevel.mLoseCond == GameLoseCondition.TIMED)
         {
-            float lLoss = lLevel.mLoseVals[1] - lStats.mPlayTimer;
+            float lTimeLeft = lLevel.mLoseVals[1] - lStats.mPlayTimer;
             // For timed levels the remaining seconds are divided by 20, so more than 100 seconds
             // left is needed, for example 120 s left gives 6 and counts.
-            if((lLoss/20) > 5)
+            if((lTimeLeft/20) > 5)
             {
                 lStats.mPlrSaveData.mPlayerStats.mCountGamesWith5MovesRemaining += 1;
             }

@@ -276,12 +276,12 @@ public class MinigameUIHud : MonoBehaviour
         else
         {
             float lActions = 5f;
-            float lWoo = (float)(lStats.mOneStarActionsDone - lStats.mOneStarActions);
-            if (lWoo > lActions)
+            float lExtraActions = (float)(lStats.mOneStarActionsDone - lStats.mOneStarActions);
+            if (lExtraActions > lActions)
             {
                 // Each of the 5 extra actions past the second-star mark adds 0.04, reaching 1.0 at
                 // 10 extras beyond the target.
-                mStarProgressBar.fillAmount = 0.8f + 0.2f*(lWoo-lActions)/lActions;
+                mStarProgressBar.fillAmount = 0.8f + 0.2f*(lExtraActions-lActions)/lActions;
                 if ( mStarsAchieved <= 1 ) {
                     mStarsAchieved = 2;
                 }
@@ -293,7 +293,7 @@ public class MinigameUIHud : MonoBehaviour
             else
             {
                 if ( mStarsAchieved == 0 ) { mStarsAchieved = 1; }
-                mStarProgressBar.fillAmount = 0.58f + 0.22f * (lWoo) / lActions;
+                mStarProgressBar.fillAmount = 0.58f + 0.22f * (lExtraActions) / lActions;
             }
         }
     }

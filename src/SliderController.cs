@@ -427,7 +427,7 @@ public class SliderController : MonoBehaviour
     {
         bool tCanMove = false;
 
-        GameObject tList = null;
+        GameObject tBlocker = null;
         Vector3 tPreviousPosition = pSlider.transform.position;
 
         //starting with a high value
@@ -474,8 +474,8 @@ public class SliderController : MonoBehaviour
                 if (pDirection.x > 0)
                 {
                     pSlider.transform.position += pSlider.transform.right * tCheck;
-                    tList = mInstance.CollidesOnRightMovement(pSlider);
-                    if (tList == null)
+                    tBlocker = mInstance.CollidesOnRightMovement(pSlider);
+                    if (tBlocker == null)
                     {
                         tCanMove = true;
                     }
@@ -483,8 +483,8 @@ public class SliderController : MonoBehaviour
                 else if (pDirection.x < 0)
                 {
                     pSlider.transform.position -= pSlider.transform.right * tCheck;
-                    tList = mInstance.CollidesOnLeftMovement(pSlider);
-                    if (tList == null)
+                    tBlocker = mInstance.CollidesOnLeftMovement(pSlider);
+                    if (tBlocker == null)
                     {
                         tCanMove = true;
                     }
@@ -495,8 +495,8 @@ public class SliderController : MonoBehaviour
                 if (pDirection.y > 0)
                 {
                     pSlider.transform.position += pSlider.transform.up * tCheck;
-                    tList = mInstance.CollidesOnUpMovement(pSlider);
-                    if (tList == null)
+                    tBlocker = mInstance.CollidesOnUpMovement(pSlider);
+                    if (tBlocker == null)
                     {
                         tCanMove = true;
                     }
@@ -504,8 +504,8 @@ public class SliderController : MonoBehaviour
                 else if (pDirection.y < 0)
                 {
                     pSlider.transform.position -= pSlider.transform.up * tCheck;
-                    tList = mInstance.CollidesOnDownMovement(pSlider);
-                    if (tList == null)
+                    tBlocker = mInstance.CollidesOnDownMovement(pSlider);
+                    if (tBlocker == null)
                     {
                         tCanMove = true;
                     }
@@ -526,7 +526,7 @@ public class SliderController : MonoBehaviour
 
         // Null means the slider moved; otherwise the last blocker found, which may be a wall or
         // the win square and not a slider.
-        return tList;
+        return tBlocker;
     }
 
     //accessor method - sliders are snapped according to the location arrays
