@@ -17,22 +17,22 @@ public class HOGSfxPlayer : MonoBehaviour
 
     void AddEventHandlers()
     {
-        GameEventManagerIc.AddHandler("HOGObjectPicked", PlayStatsEventHandler);
-        GameEventManagerIc.AddHandler("RemoveHOGListObjByID", PlayStatsEventHandler);
-        GameEventManagerIc.AddHandler("PlayBegins", PlayStatsEventHandler);
-        GameEventManagerIc.AddHandler("PlayerWon", PlayStatsEventHandler);
-        GameEventManagerIc.AddHandler("PlayerLost", PlayStatsEventHandler);
+        GameEventManagerIc.AddHandler("HOGObjectPicked", SfxEventHandler);
+        GameEventManagerIc.AddHandler("RemoveHOGListObjByID", SfxEventHandler);
+        GameEventManagerIc.AddHandler("PlayBegins", SfxEventHandler);
+        GameEventManagerIc.AddHandler("PlayerWon", SfxEventHandler);
+        GameEventManagerIc.AddHandler("PlayerLost", SfxEventHandler);
     }
     void RemoveEventHandlers()
     {
-        GameEventManagerIc.RemoveHandler("HOGObjectPicked", PlayStatsEventHandler);
-        GameEventManagerIc.RemoveHandler("RemoveHOGListObjByID", PlayStatsEventHandler);
-        GameEventManagerIc.RemoveHandler("PlayBegins", PlayStatsEventHandler);
-        GameEventManagerIc.RemoveHandler("PlayerWon", PlayStatsEventHandler);
-        GameEventManagerIc.RemoveHandler("PlayerLost", PlayStatsEventHandler);
+        GameEventManagerIc.RemoveHandler("HOGObjectPicked", SfxEventHandler);
+        GameEventManagerIc.RemoveHandler("RemoveHOGListObjByID", SfxEventHandler);
+        GameEventManagerIc.RemoveHandler("PlayBegins", SfxEventHandler);
+        GameEventManagerIc.RemoveHandler("PlayerWon", SfxEventHandler);
+        GameEventManagerIc.RemoveHandler("PlayerLost", SfxEventHandler);
     }
 
-    void PlayStatsEventHandler(GameEventIc pEvent)
+    void SfxEventHandler(GameEventIc pEvent)
     {
         if (pEvent.mEventType == "HOGObjectPicked")
         {

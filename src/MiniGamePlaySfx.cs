@@ -14,44 +14,44 @@ public class MiniGamePlaySfx: MonoBehaviour {
     RemoveEventHandlers();
   }
   private void AddEventHandlers() {
-    GameEventManagerIc.AddHandler("BoardSlidingIn", PlayStatsEventHandler);
-    GameEventManagerIc.AddHandler("SfxRemoveBoard", PlayStatsEventHandler);
-    GameEventManagerIc.AddHandler("PlayBegins", PlayStatsEventHandler);
-    GameEventManagerIc.AddHandler("PlayerWon", PlayStatsEventHandler);
-    GameEventManagerIc.AddHandler("PlayerLost", PlayStatsEventHandler);
-    GameEventManagerIc.AddHandler("MemoryCardClicked", PlayStatsEventHandler);
-    GameEventManagerIc.AddHandler("MemoryCardsNotMatched", PlayStatsEventHandler);
-    GameEventManagerIc.AddHandler("MemoryCardsMatched", PlayStatsEventHandler);
-    GameEventManagerIc.AddHandler("JigsawPieceDropped", PlayStatsEventHandler);
-    GameEventManagerIc.AddHandler("JigsawPiecePlaced", PlayStatsEventHandler);
-    GameEventManagerIc.AddHandler("JigsawPieceDragged", PlayStatsEventHandler);
-    GameEventManagerIc.AddHandler("SliderClicked", PlayStatsEventHandler);
-    GameEventManagerIc.AddHandler("SliderMoveBegin", PlayStatsEventHandler);
-    GameEventManagerIc.AddHandler("SlideMoveObstructed", PlayStatsEventHandler);
-    GameEventManagerIc.AddHandler("PlaySfxLevelStart", PlayStatsEventHandler);
-    GameEventManagerIc.AddHandler("JigsawDecomposed", PlayStatsEventHandler);
+    GameEventManagerIc.AddHandler("BoardSlidingIn", SfxEventHandler);
+    GameEventManagerIc.AddHandler("SfxRemoveBoard", SfxEventHandler);
+    GameEventManagerIc.AddHandler("PlayBegins", SfxEventHandler);
+    GameEventManagerIc.AddHandler("PlayerWon", SfxEventHandler);
+    GameEventManagerIc.AddHandler("PlayerLost", SfxEventHandler);
+    GameEventManagerIc.AddHandler("MemoryCardClicked", SfxEventHandler);
+    GameEventManagerIc.AddHandler("MemoryCardsNotMatched", SfxEventHandler);
+    GameEventManagerIc.AddHandler("MemoryCardsMatched", SfxEventHandler);
+    GameEventManagerIc.AddHandler("JigsawPieceDropped", SfxEventHandler);
+    GameEventManagerIc.AddHandler("JigsawPiecePlaced", SfxEventHandler);
+    GameEventManagerIc.AddHandler("JigsawPieceDragged", SfxEventHandler);
+    GameEventManagerIc.AddHandler("SliderClicked", SfxEventHandler);
+    GameEventManagerIc.AddHandler("SliderMoveBegin", SfxEventHandler);
+    GameEventManagerIc.AddHandler("SlideMoveObstructed", SfxEventHandler);
+    GameEventManagerIc.AddHandler("PlaySfxLevelStart", SfxEventHandler);
+    GameEventManagerIc.AddHandler("JigsawDecomposed", SfxEventHandler);
   }
 
   void RemoveEventHandlers() {
-    GameEventManagerIc.RemoveHandler("BoardSlidingIn", PlayStatsEventHandler);
-    GameEventManagerIc.RemoveHandler("SfxRemoveBoard", PlayStatsEventHandler);
-    GameEventManagerIc.RemoveHandler("PlayBegins", PlayStatsEventHandler);
-    GameEventManagerIc.RemoveHandler("PlayerWon", PlayStatsEventHandler);
-    GameEventManagerIc.RemoveHandler("PlayerLost", PlayStatsEventHandler);
-    GameEventManagerIc.RemoveHandler("MemoryCardClicked", PlayStatsEventHandler);
-    GameEventManagerIc.RemoveHandler("MemoryCardsNotMatched", PlayStatsEventHandler);
-    GameEventManagerIc.RemoveHandler("MemoryCardsMatched", PlayStatsEventHandler);
-    GameEventManagerIc.RemoveHandler("JigsawPieceDropped", PlayStatsEventHandler);
-    GameEventManagerIc.RemoveHandler("JigsawPiecePlaced", PlayStatsEventHandler);
-    GameEventManagerIc.RemoveHandler("JigsawPieceDragged", PlayStatsEventHandler);
-    GameEventManagerIc.RemoveHandler("SliderClicked", PlayStatsEventHandler);
-    GameEventManagerIc.RemoveHandler("SliderMoveBegin", PlayStatsEventHandler);
-    GameEventManagerIc.RemoveHandler("SlideMoveObstructed", PlayStatsEventHandler);
-    GameEventManagerIc.RemoveHandler("PlaySfxLevelStart", PlayStatsEventHandler);
-    GameEventManagerIc.RemoveHandler("JigsawDecomposed", PlayStatsEventHandler);
+    GameEventManagerIc.RemoveHandler("BoardSlidingIn", SfxEventHandler);
+    GameEventManagerIc.RemoveHandler("SfxRemoveBoard", SfxEventHandler);
+    GameEventManagerIc.RemoveHandler("PlayBegins", SfxEventHandler);
+    GameEventManagerIc.RemoveHandler("PlayerWon", SfxEventHandler);
+    GameEventManagerIc.RemoveHandler("PlayerLost", SfxEventHandler);
+    GameEventManagerIc.RemoveHandler("MemoryCardClicked", SfxEventHandler);
+    GameEventManagerIc.RemoveHandler("MemoryCardsNotMatched", SfxEventHandler);
+    GameEventManagerIc.RemoveHandler("MemoryCardsMatched", SfxEventHandler);
+    GameEventManagerIc.RemoveHandler("JigsawPieceDropped", SfxEventHandler);
+    GameEventManagerIc.RemoveHandler("JigsawPiecePlaced", SfxEventHandler);
+    GameEventManagerIc.RemoveHandler("JigsawPieceDragged", SfxEventHandler);
+    GameEventManagerIc.RemoveHandler("SliderClicked", SfxEventHandler);
+    GameEventManagerIc.RemoveHandler("SliderMoveBegin", SfxEventHandler);
+    GameEventManagerIc.RemoveHandler("SlideMoveObstructed", SfxEventHandler);
+    GameEventManagerIc.RemoveHandler("PlaySfxLevelStart", SfxEventHandler);
+    GameEventManagerIc.RemoveHandler("JigsawDecomposed", SfxEventHandler);
   }
 
-  void PlayStatsEventHandler(GameEventIc pEvent) {
+  void SfxEventHandler(GameEventIc pEvent) {
     if (pEvent.mEventType == "BoardSlidingIn") {
       // BoardSlidingIn has to carry a float as its event data, which is used as the third argument
       // to PlaySfx; any other type makes this cast throw.

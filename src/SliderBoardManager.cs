@@ -282,15 +282,15 @@ public class SliderBoardManager : MonoBehaviour
 
     private void AddEventHandlers()
     {
-        GameEventManagerIc.AddHandler("SkipMinigame", JigsawEventHandler);
+        GameEventManagerIc.AddHandler("SkipMinigame", SliderEventHandler);
     }
 
     private void RemoveEventHandlers()
     {
-        GameEventManagerIc.RemoveHandler("SkipMinigame", JigsawEventHandler);
+        GameEventManagerIc.RemoveHandler("SkipMinigame", SliderEventHandler);
     }
 
-    private void JigsawEventHandler(GameEventIc pEvent)
+    private void SliderEventHandler(GameEventIc pEvent)
     {
         // mGameEnded guards against a skip arriving after a win or loss.
         if ((pEvent.mEventType == "SkipMinigame") && (!mGameEnded))
