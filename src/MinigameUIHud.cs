@@ -173,7 +173,7 @@ public class MinigameUIHud : MonoBehaviour
     }
 
 
-    public void InitInternal(GameLoseCondition pLooseCond)
+    public void InitInternal(GameLoseCondition pLoseCond)
     {
         mStarProgressBar.fillAmount = 0;
 
@@ -191,7 +191,7 @@ public class MinigameUIHud : MonoBehaviour
 
         Fade(true, 0.5f, 0.5f);
         LevelData lLevel = MiniGameManager.GetLevelData();
-        mLoseCond = pLooseCond;
+        mLoseCond = pLoseCond;
         mWinCond = lLevel.mWinningCond;
 
         if ( mLoseCond == GameLoseCondition.MOVES )
@@ -377,9 +377,9 @@ public class MinigameUIHud : MonoBehaviour
     }
 
 
-    public static void Init(GameLoseCondition pLooseCond)
+    public static void Init(GameLoseCondition pLoseCond)
     {
-        _mInstance.InitInternal(pLooseCond);
+        _mInstance.InitInternal(pLoseCond);
     }
 
     public static void FadeOut()
