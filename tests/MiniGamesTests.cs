@@ -76,7 +76,7 @@ public class MiniGamesTests
 	[Fact]
 	public void SliderIsWonByMovingTheBlockerAsideAndTheMainBlockOut()
 	{
-		// the slider level now opens the mini-game scene, not the match-3 one
+		// the slider level opens the mini-game scene, not the match-3 one
 		Assert.True(Play(7));
 		// the blocker covers rows 2-3 of column 4; one cell up frees row 3
 		HeadlessConsole.Execute("down 58 33.5");
