@@ -670,8 +670,7 @@ public class RuneSpawner : MonoBehaviour {
     }
 
     private Rune CreateRune(int pID, uint pModifier) {
-        GameObject go = LeanPool.Spawn(RunePrefab, Vector3.zero, Quaternion.identity, gameObject.transform) as
-            GameObject;
+        GameObject go = LeanPool.Spawn(RunePrefab, Vector3.zero, Quaternion.identity, gameObject.transform);
 
         Rune lRune = go.GetComponent<Rune>();
         lRune.Reset();
