@@ -26,16 +26,10 @@ public class EditorAndMapTests : IDisposable
 		Headless.Step(2);
 	}
 
-	static void Do(params string[] pCommands)
-	{
-		foreach (string lCommand in pCommands)
-			HeadlessConsole.Execute(lCommand);
-	}
-
 	static void OpenEditorWith(string pFile)
 	{
 		Open("GameEditor");
-		Do("type FileNameInput " + pFile, "click LoadButton");
+		World.Do("type FileNameInput " + pFile, "click LoadButton");
 	}
 
 	[Fact]
@@ -44,7 +38,7 @@ public class EditorAndMapTests : IDisposable
 		string lData = World.New();
 		OpenEditorWith("ToG1");
 		Assert.Equal("Level 0", World.TextOf("CurrentLevelText"));
-		Do("click SquarePaletteButton", "click Square1", "down Sqr_0", "move Sqr_0", "up Sqr_0", "type UnlockCountInput 3",
+		World.Do("click SquarePaletteButton", "click Square1", "down Sqr_0", "move Sqr_0", "up Sqr_0", "type UnlockCountInput 3",
 			"type FileNameInput Mine", "click SaveButton");
 		Assert.True(File.Exists("Assets/Resources/Mine.json"));
 		Assert.False(File.Exists("Assets/Resources/ToG1.json"));
@@ -54,7 +48,7 @@ public class EditorAndMapTests : IDisposable
 		Assert.Equal("Mine", World.TextOf("CurrentFileText"));
 		Assert.Equal("square_1", Headless.Find("Sqr_0/Image").GetComponent<Image>().overrideSprite.name);
 		Assert.Equal("square_0", Headless.Find("Sqr_1/Image").GetComponent<Image>().overrideSprite.name);
-		Do("click Sqr_0");
+		World.Do("click Sqr_0");
 		Assert.Equal("3", Headless.Find("UnlockCountInput").GetComponent<InputField>().text);
 	}
 
@@ -64,7 +58,7 @@ public class EditorAndMapTests : IDisposable
 		World.New();
 		OpenEditorWith("ToG1");
 		Assert.False(GameManagerIc.IsInstantiated());
-		Do("click NextLevelButton", "click PlayButton");
+		World.Do("click NextLevelButton", "click PlayButton");
 		Assert.Equal("ToG1", PlayerPrefs.GetString("EditorPlayFile"));
 		Assert.Equal(1, PlayerPrefs.GetInt("EditorPlayLevel"));
 		Assert.Equal((int)GameWinningCondition.MATCH_RUNES, PlayerPrefs.GetInt("EditorWinningCond"));
@@ -82,7 +76,7 @@ public class EditorAndMapTests : IDisposable
 		OpenEditorWith("NoSuchFile");
 		Assert.Contains("Failed to open [NoSuchFile]", World.TextOf("Instruction"));
 		Assert.Equal("No Data", World.TextOf("CurrentLevelText"));
-		Do("click OkButton", "wait 1", "type FileNameInput", "click SaveButton");
+		World.Do("click OkButton", "wait 1", "type FileNameInput", "click SaveButton");
 		Assert.Equal("Filename is empty!", World.TextOf("Instruction"));
 		Assert.Empty(Directory.GetFiles("Assets/Resources"));
 	}
@@ -103,7 +97,7 @@ public class EditorAndMapTests : IDisposable
 	{
 		World.New();
 		OpenEditorWith("ToG1");
-		Do("click HardToggle", "type MovesInput 99", "click AddLevelButton", "type FileNameInput Added", "click SaveButton");
+		World.Do("click HardToggle", "type MovesInput 99", "click AddLevelButton", "type FileNameInput Added", "click SaveButton");
 		LevelDataMananger.LoadLevels("Added");
 		Assert.Equal(25f, LevelDataMananger.GetLevelData("Added", 0, 0).mLoseVals[0]);
 		Assert.Equal(99f, LevelDataMananger.GetLevelData("Added", 1, 0).mLoseVals[0]);
@@ -114,7 +108,7 @@ public class EditorAndMapTests : IDisposable
 	{
 		World.New();
 		OpenEditorWith("ToG1");
-		Do("click NextLevelButton");
+		World.Do("click NextLevelButton");
 		Assert.Contains("BackgroundDropdown: [dropdown \"bg_tower\"]", World.Show());
 	}
 
@@ -123,7 +117,7 @@ public class EditorAndMapTests : IDisposable
 	{
 		World.New();
 		Open("GameEditor");
-		Do("click NewButton", "click OkButton", "wait 1", "click AddLevelButton", "click AddLevelButton", "click Forward5Button");
+		World.Do("click NewButton", "click OkButton", "wait 1", "click AddLevelButton", "click AddLevelButton", "click Forward5Button");
 		Assert.Equal("Level 1", World.TextOf("CurrentLevelText"));
 	}
 
@@ -150,16 +144,16 @@ public class EditorAndMapTests : IDisposable
 		OpenMapForAnn();
 		Assert.Equal(1f, Headless.Find("World2/ImageFlag").GetComponent<CanvasGroup>().alpha);
 		Assert.Equal(0f, Headless.Find("World1/ImageFlag").GetComponent<CanvasGroup>().alpha);
-		Do("click World2", "wait 1");
+		World.Do("click World2", "wait 1");
 		Assert.StartsWith("Мир 2", World.TextOf("WorldText"));
 		Assert.True(LevelButton(13).interactable);
 		Assert.False(LevelButton(14).interactable);
-		Do("click Level13", "wait 1");
+		World.Do("click Level13", "wait 1");
 		Assert.Equal("Уровень 14", World.TextOf("LevelHeading"));
 		Assert.Equal("Соберите святую воду", World.TextOf("GoalHeading"));
 		Assert.Equal("rune_6", Headless.Find("Goal1/Icon").GetComponent<Image>().sprite.name);
 		Assert.Equal(13, SaveGameManager.GetSaveData().mCurLevel);
-		Do("click StartButton");
+		World.Do("click StartButton");
 		Assert.True(World.RunUntil(() => GameManagerIc.GetGameState() == GameManagerIc.GameState.GamePlay, 5f));
 		Assert.Equal(13, GameManagerIc.GetCurrentLevel());
 		Assert.Equal(GameLoseCondition.NONE, GameManagerIc.GetLoseCondition());
@@ -169,13 +163,13 @@ public class EditorAndMapTests : IDisposable
 	public void InfoPanelShowsOnlyTheGoalsOfTheChosenLevel()
 	{
 		OpenMapForAnn();
-		Do("click World1", "wait 1");
+		World.Do("click World1", "wait 1");
 		LevelButton(1);
-		Do("click Level1", "wait 1");
+		World.Do("click Level1", "wait 1");
 		Assert.True(Headless.Find("Goal2") != null);
-		Do("click CloseInfoButton", "wait 1", "click World2", "wait 1");
+		World.Do("click CloseInfoButton", "wait 1", "click World2", "wait 1");
 		LevelButton(13);
-		Do("click Level13", "wait 1");
+		World.Do("click Level13", "wait 1");
 		Assert.NotNull(Headless.Find("Goal1"));
 		Assert.Null(Headless.Find("Goal2"));
 	}
@@ -185,7 +179,7 @@ public class EditorAndMapTests : IDisposable
 	{
 		World.New();
 		OpenEditorWith("ToG1");
-		Do("click NextLevelButton", "type WinningRune14 20", "type FileNameInput Kept", "click SaveButton");
+		World.Do("click NextLevelButton", "type WinningRune14 20", "type FileNameInput Kept", "click SaveButton");
 		LevelDataMananger.LoadLevels("Kept");
 		LevelData lLevel = LevelDataMananger.GetLevelData("Kept", 0, 1);
 		Assert.Equal(GameWinningCondition.MATCH_RUNES, lLevel.mWinningCond);
@@ -198,7 +192,7 @@ public class EditorAndMapTests : IDisposable
 	{
 		World.New();
 		OpenEditorWith("ToG1");
-		Do("click NewButton", "click OkButton", "wait 1", "click AddLevelButton", "type FileNameInput Fresh", "click SaveButton");
+		World.Do("click NewButton", "click OkButton", "wait 1", "click AddLevelButton", "type FileNameInput Fresh", "click SaveButton");
 		LevelDataMananger.LoadLevels("Fresh");
 		Assert.Equal(1, LevelDataMananger.GetLevelSetNumLevels("Fresh"));
 		Assert.Equal("", LevelDataMananger.GetLevelSetName("Fresh"));
@@ -209,7 +203,7 @@ public class EditorAndMapTests : IDisposable
 	{
 		OpenMapForAnn();
 		Assert.DoesNotContain("GrandmasterMatcher", World.Show());
-		Do("click AchievementsButton", "wait 1");
+		World.Do("click AchievementsButton", "wait 1");
 		Assert.Contains("GrandmasterMatcher: [button, disabled]", World.Show());
 	}
 }

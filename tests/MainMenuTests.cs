@@ -4,26 +4,20 @@ using Xunit;
 
 public class MainMenuTests
 {
-	static void Input(params string[] pLines)
-	{
-		foreach (string lLine in pLines)
-			HeadlessConsole.Execute(lLine);
-	}
-
 	[Fact]
 	public void OptionsChosenInThePanelAreSavedAndShownAgainAfterARestart()
 	{
 		World.NewPlayer();
 		PlrProfileManager.SavePlrProfiles();
 		World.Restart();
-		Input("click OptionsButton", "wait 1", "click ExpertToggle", "click TimeToggle", "click HighToggle", "type MusicSlider 0.3", "click OptionsPanel/Dialog/DoneButton");
+		World.Do("click OptionsButton", "wait 1", "click ExpertToggle", "click TimeToggle", "click HighToggle", "type MusicSlider 0.3", "click OptionsPanel/Dialog/DoneButton");
 
 		World.Restart();
-		Input("click OptionsButton", "wait 1");
+		World.Do("click OptionsButton", "wait 1");
 		string lScreen = World.Show();
 		foreach (string lShown in new[] { "ExpertToggle: [toggle on]", "TimeToggle: [toggle on]", "HighToggle: [toggle on]", "MusicSlider: [slider 0.3]" })
 			Assert.Contains(lShown, lScreen);
-		Input("click OptionsPanel/Dialog/DoneButton");
+		World.Do("click OptionsPanel/Dialog/DoneButton");
 		PlrGameSettingsManager.PlayerGameSettingsData lSettings = PlrGameSettingsManager.GetPlrSettingsData();
 		Assert.Equal((1, 1, 1), (lSettings.mDifficultyLevel, lSettings.mEndingMode, lSettings.mGraphicsQuality));
 	}
@@ -34,19 +28,19 @@ public class MainMenuTests
 		World.New();
 		Headless.LoadScene(0);
 		Assert.True(World.RunUntil(() => World.Ready("OkOnly/OkButton"), 20f));
-		Input("click OkButton", "type NameInput Alice", "click OkButton", "wait 1");
+		World.Do("click OkButton", "type NameInput Alice", "click OkButton", "wait 1");
 		Assert.Equal("Alice", PlrProfileManager.GetCurrentProfile());
 
-		Input("click ProfileButton", "wait 1", "click AddButton", "wait 1", "type NameInput Bob", "click OkCancel/OkButton", "wait 1");
+		World.Do("click ProfileButton", "wait 1", "click AddButton", "wait 1", "type NameInput Bob", "click OkCancel/OkButton", "wait 1");
 		Assert.Equal(new[] { "Alice", "Bob" }, PlrProfileManager.GetPlayers());
 		Assert.Equal("Bob", PlrProfileManager.GetCurrentProfile());
-		Input("click PlayerName(Clone)#1", "click RemoveButton", "wait 1");
+		World.Do("click PlayerName(Clone)#1", "click RemoveButton", "wait 1");
 		Assert.Equal(2, PlrProfileManager.GetPlayers().Length);
-		Input("click YesButton", "wait 1");
+		World.Do("click YesButton", "wait 1");
 		Assert.Equal(new[] { "Bob" }, PlrProfileManager.GetPlayers());
 		Assert.Equal("Добро пожаловать, Bob!", World.TextOf("WelcomeText"));
 
-		Input("click DialogInfo(Clone)/Dialog/OkButton", "wait 1", "click RemoveButton", "wait 1", "click YesButton", "wait 1");
+		World.Do("click DialogInfo(Clone)/Dialog/OkButton", "wait 1", "click RemoveButton", "wait 1", "click YesButton", "wait 1");
 		Assert.Equal(new[] { "Bob" }, PlrProfileManager.GetPlayers());
 		Assert.Equal("Bob — единственный игрок, его нельзя удалить.", World.TextOf("DialogInfo(Clone)/Dialog/Instruction"));
 	}
@@ -59,9 +53,9 @@ public class MainMenuTests
 		PlrProfileManager.AddPlrProfile("Cy");
 		PlrProfileManager.SavePlrProfiles();
 		World.Restart();
-		Input("click ProfileButton", "wait 1", "click RemoveButton", "wait 1", "click YesButton", "click NoButton", "wait 1");
+		World.Do("click ProfileButton", "wait 1", "click RemoveButton", "wait 1", "click YesButton", "click NoButton", "wait 1");
 		Assert.Equal(2, PlrProfileManager.GetPlayers().Length);
-		Input("click DialogInfo(Clone)/Dialog/OkButton", "wait 1", "click RemoveButton", "wait 1", "click YesButton", "wait 1");
+		World.Do("click DialogInfo(Clone)/Dialog/OkButton", "wait 1", "click RemoveButton", "wait 1", "click YesButton", "wait 1");
 		Assert.Single(PlrProfileManager.GetPlayers());
 	}
 
@@ -71,12 +65,12 @@ public class MainMenuTests
 		World.NewPlayer((ref PlayerSaveDataIc s) => s.mCurLevel = 0);
 		Scenes.OpenAfterBoot("Tower");
 		Assert.True(World.RunUntil(() => World.Ready("TowerMenu/PlayButton"), 20f));
-		Input("click LevelsButton", "wait 1", "click CloseButton", "click LevelsButton", "wait 1");
+		World.Do("click LevelsButton", "wait 1", "click CloseButton", "click LevelsButton", "wait 1");
 		Assert.NotNull(Headless.Find("LevelChooseDialog"));
 
-		Input("click CloseButton", "wait 1", "click TowerMenu/PlayButton");
+		World.Do("click CloseButton", "wait 1", "click TowerMenu/PlayButton");
 		Assert.True(World.RunUntil(() => World.Ready("PauseButton"), 20f));
-		Input("click PauseButton", "wait 1.5", "click ResumeButton", "click PauseButton", "wait 1.5");
+		World.Do("click PauseButton", "wait 1.5", "click ResumeButton", "click PauseButton", "wait 1.5");
 		Assert.True(World.Ready("ResumeButton"));
 	}
 
@@ -97,13 +91,13 @@ public class MainMenuTests
 		PlrProfileManager.AddPlrProfile("Bob");
 		PlrProfileManager.SavePlrProfiles();
 		World.Restart();
-		Input("click AchievementsButton", "wait 1");
+		World.Do("click AchievementsButton", "wait 1");
 		string lScreen = World.Show();
 		Assert.Contains("TheJourneyBegins: image ach_TheJourneyBegins | [button]", lScreen);
 		Assert.Contains("BlastFinger: [button, disabled]", lScreen);
 		Assert.Contains("SevenInOne: image ach_SevenInOne | [button]", lScreen);
 
-		Input("click AchievementsPanel/Dialog/BackButton", "wait 1", "click ProfileButton", "wait 1", "click PlayerName(Clone)#2", "click ProfilePanel/Dialog/DoneButton", "wait 1", "click AchievementsButton", "wait 1");
+		World.Do("click AchievementsPanel/Dialog/BackButton", "wait 1", "click ProfileButton", "wait 1", "click PlayerName(Clone)#2", "click ProfilePanel/Dialog/DoneButton", "wait 1", "click AchievementsButton", "wait 1");
 		Assert.Contains("TheJourneyBegins: [button, disabled]", World.Show());
 	}
 }

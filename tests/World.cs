@@ -88,6 +88,13 @@ static class World
 		return Output.ToString();
 	}
 
+	/// <summary>Runs the console commands one after the other, as the player types them.</summary>
+	public static void Do(params string[] pCommands)
+	{
+		foreach (string lCommand in pCommands)
+			HeadlessConsole.Execute(lCommand);
+	}
+
 	/// <summary>The player presses the mouse at pAt and lets go there or, dragged, at pTo.</summary>
 	public static void Press(Vector3 pAt, Vector3? pTo = null)
 	{
